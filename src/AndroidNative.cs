@@ -370,7 +370,7 @@ public class AndroidNative : MonoBehaviour
 	/// Reads the last clicked notification before clearing them all, so the click data is captured
 	/// first; the report is sent only if a click was recorded.
 	/// </summary>
-	public static void DisposePush(object obj)
+	public static void DisposePush(object obj = null)
 	{
 		if (Utils.IsAndroid())
 		{

@@ -259,7 +259,7 @@ public class AssetBundleManager
         return loader.GetLoadedAssetBundle(assetBundleName);
     }
 
-    public static void UnloadAssetBundle(string assetBundleName, bool unloadAllLoadedObjects)
+    public static void UnloadAssetBundle(string assetBundleName, bool unloadAllLoadedObjects = true)
     {
         loader.UnloadAssetBundle(assetBundleName, unloadAllLoadedObjects);
     }

@@ -53,7 +53,7 @@ public class AttackSelect : MonoBehaviour {
 		for (int i = 0; i < 5; i++) {
 			// A slot counts only when it holds a building (value above zero) that is not
 			// destroyed; the first such slot becomes the newbie guide's click target.
-			if (islandData.buildings[i] > 0 && islandData.buildingsStatus[i] != BuildingStatus.Destroied) {
+			if (islandData.buildings[i] > 0 && islandData.buildingsStatus[i] != BuildingStatus.Destroy) {
 				if (firstIndex < 0)
 					firstIndex = i;
 				noBuilding = false;

@@ -3,6 +3,12 @@ public enum GameStatus
 	Login,
 	Loading,
 	Playing,
+	Pause,
+	Home,
+	Entering,
+	Startup,
+	// Before the game starts and after a logout (Global.Reset), as Login.
+	None = Login,
 }
 
 public enum StealStatus
@@ -31,7 +37,9 @@ public enum ShopType
 	Wanted,
 	FirstPay,
 	Feed,
-	Diamond
+	Diamond,
+	Pay,
+	Reroll
 }
 
 public enum MOD
@@ -62,7 +70,9 @@ public enum AttackStatus
 	Shooting,
 	Flying,
 	Shooted,
-	Backing
+	Backing,
+	// The attack is over, as Inactive.
+	None = Inactive
 }
 
 public enum AudioType
@@ -103,6 +113,7 @@ public enum CameraStatus
     Pet,
     Island2Pet,
     Pet2Island,
+    Forward,
 }
 
 public enum Platform
@@ -113,6 +124,8 @@ public enum Platform
     Line,
     EveryApps,
     OneStore,
+    Dev,
+    Brarolia,
 }
 
 /// <summary>
@@ -176,7 +189,8 @@ public enum UserPropertyType {
 	Default,
 	Login,
 	System,
-	Pay
+	Pay,
+	Normal
 }
 
 public enum KuanggongState {

@@ -99,4 +99,9 @@ public class EventCenter
         nonAgingHandlers = new Dictionary<string, object>();
     }
 
+    // The same, for callers that name the argument type (always object).
+    static public void AddListener<T>(string type, UnityAction<object> handler) { AddListener(type, handler); }
+    static public void RemoveListener<T>(string type, UnityAction<object> handler) { RemoveListener(type, handler); }
+    static public void Invoke<T>(string type, object args = null) { Invoke(type, args); }
+
 }

@@ -119,7 +119,7 @@ public class FillCenter : MonoBehaviour
 		// keeps its mesh off and logs a warning.
 		if (current != null && current.identify != identify)
 		{
-			Debug.LogWarning("FillCenter can only active one at the same time. Current:" + current.transform.GetTransformPath(true) + " Now:" + transform.GetTransformPath(true));
+			Debug.LogWarning("FillCenter can only active one at the same time. Current:" + Utils.GetTransformPath(current.transform, true) + " Now:" + Utils.GetTransformPath(transform, true));
 			fillEnabled = false;
 		}
 		else

@@ -77,7 +77,7 @@ public class GuideMask : MonoBehaviour {
 		}
 	}
 
-	public void Show(bool animation){
+	public void Show(bool animation = true){
 		gameObject.SetActive(true);
 		if(canvasGroup == null){
 			canvasGroup = GetComponent<CanvasGroup>();
@@ -95,7 +95,7 @@ public class GuideMask : MonoBehaviour {
 		}
 	}
 
-	public void Hide(bool animation){
+	public void Hide(bool animation = true){
 		if(canvasGroup != null){
 			if(animation){
 				HOTween.Kill(canvasGroup);

@@ -119,7 +119,7 @@ public class Island : MonoBehaviour
 
     //-------------------------------------------------------
 
-    public IEnumerator Show(bool animation)
+    public IEnumerator Show(bool animation = true)
     {
         // Waits for Start, which creates effectLimiter used below.
         while (!mIsIinitialized)
@@ -176,7 +176,7 @@ public class Island : MonoBehaviour
         effectLimiter.limit = false;
     }
 
-    public IEnumerator Hide(bool animation)
+    public IEnumerator Hide(bool animation = true)
     {
         while (!mIsIinitialized)
         {

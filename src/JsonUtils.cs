@@ -6,7 +6,7 @@ using LitJson;
 /// Every reader returns a default on null input. The Get methods also fall back when the key is
 /// absent or the node is not an object.
 /// </summary>
-public class JsonUtils {
+public static class JsonUtils {
 
 	public static int ToInt (JsonData json) {
 		if (json == null) {
@@ -21,7 +21,7 @@ public class JsonUtils {
 		}
 	}
 
-	public static int GetInt (JsonData json, string key, int defaultValue = 0) {
+	public static int GetInt (this JsonData json, string key, int defaultValue = 0) {
 		if (json == null) {
 			return defaultValue;
 		}
@@ -43,7 +43,7 @@ public class JsonUtils {
 		}
 	}
 
-	public static long GetLong (JsonData json, string key, long defaultValue = 0) {
+	public static long GetLong (this JsonData json, string key, long defaultValue = 0) {
 		if (json == null) {
 			return defaultValue;
 		}
@@ -63,7 +63,7 @@ public class JsonUtils {
 		return json.ToString ();
 	}
 
-	public static string GetString (JsonData json, string key, string defaultValue = "") {
+	public static string GetString (this JsonData json, string key, string defaultValue = "") {
 		if (json == null) {
 			return defaultValue;
 		}
@@ -136,7 +136,7 @@ public class JsonUtils {
 	/// <summary>
 	/// A null node throws here, unlike the other readers.
 	/// </summary>
-	public static JsonData[] ToArray (JsonData json) {
+	public static JsonData[] ToArray (this JsonData json) {
 		// Only logs a warning; execution continues with Count and the indexer.
 		if (!json.IsArray) {
 			Debug.LogWarning ("This json is not a array.");
@@ -160,7 +160,7 @@ public class JsonUtils {
 		return new JsonData[0];
 	}
 
-	public static JsonData GetJson (JsonData json, string key) {
+	public static JsonData GetJson (this JsonData json, string key) {
 		if (json == null) {
 			return null;
 		}

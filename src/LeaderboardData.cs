@@ -23,7 +23,7 @@ public class LeaderboardData
     /// </summary>
     static string[] vlaueKeys = {"star", "money"};
 
-	public void Parse(JsonData json, int type)
+	public void Parse(JsonData json, int type = LeaderboardItemType.LEVEL)
 	{
 		this.type = type;
 		nick = Utils.ConvertText(JsonUtils.GetString(json, "name", string.Empty));

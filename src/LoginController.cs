@@ -299,8 +299,8 @@ public class LoginController : MonoBehaviour
         loginButtons.gameObject.SetActive(false);
 
         WWWForm form = new WWWForm();
-        form.AddField("loginType", (int)LoginType.GUEST);
-        Global.loginType = (int)LoginType.GUEST;
+        form.AddField("loginType", (int)LoginType.Guest);
+        Global.loginType = (int)LoginType.Guest;
 
         StartCoroutine(StartLogin(form));
     }
@@ -340,7 +340,7 @@ public class LoginController : MonoBehaviour
 
         //默认设置为Facebook登录。状态发生改变时。再修改其他状态的文字描述
         status = LoginStatus.Facebook;
-        Global.loginType = (int)LoginType.FACEBOOK;
+        Global.loginType = (int)LoginType.Facebook;
 
         FacebookDelegate.Login(OnFBLoginSuccess, OnFBLoginFail);
     }
@@ -348,7 +348,7 @@ public class LoginController : MonoBehaviour
     private void OnFBLoginSuccess(string result)
     {
         WWWForm form = new WWWForm();
-        form.AddField("loginType", (int)LoginType.FACEBOOK);
+        form.AddField("loginType", (int)LoginType.Facebook);
         form.AddField("access_token", FacebookDelegate.AccessToken);
         // The access token has to be read after Facebook reports success, since that is when the
         // login result is available.
@@ -386,7 +386,7 @@ public class LoginController : MonoBehaviour
 
         status = LoginController.LoginStatus.Line;
 
-        Global.loginType = (int)LoginType.LINE;
+        Global.loginType = (int)LoginType.Line;
         LineDelegate.Login(OnLineLoginSuccess, OnLineLoginFail);
     }
 

@@ -3,6 +3,7 @@ using System.Collections;
 using LitJson;
 using System.Collections.Generic;
 
+namespace Mogo.Util {
 /// <summary>
 /// 登录队列
 /// </summary>
@@ -161,4 +162,5 @@ public static class LoginTaskQueue
 
         yield return UserProperty.Update(json, UserPropertyType.Login);
     }
+}
 }

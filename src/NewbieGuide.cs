@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using Lean;
 using Holoville.HOTween;
 using Holoville.HOTween.Core;
+using Mogo.Util;
 
 public class NewbieGuide : MonoBehaviour {
 

@@ -512,7 +512,7 @@ public class PaymentData
     /// <summary>
     /// 获得特价项
     /// </summary>
-    public static ShopListItem GetItemByTpye(string payType, string buyType)
+    public static ShopListItem GetItemByTpye(string payType, string buyType = "item")
     {
         ShopListItem sli = null;
         if (!paymentData.datas.ContainsKey(payType))

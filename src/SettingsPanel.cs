@@ -165,7 +165,7 @@ public class SettingsPanel : MonoBehaviour
 		hasOpened = true;
 		EventCenter.Invoke("UpdateNoticeNum", null);
 		BackInfo backInfo = new BackInfo(this.name);
-		backInfo.close = this.Hide;
+		backInfo.close = Hide;
 		EventCenter.Invoke("WindowChange", backInfo);
 	}
 	

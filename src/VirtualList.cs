@@ -135,7 +135,7 @@ public class VirtualList : MonoBehaviour
 				break;
 			}
 			
-			Vector2 itemPosition = (Vector2) scrollRect.content.localPosition + items[i].transform.localPosition;
+			Vector2 itemPosition = (Vector2) scrollRect.content.localPosition + (Vector2) items[i].transform.localPosition;
 			if(itemPosition.x >= visibleRect.xMin && itemPosition.x <= visibleRect.xMax
 			   && itemPosition.y >= visibleRect.yMin && itemPosition.y <= visibleRect.yMax) {
 				if(items[i].child == null) {

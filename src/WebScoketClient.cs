@@ -227,7 +227,7 @@ public class WebScoketClient
             yield return new WaitForSeconds(15);
             if (mSocket!= null && mSocket.IsOpen)
             {
-                socket.Send("{\"msgType\":\"hb\", \"time\":" + DateTime.Now.ConvertDateTimeInt() + "}");
+                socket.Send("{\"msgType\":\"hb\", \"time\":" + Utils.ConvertDateTimeInt(DateTime.Now) + "}");
             }
             else
             {

@@ -20,7 +20,7 @@ public class WheelMask : MonoBehaviour
         canvasGroup.alpha = 0;
     }
 
-	public void Show(bool animation)
+	public void Show(bool animation = true)
 	{
 		gameObject.SetActive(true);
 		if (animation)

@@ -1,0 +1,4 @@
+// Stands in for the MilkDrop library: CamerEvent names the namespace and uses none of its members.
+namespace MilkDrop
+{
+}
