@@ -8,22 +8,27 @@ namespace Game.Tests
 	public class StartTests : World
 	{
 		[Fact]
-		public void GuestSignsInFromTheStartAndNextStartSignsInBySavedType()
+		public void GuestSignsInFromTheStartAndSavesTheLoginType()
 		{
+			if (Fresh()) return;
 			Start("guest");
 			Assert.True(Run(() => Global.gameStatus == GameStatus.Playing));
-			int uid = Global.userData.uid;
-			GameServer.Player player = Server.Players[uid];
+			GameServer.Player player = Server.Players[Global.userData.uid];
 			Assert.Equal(player.Name, Global.userData.nick);
 			Assert.Contains(Server.Requests, r => r.Path == "report/info" && r.Form["subType"] == "StartLogin");
 			Assert.Equal(0, PlayerPrefs.GetInt("AutoLoginType", -1));
+		}
 
-			// The next start of the game presses nothing: the saved type signs in again as the same player.
-			Dispose();
-			typeof(LoginController).GetField("firstIn", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, true);
+		[Fact]
+		public void TheNextStartSignsInWithTheSavedTypeByItself()
+		{
+			if (Fresh()) return;
+			GameServer.Player player = Server.NewPlayer("guest:" + SystemInfo.deviceUniqueIdentifier, "Saved");
+			PlayerPrefs.SetInt("AutoLoginType", 0);
 			Start();
 			Assert.True(Run(() => Global.gameStatus == GameStatus.Playing));
-			Assert.Equal(uid, Global.userData.uid);
+			Assert.Equal(player.Uid, Global.userData.uid);
+			Assert.Equal("0", Server.Requests.Single(r => r.Path == "game/login").Form["loginType"]);
 		}
 	}
 }
