@@ -15,6 +15,8 @@ namespace Play
 		public static int ArrayLength = 5;
 
 		/// <summary>Components that scripts fetch with GetComponent on their own object.</summary>
+		static bool inPrefab;
+
 		static readonly Type[] siblings = { typeof(CanvasGroup), typeof(Animator) };
 
 		/// <summary>Makes a root object holding the script, filled, then activated (Awake runs after
@@ -53,12 +55,18 @@ namespace Play
 		public static T With<T>(Component on) where T : Component { return (T)Add(on.gameObject, typeof(T), 0); }
 
 		/// <summary>A prefab: the script on a root with its placeholder children.</summary>
-		public static Func<GameObject> Prefab(string name, params Type[] types)
+		public static Func<GameObject> Prefab(string name, Type[] types, Action<GameObject> shape)
 		{
 			return () =>
 			{
 				var go = new GameObject(name, typeof(RectTransform));
-				foreach (Type t in types) Add(go, t, 0);
+				inPrefab = true;
+				try
+				{
+					foreach (Type t in types) Add(go, t, 0);
+					shape(go);
+				}
+				finally { inPrefab = false; }
 				return go;
 			};
 		}
@@ -111,8 +119,9 @@ namespace Play
 			var go = new GameObject(name, typeof(RectTransform));
 			go.transform.SetParent(parent, false);
 			if (type == typeof(GameObject)) return go;
-			// A script the scene already holds (a camera, a canvas, a controller) is that one.
-			if (type.Namespace == null)
+			// A script the scene already holds (a camera, a canvas, a controller) is that one; a
+			// prefab can't point into a scene.
+			if (type.Namespace == null && !inPrefab)
 			{
 				UnityEngine.Object existing = UnityEngine.Object.FindObjectOfType(type);
 				if (existing != null)

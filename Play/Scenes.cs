@@ -40,26 +40,26 @@ Login/FacebookButtons=FacebookButtons Login/LineButtons=LineButtons Login/Logo_B
 Map/IslandItem=IslandItem Map/MapCanvas=UIMap Map/MapGuide=MapGuide Map/MapHead
 NewbieGuide/ChangeNickPanel=ChangeNickPanel NewbieGuide/GuideFreeEnergy=GuideFreeEnergy NewbieGuide/NewbieGuide=NewbieGuide
 NewbieGuide/PetEffect NewbieGuide/PetEgg NewbieGuide/PetEggEffect NewbieGuide/PetEggHatchEffect NewbieGuide/PetGuide=PetGuide
-Pet/Cat Pet/PetEating Pet/PetInteraction Pet/Pet_Dao Pet/ShowPetEffect Pet/buyFish
+Pet/Cat=PetTrigger,PetInteractTrigger Pet/PetEating Pet/PetInteraction Pet/Pet_Dao Pet/ShowPetEffect Pet/buyFish
 UI/AboutPanel=AboutPanel UI/ActButton=ActButton UI/ActivityCenter=ActivityCenter UI/AnotherSavePanel=AnotherSavePanel
-UI/AttackIslandLoading=IslandLoading,SelfIslandPanel UI/AttackSelect=AttackSelect UI/AttackTargetListItem=AttackTargetListItem
+UI/AttackIslandLoading=IslandLoading UI/AttackSelect=AttackSelect UI/AttackTargetListItem=AttackTargetListItem
 UI/AttackTargetPanel=AttackTargetPanel UI/AttackTargetUser=AttackTargetUser UI/BadGuysItem=BadGuysItem UI/BadGuysPanel=BadGuysPanel
-UI/BonusExchangePanel=BonusExchangePanel UI/BuildStarPanel=BuildStar UI/CashKingPanel=CashKingPanel,StealSelect UI/ConfirmPanel=ConfirmPanel
+UI/BonusExchangePanel=BonusExchangePanel UI/BuildStarPanel=BuildStar UI/CashKingPanel=CashKingPanel,StealSelect UI/ConfirmPanel=ConfirmPanel,Popup
 UI/ConnectFBReward=ConnectFBReward UI/ExceedFriend=ExceedFriend UI/FbRemind=FbRemind UI/FeedbackAdminListItem=FeedbackListItem
-UI/FeedbackPanel=FeedbackPanel UI/FeedbackUserListItem=FeedbackListItem UI/FindNewIslandPanel=FindNewIslandPanel UI/HelpListItem=HelpListItem
+UI/FeedbackPanel=FeedbackPanel UI/FeedbackUserListItem=FeedbackListItem UI/FindNewIslandPanel=FindNewIslandPanel,Popup UI/HelpListItem=HelpListItem
 UI/HelpPanel=HelpPanel UI/Horn=Horn UI/IslandTranstionPanel=IslandTranstionPanel UI/LeaderboardItem=LeaderboardListItem
 UI/LeaderboardPanel=LeaderboardPanel UI/PayTypeBtn=PayTypeBtn UI/RepairPanel=RepairPanel UI/SelfIslandPanel=SelfIslandPanel
 UI/SettingsPanel=SettingsPanel UI/StealIslandLoading=StealIslandLoading UI/StealSelect=StealSelect,StealUserPanel
 UI/StealUserPanel=StealUserPanel UI/TopTip=TopTip UI/TopTipCanvas UI/UIRatePanel=UIRatePanel UI/UI_ActivityInvite=InviteActivities
-UI/UI_ActivityInviteItem=InviteActivityItem UI/UI_Badman=UIBadman UI/UI_BadmanItem=BadmanListItem UI/UI_Build
-UI/UI_DailyBonus=UIDailyBonus,Popup UI/UI_DailyBonusItem=UIDailyBonusItem UI/UI_FB_Connect_Item=UIGroupAppear
-UI/UI_FB_Reward_Item=UIGroupAppear UI/UI_FB_allInvite_Item=UIGroupAppear UI/UI_FirstPay=UIFirstPay UI/UI_FreeSpins=UIFreeSpins
-UI/UI_FreeSpins_Boom=UIFreeSpinsBoom,Popup UI/UI_FreeSpins_Item=UIFreeSpinsItem,Popup UI/UI_Friends=UIFriends
-UI/UI_Inform=UIInform,Popup UI/UI_Main=UIMain,ObjectCache UI/UI_Menu=UIMenu UI/UI_Message=UIMessage,Popup,ObjectCache
-UI/UI_Message_Item=UIMessageItem UI/UI_Online=UIOnline UI/UI_OnlineDes=UIOnlineDes,Popup UI/UI_OnlineItem=UIOnlineItem
-UI/UI_OnlineReward=UIOnlineReward,Popup UI/UI_Pet=UIPet UI/UI_PetQuickPayment=UIPetQuickPayment UI/UI_PetTip=UIPetTip
-UI/UI_Profile=UIProfile,Popup UI/UI_PushReward=UIPushReward UI/UI_QuickPayment=UIQuickPayment,Popup UI/UI_Quit=UIQuit
-UI/UI_SMS=UISMS UI/UI_Shop=UIShop,Popup UI/UI_ShopListItem=UIShopListItem UI/UI_ShopListProp=UIShopListItem UI/UI_ToPlay=UIToPlay
+UI/UI_ActivityInviteItem=InviteActivityItem UI/UI_Badman=UIBadman UI/UI_BadmanItem=BadmanListItem UI/UI_Build=UIIslandUpgrade,ObjectCache,CanvasLayout
+UI/UI_DailyBonus=UIDailyBonus UI/UI_DailyBonusItem=UIDailyBonusItem UI/UI_FB_Connect_Item=UIGroupAppear
+UI/UI_FB_Reward_Item=UIGroupAppear UI/UI_FB_allInvite_Item=UIGroupAppear UI/UI_FirstPay=UIFirstPay UI/UI_FreeSpins=UIFreeSpins,Popup
+UI/UI_FreeSpins_Boom=UIFreeSpinsBoom UI/UI_FreeSpins_Item=UIFreeSpinsItem UI/UI_Friends=UIFriends
+UI/UI_Inform=UIInform UI/UI_Main=UIMain,ObjectCache,CanvasLayout UI/UI_Menu=UIMenu UI/UI_Message=UIMessage,ObjectCache
+UI/UI_Message_Item=UIMessageItem UI/UI_Online=UIOnline UI/UI_OnlineDes=UIOnlineDes UI/UI_OnlineItem=UIOnlineItem
+UI/UI_OnlineReward=UIOnlineReward UI/UI_Pet=UIPet UI/UI_PetQuickPayment=UIPetQuickPayment UI/UI_PetTip=UIPetTip
+UI/UI_Profile=UIProfile UI/UI_PushReward=UIPushReward UI/UI_QuickPayment=UIQuickPayment UI/UI_Quit=UIQuit
+UI/UI_SMS=UISMS UI/UI_Shop=UIShop,ObjectCache UI/UI_ShopListItem=UIShopListItem UI/UI_ShopListProp=UIShopListItem UI/UI_ToPlay=UIToPlay
 UI/UI_Verification=UIVerification UI/UI_WantedError=UIWantedError,Popup UI/UI_Wanted_Buy=UIWantedBuy
 UI/UI_Wanted_ConnectFB=UIWantedConnectFB UI/UI_Wanted_Share=UIWantedShare UI/UI_Wanted_Use=UIWantedUse UI/Update=UpdatePanel
 UI/VirtualListItem=VirtualListItem Wanted/buyWanted Wheel/Wheel=Wheel";
@@ -76,13 +76,7 @@ UI/VirtualListItem=VirtualListItem Wanted/buyWanted Wheel/Wheel=Wheel";
 			{
 				string[] parts = entry.Split('=');
 				Type[] types = parts.Length == 1 ? new Type[0] : parts[1].Split(',').Select(n => game.GetType(n, true)).ToArray();
-				Func<GameObject> build = Placeholders.Prefab(parts[0].Substring(parts[0].IndexOf('/') + 1), types);
-				EngineHost.RegisterPrefab("Prefabs/" + parts[0], () =>
-				{
-					GameObject go = build();
-					Shaped(parts[0], go);
-					return go;
-				});
+				EngineHost.RegisterPrefab("Prefabs/" + parts[0], Placeholders.Prefab(parts[0].Substring(parts[0].IndexOf('/') + 1), types, go => Shaped(parts[0], go)));
 			}
 			EngineHost.RegisterScene(0, Scene0);
 			EngineHost.RegisterScene(1, Scene1);
@@ -112,7 +106,9 @@ UI/VirtualListItem=VirtualListItem Wanted/buyWanted Wheel/Wheel=Wheel";
 			Placeholders.Make<GameCanvas>("GameCanvas", null, null, typeof(Canvas), typeof(CanvasScaler));
 			Placeholders.Make<IslandController>("SelfIsland", null, null, typeof(Island));
 			Placeholders.Make<AttackController>("AttackIsland", null, null, typeof(Island));
-			Placeholders.Make<StealController>("StealIslands");
+			// The three islands a steal offers are the steal's own.
+			Placeholders.Make<StealController>("StealIslands", null, s => s.islands = Enumerable.Range(0, 3)
+				.Select(i => Placeholders.Child(s.transform, "Island" + i, typeof(Island)).GetComponent<Island>()).ToArray());
 			Placeholders.Make<PetIsland>("PetIsland");
 			Placeholders.Make<GameLoading>("GameLoading");
 			Shaped("Scene1", null);

@@ -397,7 +397,8 @@ public class FeedbackPanel : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Fetches only the latest message at startup. As written, it never acts on the result.
+	/// Fetches only the latest message at startup; a staff reply there marks the settings as having
+	/// news.
 	/// </summary>
 	public static IEnumerator InitNotice()
 	{
@@ -410,5 +411,7 @@ public class FeedbackPanel : MonoBehaviour
 		if (JsonUtils.GetInt(json, "ret", int.MinValue) != 0) yield break;
 		json = json["data"];
 		if (json.Count == 0 || JsonUtils.GetInt(json[0], "type", 0) == 0) yield break;
+		SettingsPanel.hasFeedback = true;
+		EventCenter.Invoke("UpdateNoticeNum", null);
 	}
 }

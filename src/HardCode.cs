@@ -4,10 +4,10 @@
 /// </summary>
 public static class HardCode
 {
-	// The prize type to force on a spin (1 steal .. 5 money); 0 forces none and the server picks.
+	// The prize type to ask for on a spin (1 steal .. 5 money); 0 asks for none and the server picks.
 	public static int WheelRand(int rand)
 	{
-		return 0;
+		return rand;
 	}
 
 	// Whether the attacked island's shield or pet defends.

@@ -12,15 +12,33 @@ public class TencentDelegate : MonoBehaviour
     /// </summary>
     public static void Login(TencentLoginType loginType, UnityAction<TencentUserData> success, UnityAction<bool> fail)
     {
+        YSDKApi.Login((int)loginType, (string result) =>
+        {
+            Debug.Log("[TencentDelegate] Login: " + result);
+            TencentUserData data = new TencentUserData(JsonMapper.ToObject(result));
+            if (data.flag != YSDKApi.FlagSucc)
+            {
+                fail(data.flag == YSDKApi.FlagUserCancel);
+                return;
+            }
+            Global.tencentUserData = data;
+            success(data);
+        });
     }
 
     public static void Pay(int saveValue, bool isCanChange, UnityAction<bool> callback)
     {
-
+        YSDKApi.Pay(saveValue, isCanChange, (int result) => callback(result == TencentPayResult.Success));
     }
 
     public static void AddFields(TencentUserData data,  WWWForm form)
     {
+        form.AddField("openid", data.open_id);
+        form.AddField("access_token", data.accessToken);
+        form.AddField("pf", data.pf);
+        form.AddField("pfKey", data.pfKey);
+        form.AddField("payToken", data.payToken);
+        form.AddField("name", data.nick_name);
     }
 
     #endregion

@@ -341,6 +341,6 @@ public class UIQuickPayment : MonoBehaviour
     public void More()
     {
         _Hide();
-        UIShop.Show(_type == ShopType.Money ? 1 : 0);
+        UIShop.Show(_type == ShopType.Money ? 0 : 1);
     }
 }

@@ -12,17 +12,20 @@ namespace GameServer
 		// Head is a built-in head's number, 0 for the Facebook picture.
 		public int Uid, Island = 1, Head = 1, Flag, Guide = 1, Shield, Tili = 50, Tongjiling, FbConnect, Diamond;
 		public long Money = 10000, LastRegen, GuideMax;
-		public string Key, Name, SiteUid = "", Mtkey = "", Skey = "", Fpid = "", DeviceToken = "";
+		public string Key, Name, SiteUid = "", Mtkey = "", Skey = "", Fpid = "", DeviceToken = "", Device;
 		public bool Bot, Payer, FreeEnergy;
 		public long Created;
 		// Building levels 0..5 and status 0 intact, 1 damaged, 2 destroyed.
 		public int[] Levels = new int[5], Status = new int[5];
 		// A spun attack (its random target) or steal (three targets) waits here until used.
 		public int FireTarget;
+		// The cash king the player was last told of (its uid).
+		public int King;
 		public int[] StealTargets;
 		public Dictionary<string, long> Tj = new Dictionary<string, long>();
 		public List<Msg> Msgs = new List<Msg>();
-		public List<string> Feedback = new List<string>();
+		// Feedback messages by type: 0 the player's, 1 a staff reply.
+		public List<KeyValuePair<int, string>> Feedback = new List<KeyValuePair<int, string>>();
 		// Free spins: friends who sent one not yet collected, the day each friend was last sent one.
 		public HashSet<int> SpinFrom = new HashSet<int>();
 		public Dictionary<int, long> SentDay = new Dictionary<int, long>();
@@ -41,7 +44,8 @@ namespace GameServer
 		public int Follow = -1;
 		public long PetTime;
 
-		public int Star { get { return (Island - 1) * 25 + Levels.Sum(); } }
+		// A star for each building level and each mine level.
+		public int Star { get { return (Island - 1) * 25 + Levels.Sum() + Mines.Sum(); } }
 		public Pet Pet { get { return Follow >= 0 && Follow < Pets.Count ? Pets[Follow] : null; } }
 
 		public void Count(string key, long n = 1)
@@ -72,7 +76,7 @@ namespace GameServer
 
 	public class Order
 	{
-		public string Id, Pid, Type;
+		public string Id, Pid, Type, Src;
 		public int Uid;
 		public bool Paid, Receipted;
 	}

@@ -17,12 +17,17 @@ namespace GameServer
 				int type = r.Int("loginType");
 				string dev = new[] { r.Str("deviceId"), r.Str("openudid"), r.Str("macAddr") }.FirstOrDefault(x => x != "" && x != "0");
 				string fb = type == 1 ? FbId(r) : null;
-				if (type == 1 ? fb == null : dev == null) return Fail(-1);
-				string key = type == 1 ? "fb:" + fb : (type == 0 ? "guest:" : "login" + type + ":") + dev;
+				// QQ and WX players are known by their open id.
+				string id = type == 1 ? fb : type == 0 ? dev : r.Str("openid") == "" ? null : r.Str("openid");
+				if (id == null) return Fail(-1);
+				string key = (type == 1 ? "fb:" : type == 0 ? "guest:" : "login" + type + ":") + id;
 				Player p = Players.Values.FirstOrDefault(x => fb != null ? x.SiteUid == fb : x.Key == key);
 				if (p == null)
 				{
+					// One device makes at most DeviceAccounts accounts.
+					if (dev != null && Players.Values.Count(x => x.Device == dev) >= DeviceAccounts) return Fail(-10001);
 					p = NewPlayer(key, r.Str("name"));
+					p.Device = dev;
 					if (fb != null)
 					{
 						p.SiteUid = fb;
@@ -70,7 +75,7 @@ namespace GameServer
 					return Ok();
 				}, true);
 			}
-			Route("appUpdate/check", r => Ok("version", Version, "minVersion", "0", "newVersion", Version), true);
+			Route("appUpdate/check", r => Ok("version", Version, "minVersion", MinVersion, "newVersion", Version), true);
 			Route("userinfo/update", r =>
 			{
 				r.P.Head = r.Int("cur_pic");
@@ -78,10 +83,10 @@ namespace GameServer
 			});
 			Route("feedback/submit", r =>
 			{
-				r.P.Feedback.Add(r.Str("content"));
+				r.P.Feedback.Add(new KeyValuePair<int, string>(0, r.Str("content")));
 				return Ok();
 			});
-			Route("feedback/get", r => Ok("data", r.P.Feedback.AsEnumerable().Reverse().Take(Math.Max(1, r.Int("limit"))).Select(t => D("content", t, "type", 0)).ToList()));
+			Route("feedback/get", r => Ok("data", r.P.Feedback.AsEnumerable().Reverse().Take(Math.Max(1, r.Int("limit"))).Select(t => D("content", t.Value, "type", t.Key)).ToList()));
 			// A code is another player's id; each player may use one, once.
 			Route("code/reward", r =>
 			{
@@ -165,12 +170,12 @@ namespace GameServer
 		{
 			var d = Ok("uid", p.Uid, "mtkey", p.Mtkey, "skey", p.Skey, "deviceToken", p.DeviceToken, "name", p.Name, "cur_pic", p.Head,
 				"fbpic", Pic(p, b), "cur_flag", p.Flag, "guide", p.Guide, "money", p.Money, "shield", p.Shield, "planet", Planet(p),
-				"planetCount", PlanetCount, "planetConfig", PlanetConfig(p), "starPreIsland", 25, "AssetBundles", "bundles.json",
+				"planetCount", PlanetCount, "planetConfig", PlanetConfig(p), "starPreIsland", 30, "AssetBundles", "bundles.json",
 				"goldConfig", "gold.json", "petConfig", "pet.json", "skillConfig", "skill.json", "propsConfig", "feed.json",
 				"connectFbReward", p.FbConnect, "isCode", 1, "tongjiling", p.Tongjiling, "zhuanpan", Wheel(p, b), "tj", p.Tj,
 				"APP_ROOT", b + "app/", "CDN_ROOT", b + "cdn/", "FEED_URL", "fanspage.html", "fbReward", FbReward,
 				"BRODACAST_URL", new[] { "ws" + b.Substring(4) + "socket" }, "payHabbit", D("tili", 30, "type", "official", "payer", p.Payer ? 1 : 0));
-			var acts = new List<object> { D("id", "olTime", "name", "olTime", "stay", 1, "content", "One online spin for every " + OnlineNeed + " wheel spins"),
+			var acts = new List<object> { D("id", "olTime", "name", "olTime", "stay", 1, "content", OnlineNeed.ToString()),
 				D("id", "loginReward", "name", "loginReward", "stay", 1) };
 			if (p.SiteUid != "") acts.Add(D("id", "invite", "name", "invite", "stay", 1));
 			long left = p.Created + 3 * 86400 - Now;
@@ -202,7 +207,8 @@ namespace GameServer
 			};
 			long hit = 20000L * p.Island;
 			Player bad = bots[1];
-			var s = new List<object> { D("d", spin(0)), D("t", "build", "d", D()) };
+			// The first spin pays for the building that the guide then buys (the third, level 1).
+			var s = new List<object> { D("d", spin(2)), D("t", "build", "d", D()) };
 			s.Add(D("d", spin(6)));
 			s.Add(D("d", Merge(spin(1), "fireTarget", Island(bots[0], b)), "userweapon_attack", D("ret", 1, "reward", hit, "siteuid", bots[0].SiteUid)));
 			s.Add(D("d", spin(4)));

@@ -23,11 +23,16 @@ namespace GameServer
 			return Enumerable.Range(1, PlanetCount).Sum(a => Enumerable.Range(1, p.Mines[a]).Sum(l => Product(a, l)));
 		}
 
-		// Gold gathered since the last claim, at most one day's worth.
+		// What the purse holds: a day's gold of every finished island's mine at full level.
+		long MaxGold(Player p)
+		{
+			return Enumerable.Range(1, p.Island - 1).Sum(a => Enumerable.Range(1, 5).Sum(l => Product(a, l)));
+		}
+
+		// Gold gathered since the last claim, at most a full purse.
 		long CurGold(Player p)
 		{
-			long t = MineTotal(p);
-			return Math.Min(t, p.MineGold + t * (Now - p.MineTime) / 86400);
+			return Math.Min(MaxGold(p), p.MineGold + MineTotal(p) * (Now - p.MineTime) / 86400);
 		}
 
 		int Pick(int[] weights)
@@ -62,7 +67,7 @@ namespace GameServer
 			{
 				Player p = r.P;
 				if (p.Island < MineOpen) return Fail(-2);
-				return Ok("curGold", CurGold(p), "maxGold", MineTotal(p), "total", MineTotal(p), "first", p.MineFirst,
+				return Ok("curGold", CurGold(p), "maxGold", MaxGold(p), "total", MineTotal(p), "first", p.MineFirst,
 					"island", Enumerable.Range(1, p.Island - 1).Where(a => p.Mines[a] > 0).ToDictionary(a => a.ToString(),
 						a => (object)D("level", p.Mines[a], "gold", Enumerable.Range(1, p.Mines[a]).Sum(l => Product(a, l)))));
 			});
@@ -77,20 +82,23 @@ namespace GameServer
 				p.MineGold = CurGold(p);
 				p.MineTime = Now;
 				p.Money -= cost;
+				int old = p.Star;
 				p.Mines[a] = level;
-				return Ok("money", p.Money, "star", p.Star, "addProduct", Product(a, level), "friendRankInfo", new object[0]);
+				return Ok("money", p.Money, "star", p.Star, "addProduct", Product(a, level), "friendRankInfo", Passed(p, old, r.Base));
 			});
+			// The first claim (the map's guide) empties the full purse the guide shows.
 			Route("usergold/getGold", r =>
 			{
 				Player p = r.P;
-				long g = CurGold(p);
+				if (p.Island < MineOpen) return Fail(-2);
+				long g = p.MineFirst == 0 ? MaxGold(p) : CurGold(p);
 				p.Money += g;
 				p.MineGold = 0;
 				p.MineTime = Now;
 				p.MineFirst = 1;
 				return Ok("money", p.Money, "gold", g);
 			});
-			Route("petSmash/get", r => Ok("interactTime", InteractGap, "intGuideTime", 5, "pets", r.P.Pets.Select(PetJson).ToList(), "follow", Follow(r.P)));
+			Route("petSmash/get", r => Ok("interactTime", InteractGap, "intGuideTime", 60, "pets", r.P.Pets.Select(PetJson).ToList(), "follow", Follow(r.P)));
 			// type 1 hatches the first pet for free; type 2 buys another for PetPrice coins.
 			Route("petSmash/active", r =>
 			{
@@ -103,7 +111,8 @@ namespace GameServer
 				x.Items["petFeedTili"] = 5;
 				p.Pets.Add(x);
 				p.Follow = p.Pets.Count - 1;
-				p.PetTime = Now;
+				// A new pet wants petting at once (the guide's next step).
+				p.PetTime = Now - InteractGap;
 				return Ok("petInfo", PetJson(x), "follow", Follow(p), "money", p.Money);
 			});
 			Route("petSmash/feed", r =>

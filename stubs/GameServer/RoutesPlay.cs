@@ -182,6 +182,7 @@ namespace GameServer
 				AddMsg(t, 5, p).Money = a;
 				Push(t, D("msgType", "UserSteal", "name", p.Name, "stealMoney", a, "curMoney", t.Money));
 				Player now = King(p);
+				p.King = now == null ? 0 : now.Uid;
 				var d = D("stealInfo", ts.Select((x, n) => D("king", x == king, "money", amounts[n], "name", x.Name, "cur_flag", x.Flag, "cur_pic", x.Head, "fbpic", Pic(x, r.Base))).ToList(),
 					"siteuid", t.SiteUid, "king", t == king, "isChanged", now != king ? 1 : 0, "money", p.Money);
 				if (now != null) d["nextTarget"] = D("name", now.Name, "cur_pic", now.Head, "fbpic", Pic(now, r.Base), "money", now.Money);

@@ -85,10 +85,10 @@ namespace GameServer
 			Route("tongji/list", r =>
 			{
 				Func<long, object> bad = since => Players.Values.Select(x => new { x, n = Players.Values.Sum(q => q.Msgs.Count(m => m.Uid == x.Uid && m.Type >= 2 && m.Type <= 5 && m.Time >= since)) })
-					.Where(e => e.n > 0).OrderByDescending(e => e.n).Take(20).Select((e, i) => BadGuy(e.x, i + 1, e.n, r.Base)).ToList();
+					.Where(e => e.n > 0).OrderByDescending(e => e.n).Take(20).Select((e, i) => BadGuy(e.x, i + 1, e.n, r.Base, r.P)).ToList();
 				var d = D("tongjiling", r.P.Tongjiling, "list", D("week", bad(Now - 7 * 86400), "total", bad(0)));
 				Bounty on = Bounties.FirstOrDefault(w => w.Dst == r.P.Uid);
-				if (on != null) d["beitongji"] = Merge(BadGuy(r.P, 0, 0, r.Base), "srcuid", on.Src, "srcname", Get(on.Src).Name);
+				if (on != null) d["beitongji"] = Merge(BadGuy(r.P, 0, 0, r.Base, r.P), "srcuid", on.Src, "srcname", Get(on.Src).Name);
 				return Ok("data", d);
 			});
 			// A bounty costs one wanted token; whoever else hits the target collects it.
@@ -111,7 +111,7 @@ namespace GameServer
 				List<Msg> list = r.P.Msgs.Where(m => r.Str("type") != "auto" || !m.Seen).OrderByDescending(m => m.Id).Take(50).ToList();
 				foreach (Msg m in list) m.Seen = true;
 				return Ok("data", list.Select(m => D("id", m.Id, "type", m.Type, "uid", m.Uid.ToString(), "name", m.Name, "cur_pic", m.Pic, "fbpic", m.Fbpic,
-					"time", m.Time, "tName", m.TName, "buildingId", m.BuildingId, "money", m.Money, "reward", m.Reward, "tili", m.Tili,
+					"time", Now - m.Time, "tName", m.TName, "buildingId", m.BuildingId, "money", m.Money, "reward", m.Reward, "tili", m.Tili,
 					"tj", m.Type >= 2 && m.Type <= 5 ? 1 : 0, "tjType", m.Type == 5 ? "steal" : "attack")).ToList());
 			});
 			Route("msgcenter/reward", r =>
@@ -140,9 +140,11 @@ namespace GameServer
 			return l;
 		}
 
-		Dictionary<string, object> BadGuy(Player x, int rank, int n, string b)
+		// status: 1 the viewer may put a bounty on x, 2 the viewer's bounty is on x, 3 x is the viewer.
+		Dictionary<string, object> BadGuy(Player x, int rank, int n, string b, Player viewer)
 		{
-			return D("uid", x.Uid, "name", x.Name, "head", x.Head, "cur_pic", Pic(x, b), "fbpic", Pic(x, b), "star", x.Star, "rank", rank, "attack", n);
+			int status = x == viewer ? 3 : Bounties.Any(w => w.Src == viewer.Uid && w.Dst == x.Uid) ? 2 : 1;
+			return D("uid", x.Uid, "name", x.Name, "head", x.Head, "cur_pic", Pic(x, b), "fbpic", Pic(x, b), "star", x.Star, "rank", rank, "attack", n, "status", status);
 		}
 	}
 }

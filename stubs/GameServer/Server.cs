@@ -34,7 +34,7 @@ namespace GameServer
 	/// </summary>
 	public partial class Server
 	{
-		public const int PlanetCount = 10, MaxTili = 50, Recover = 5, RegenSeconds = 1800, WheelSlots = 10;
+		public const int PlanetCount = 10, MaxTili = 50, Recover = 5, RegenSeconds = 1800, WheelSlots = 10, DeviceAccounts = 5;
 		public const long FbReward = 100000, WantedMoney = 300000;
 		public const double RepairRate = 0.5;
 		// The client signs its Facebook fields with this key (Config.UserDataKey).
@@ -51,8 +51,8 @@ namespace GameServer
 		public Random Rng = new Random();
 		// Added to the clock, so tests can move time on (energy, daily bonus, pets, mines).
 		public long TimeOffset;
-		// The app version offered by appUpdate/check/.
-		public string Version = "1.0.0";
+		// The app version offered by appUpdate/check/, and the lowest one that may still play.
+		public string Version = "1.0.0", MinVersion = "0.0.0";
 
 		HttpListener listener;
 		readonly Dictionary<int, WebSocket> sockets = new Dictionary<int, WebSocket>();
@@ -113,7 +113,7 @@ namespace GameServer
 				Player p;
 				if (!Orders.TryGetValue(orderId, out o) || o.Paid || !Players.TryGetValue(o.Uid, out p)) return false;
 				o.Paid = true;
-				Deliver(p, o.Pid);
+				Deliver(p, o.Pid, o.Src);
 				Push(p, D("msgType", "AddAsset", "type", "pay", "reason", ""));
 				return true;
 			}
@@ -162,7 +162,8 @@ namespace GameServer
 					lock (this)
 					{
 						Requests.Add(r);
-						body = Encoding.UTF8.GetBytes(JsonMapper.ToJson(D("_d", Answer(r), "_t", DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() / 1000.0 + TimeOffset)));
+						// The time to the microsecond, so answers given one after another differ.
+						body = Encoding.UTF8.GetBytes(JsonMapper.ToJson(D("_d", Answer(r), "_t", (DateTime.UtcNow - DateTime.UnixEpoch).Ticks / 10 / 1e6 + TimeOffset)));
 					}
 					c.Response.ContentType = "application/json";
 				}
@@ -229,8 +230,19 @@ namespace GameServer
 							uid = p.Uid;
 							sockets[uid] = ws;
 							Send(ws, D("msgType", "LoginSucc"));
+							p.King = King(p) == null ? 0 : King(p).Uid;
 						}
-						else if (type == "hb") Send(ws, D("msgType", "hb", "time", Now));
+						else if (type == "hb")
+						{
+							Send(ws, D("msgType", "hb", "time", Now));
+							// A new richest player since the player was told: the wheel's cash king changes.
+							Player k = Players.TryGetValue(uid, out p) ? King(p) : null;
+							if (k != null && k.Uid != p.King)
+							{
+								p.King = k.Uid;
+								Send(ws, D("msgType", "Cashking", "info", D("isChanged", 1, "name", k.Name, "money", k.Money), "stealTarget", D("cur_pic", k.Head, "fbpic", Pic(k, BaseUrl))));
+							}
+						}
 					}
 				}
 			}
@@ -417,12 +429,14 @@ namespace GameServer
 			return Ok("money", p.Money, "tili", p.Tili, "tongjiling", p.Tongjiling);
 		}
 
-		// Stars passed by a change from oldStar: the friends now below p, for the exceed notice.
+		// Stars passed by a change from oldStar, for the exceed notice: the (at most four) friends
+		// just passed, then p; empty when none was passed.
 		public List<object> Passed(Player p, int oldStar, string b)
 		{
 			var all = Friends(p).Concat(new[] { p }).OrderByDescending(x => x.Star).ToList();
-			return all.Where(f => f != p && f.Star >= oldStar && f.Star < p.Star)
-				.Select(f => (object)D("rank", all.IndexOf(f) + 1, "name", f.Name, "fbpic", Pic(f, b))).ToList();
+			var passed = all.Where(f => f != p && f.Star >= oldStar && f.Star < p.Star).Take(4).ToList();
+			if (passed.Count > 0) passed.Add(p);
+			return passed.Select(f => (object)D("rank", all.IndexOf(f) + 1, "name", f.Name, "fbpic", Pic(f, b))).ToList();
 		}
 
 		// ---------- files: asset bundle config, CDN configs, placeholders ----------
@@ -460,13 +474,13 @@ namespace GameServer
 
 		// An asset bundle is engine data: the engine stand-in reads one as the names of the assets
 		// it holds, a line each (the island's buildings by slot_level_status, its land, shadow and
-		// config; the upgrade pictures; the wheel's art; the map).
+		// config and light maps; the upgrade pictures; the wheel's art; the map).
 		static string BundleAssets(string bundle)
 		{
 			var names = new List<string>();
 			if (bundle.StartsWith("island_"))
 			{
-				names.AddRange(new[] { "Land", "Shadow", "Config" });
+				names.AddRange(new[] { "Land", "Shadow", "Config", "Lightmap-0_comp_light", "Lightmap-0_comp_dir" });
 				for (int b = 1; b <= 5; b++) for (int l = 0; l <= 5; l++) for (int st = 0; st <= 2; st++) names.Add(b + "_" + l + "_" + st);
 			}
 			else if (bundle.StartsWith("ui_island_")) for (int b = 1; b <= 5; b++) for (int l = 1; l <= 5; l++) names.Add(b + "_" + l + "_0");

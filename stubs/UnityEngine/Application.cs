@@ -55,8 +55,10 @@ namespace UnityEngine
 		public static float unscaledDeltaTime { get { return step; } }
 		public static int frameCount { get { return frames; } }
 		public static float realtimeSinceStartup { get { return (float)clock.Elapsed.TotalSeconds; } }
+		public static float fixedDeltaTime = 0.02f;
+		public static float fixedTime { get; internal set; }
 		internal static void Advance() { frames++; scaled += deltaTime; unscaled += step; }
-		internal static void Reset() { scaled = unscaled = 0; frames = 0; timeScale = 1; }
+		internal static void Reset() { scaled = unscaled = fixedTime = 0; frames = 0; timeScale = 1; }
 	}
 
 	public struct Resolution { public int width, height, refreshRate; }

@@ -82,6 +82,7 @@ namespace UnityEngine
 		int state;
 		public float speed = 1;
 		public bool applyRootMotion;
+		public RuntimeAnimatorController runtimeAnimatorController;
 		public static int StringToHash(string name) { return name.GetHashCode(); }
 		public void SetTrigger(string name) { parameters[name] = true; }
 		public void ResetTrigger(string name) { parameters.Remove(name); }
@@ -101,7 +102,13 @@ namespace UnityEngine
 	{
 		public float frameRate = 30;
 		public float length = 1;
+		public AnimationEvent[] events = new AnimationEvent[0];
+		public void AddEvent(AnimationEvent evt) { Array.Resize(ref events, events.Length + 1); events[events.Length - 1] = evt; }
 	}
+
+	public class AnimationEvent { public string functionName, stringParameter; public float time; }
+
+	public class RuntimeAnimatorController : Object { public AnimationClip[] animationClips = new AnimationClip[0]; }
 
 	public class AnimationState
 	{
@@ -194,10 +201,12 @@ namespace UnityEngine
 
 	public sealed class Rigidbody : Component
 	{
+		internal static readonly List<Rigidbody> all = new List<Rigidbody>();
+		public Rigidbody() { all.Add(this); }
 		public bool useGravity = true, isKinematic;
 		public Vector3 velocity, angularVelocity;
 		public float mass = 1, drag, angularDrag = 0.05f;
-		public void AddForce(Vector3 force) { velocity += force / mass; }
+		public void AddForce(Vector3 force) { velocity += force * Time.fixedDeltaTime / mass; }
 	}
 
 	public struct RaycastHit
@@ -215,6 +224,38 @@ namespace UnityEngine
 		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance, int layerMask) { hitInfo = new RaycastHit(); return false; }
 		public static RaycastHit[] RaycastAll(Ray ray) { return new RaycastHit[0]; }
 		public static RaycastHit[] RaycastAll(Ray ray, float maxDistance) { return new RaycastHit[0]; }
+		public static Vector3 gravity = new Vector3(0, -9.81f, 0);
+		static readonly HashSet<(Collider, Collider)> touching = new HashSet<(Collider, Collider)>();
+
+		// A physics step: bodies move with their velocity; where a moving body's collider comes to
+		// meet another (by their bounds) and one is a trigger, both get OnTriggerEnter.
+		internal static void Step(float dt)
+		{
+			Rigidbody.all.RemoveAll(b => b.destroyed);
+			foreach (Rigidbody b in Rigidbody.all.ToArray())
+			{
+				if (b.isKinematic || b.go.asset || !b.go.activeInHierarchy) continue;
+				if (b.useGravity) b.velocity += gravity * dt;
+				b.transform.position += b.velocity * dt;
+				foreach (Collider c in b.GetComponents<Collider>())
+				{
+					if (!c.enabled) continue;
+					foreach (Collider o in Object.FindObjectsOfType<Collider>())
+					{
+						if (o.go == b.go || !o.enabled || !(c.isTrigger || o.isTrigger)) continue;
+						Bounds x = c.bounds, y = o.bounds;
+						bool meet = Mathf.Abs(x.center.x - y.center.x) <= x.extents.x + y.extents.x && Mathf.Abs(x.center.y - y.center.y) <= x.extents.y + y.extents.y
+							&& Mathf.Abs(x.center.z - y.center.z) <= x.extents.z + y.extents.z;
+						if (!meet) touching.Remove((c, o));
+						else if (touching.Add((c, o)))
+						{
+							EngineHost.Send(b.go, "OnTriggerEnter", o);
+							EngineHost.Send(o.go, "OnTriggerEnter", c);
+						}
+					}
+				}
+			}
+		}
 	}
 
 	/// <summary>The Android Java bridge exists for the compile; the scripts call it only on Android.</summary>

@@ -23,6 +23,7 @@ namespace UnityEngine
 		static readonly Dictionary<(Type, string), MethodInfo> methods = new Dictionary<(Type, string), MethodInfo>();
 		static readonly List<Task> io = new List<Task>();
 		static readonly List<KeyValuePair<int, AsyncOperation>> sceneLoads = new List<KeyValuePair<int, AsyncOperation>>();
+		static readonly List<Animator> animating = new List<Animator>();
 		internal static bool endOfFrame;
 
 		/// <summary>The folder that stands for Assets/Resources (default: Resources beside the program).</summary>
@@ -53,7 +54,7 @@ namespace UnityEngine
 		public static void Reset(string persistentDataPath, string dataPath)
 		{
 			foreach (GameObject go in GameObject.live.ToArray()) DestroyNow(go);
-			behaviours.Clear(); coroutines.Clear(); invokes.Clear(); destroyQueue.Clear(); sceneLoads.Clear();
+			behaviours.Clear(); coroutines.Clear(); invokes.Clear(); animating.Clear(); Rigidbody.all.Clear(); destroyQueue.Clear(); sceneLoads.Clear();
 			prefabs.Clear(); prefabBuilders.Clear(); scenes.Clear();
 			lock (io) io.Clear();
 			Application.persistentDataPath = persistentDataPath;
@@ -90,6 +91,13 @@ namespace UnityEngine
 					if (Call(b, "Start", null) is IEnumerator routine) b.StartCoroutine(routine);
 				}
 			}
+			// Fixed steps catch up with the frame's time, before Update, as in Unity.
+			while (Time.fixedTime + Time.fixedDeltaTime <= Time.time + 1e-4f)
+			{
+				Time.fixedTime += Time.fixedDeltaTime;
+				Each("FixedUpdate");
+				Physics.Step(Time.fixedDeltaTime);
+			}
 			Each("Update");
 			foreach (Invocation inv in invokes.ToArray())
 			{
@@ -98,10 +106,12 @@ namespace UnityEngine
 				if (inv.owner.isActiveAndEnabled) Call(inv.owner, inv.method, null);
 			}
 			RunCoroutines();
+			Animate();
 			Each("LateUpdate");
 			endOfFrame = true;
 			RunCoroutines();
 			endOfFrame = false;
+			Input.EndFrame();
 			foreach (var d in destroyQueue.ToArray())
 			{
 				if (Time.time + 1e-4f < d.Value) continue;
@@ -172,7 +182,8 @@ namespace UnityEngine
 				MethodInfo m = FindMethod(b.GetType(), name);
 				if (m == null) continue;
 				any = true;
-				Call(b, name, new[] { value });
+				// A message to a coroutine starts it, as in Unity.
+				if (Call(b, name, new[] { value }) is IEnumerator routine) b.StartCoroutine(routine);
 			}
 			return any;
 		}
@@ -212,6 +223,7 @@ namespace UnityEngine
 			foreach (GameObject g in Subtree(root).ToArray())
 			{
 				if (g.destroyed || g.activeInHierarchy != active) continue;
+				if (active) foreach (Animator a in g.components.OfType<Animator>()) Playing(a);
 				foreach (MonoBehaviour b in g.components.OfType<MonoBehaviour>().ToArray())
 				{
 					if (active) Wake(b);
@@ -226,6 +238,7 @@ namespace UnityEngine
 
 		internal static void EnabledChanged(Behaviour behaviour)
 		{
+			if (behaviour is Animator a) Playing(a);
 			if (!(behaviour is MonoBehaviour b) || !b.go.activeInHierarchy) return;
 			if (b.enabled) Wake(b); else Sleep(b);
 		}
@@ -252,6 +265,24 @@ namespace UnityEngine
 		{
 			yield return go;
 			foreach (Transform c in go.tr.children.ToArray()) foreach (GameObject g in Subtree(c.go)) yield return g;
+		}
+
+		// An animator that starts playing runs its clips at once: their events fire in the next
+		// animation update.
+		static void Playing(Animator a)
+		{
+			if (a.runtimeAnimatorController != null && a.isActiveAndEnabled && !animating.Contains(a)) animating.Add(a);
+		}
+
+		static void Animate()
+		{
+			foreach (Animator a in animating.ToArray())
+			{
+				animating.Remove(a);
+				if (!a.isActiveAndEnabled || a.destroyed) continue;
+				foreach (AnimationClip clip in a.runtimeAnimatorController.animationClips)
+					foreach (AnimationEvent e in clip.events) Send(a.go, e.functionName, e.stringParameter);
+			}
 		}
 
 		internal static void ScheduleDestroy(Object obj, float t) { destroyQueue.Add(new KeyValuePair<Object, float>(obj, Time.time + t)); }

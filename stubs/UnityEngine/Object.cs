@@ -96,7 +96,7 @@ namespace UnityEngine
 				if (type.IsInstanceOfType(go)) found.Add(go);
 				foreach (Component c in go.components)
 				{
-					if (type.IsInstanceOfType(c) && (!(c is Behaviour b) || b.enabled)) found.Add(c);
+					if (type.IsInstanceOfType(c) && !c.destroyed) found.Add(c);
 				}
 			}
 			return found.ToArray();
@@ -238,21 +238,17 @@ namespace UnityEngine
 			if (!any && options == SendMessageOptions.RequireReceiver) Debug.LogError("SendMessageUpwards " + methodName + " has no receiver!");
 		}
 
+		// A path (a/b/c) may start at any object; a leading '/' starts it at a root.
 		public static GameObject Find(string name)
 		{
-			if (name.Contains('/'))
+			bool rootOnly = name.StartsWith("/");
+			string[] parts = name.TrimStart('/').Split(new[] { '/' }, 2);
+			foreach (GameObject start in live.Where(g => g.name == parts[0] && g.activeInHierarchy && (!rootOnly || g.tr.parentT == null)).ToArray())
 			{
-				string path = name.TrimStart('/');
-				int slash = path.IndexOf('/');
-				string rootName = slash < 0 ? path : path.Substring(0, slash);
-				foreach (GameObject root in live.Where(g => g.tr.parentT == null && g.name == rootName && g.activeInHierarchy))
-				{
-					Transform t = slash < 0 ? root.tr : root.tr.Find(path.Substring(slash + 1));
-					if (t != null && t.go.activeInHierarchy) return t.go;
-				}
-				return null;
+				Transform t = parts.Length == 1 ? start.tr : start.tr.Find(parts[1]);
+				if (t != null && t.go.activeInHierarchy) return t.go;
 			}
-			return live.FirstOrDefault(g => g.name == name && g.activeInHierarchy);
+			return null;
 		}
 		public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
 		public static GameObject FindGameObjectWithTag(string tag) { return live.FirstOrDefault(g => g.tag == tag && g.activeInHierarchy); }
@@ -384,8 +380,8 @@ namespace UnityEngine
 					object v = f.GetValue(o);
 					Type ft = f.FieldType;
 					if (v == null && ft == typeof(string)) f.SetValue(o, "");
-					else if (v == null && ft.IsArray) f.SetValue(o, Array.CreateInstance(ft.GetElementType(), 0));
-					else if (v == null && ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)) f.SetValue(o, Activator.CreateInstance(ft));
+					else if (v == null && ft.IsArray && Serialized(ft.GetElementType())) f.SetValue(o, Array.CreateInstance(ft.GetElementType(), 0));
+					else if (v == null && ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>) && Serialized(ft.GetGenericArguments()[0])) f.SetValue(o, Activator.CreateInstance(ft));
 					else if (v == null && depth < 5 && Plain(ft)) f.SetValue(o, New(ft, depth));
 					else if (v is Array a && Plain(ft.GetElementType()))
 					{
@@ -394,6 +390,8 @@ namespace UnityEngine
 				}
 			}
 		}
+		// Arrays and lists are serialized only of what Unity serializes.
+		static bool Serialized(Type t) { return t.IsValueType || t == typeof(string) || typeof(Object).IsAssignableFrom(t) || Plain(t); }
 		static bool Plain(Type t) { return t.IsClass && t.IsDefined(typeof(SerializableAttribute), false) && !typeof(Object).IsAssignableFrom(t) && t.GetConstructor(Type.EmptyTypes) != null; }
 		static object New(Type t, int depth) { object n = Activator.CreateInstance(t); AsLoaded(n, depth + 1); return n; }
 

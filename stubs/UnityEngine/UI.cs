@@ -343,7 +343,31 @@ namespace UnityEngine.UI
 	public abstract class HorizontalOrVerticalLayoutGroup : LayoutGroup
 	{
 		public float spacing;
-		public bool childForceExpandWidth = true, childForceExpandHeight = true, childControlWidth, childControlHeight;
+		public bool childForceExpandWidth = true, childForceExpandHeight = true, childControlWidth = true, childControlHeight = true;
+
+		// The layout pass (Unity runs it before drawing): the shown children one after another from
+		// the top left, each its LayoutElement's preferred size where the group controls the size.
+		void LateUpdate()
+		{
+			bool vertical = this is VerticalLayoutGroup;
+			Rect r = ((RectTransform)transform).rect;
+			float at = vertical ? padding.top : padding.left;
+			for (int i = 0; i < transform.childCount; i++)
+			{
+				var c = transform.GetChild(i) as RectTransform;
+				LayoutElement e = c == null ? null : c.GetComponent<LayoutElement>();
+				if (c == null || !c.gameObject.activeSelf || e != null && e.ignoreLayout) continue;
+				Vector2 size = c.rect.size;
+				if (childControlWidth && e != null && e.preferredWidth >= 0) size.x = e.preferredWidth;
+				if (childControlHeight && e != null && e.preferredHeight >= 0) size.y = e.preferredHeight;
+				c.anchorMin = c.anchorMax = Vector2.up;
+				c.sizeDelta = size;
+				float x = r.xMin + (vertical ? padding.left : at) + size.x * c.pivot.x;
+				float y = r.yMax - (vertical ? at : padding.top) - size.y * (1 - c.pivot.y);
+				c.localPosition = new Vector3(x, y, c.localPosition.z);
+				at += (vertical ? size.y : size.x) + spacing;
+			}
+		}
 	}
 
 	public class VerticalLayoutGroup : HorizontalOrVerticalLayoutGroup { }

@@ -41,6 +41,7 @@ namespace UnityEngine
 		public WWW(string url, byte[] postData, Dictionary<string, string> headers)
 		{
 			this.url = url;
+			frame = Time.frameCount;
 			task = Fetch(postData, headers);
 			EngineHost.Track(task);
 		}
@@ -76,8 +77,10 @@ namespace UnityEngine
 			}
 		}
 
-		public override bool keepWaiting { get { return !task.IsCompleted; } }
-		public bool isDone { get { return task.IsCompleted; } }
+		public override bool keepWaiting { get { return !isDone; } }
+		// As in Unity, an answer is seen from the frame after the request at the earliest.
+		public bool isDone { get { return task.IsCompleted && Time.frameCount > frame; } }
+		readonly int frame;
 		public float progress { get { return isDone ? 1 : 0; } }
 		public string error { get { return isDone ? failure : null; } }
 		public byte[] bytes { get { return isDone ? body : new byte[0]; } }
@@ -107,6 +110,7 @@ namespace UnityEngine
 		WWW(byte[] cached, string url)
 		{
 			this.url = url;
+			frame = Time.frameCount;
 			body = cached;
 			task = Task.CompletedTask;
 		}

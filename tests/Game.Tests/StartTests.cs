@@ -1,5 +1,6 @@
 using System.Linq;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 namespace Game.Tests
@@ -12,10 +13,15 @@ namespace Game.Tests
 		{
 			if (Fresh()) return;
 			Start("guest");
+			Text describe = Find<LoginController>().describe;
+			Assert.True(Run(() => Global.userData.uid != 0));
+			// The login screen speaks English from the shipped texts; a key that isn't there reads empty.
+			Assert.Equal("Loading resources...", describe.text);
+			Assert.Equal("", Language.GetText("No.such.key"));
 			Assert.True(Run(() => Global.gameStatus == GameStatus.Playing));
 			GameServer.Player player = Server.Players[Global.userData.uid];
 			Assert.Equal(player.Name, Global.userData.nick);
-			Assert.Contains(Server.Requests, r => r.Path == "report/info" && r.Form["subType"] == "StartLogin");
+			lock (Server) Assert.Contains(Server.Requests, r => r.Path == "report/info" && r.Form["subType"] == "StartLogin");
 			Assert.Equal(0, PlayerPrefs.GetInt("AutoLoginType", -1));
 		}
 
@@ -28,7 +34,7 @@ namespace Game.Tests
 			Start();
 			Assert.True(Run(() => Global.gameStatus == GameStatus.Playing));
 			Assert.Equal(player.Uid, Global.userData.uid);
-			Assert.Equal("0", Server.Requests.Single(r => r.Path == "game/login").Form["loginType"]);
+			lock (Server) Assert.Equal("0", Server.Requests.Single(r => r.Path == "game/login").Form["loginType"]);
 		}
 	}
 }
