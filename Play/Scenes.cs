@@ -101,7 +101,7 @@ UI/VirtualListItem=VirtualListItem Wanted/buyWanted Wheel/Wheel=Wheel";
 		/// <summary>The game scene: camera, canvas and the islands.</summary>
 		public static void Scene1()
 		{
-			Placeholders.Make<GameCamera>("Main Camera", null, c => c.tag = "MainCamera", typeof(Camera), typeof(Shaker));
+			Placeholders.Make<GameCamera>("Main Camera", null, c => c.tag = "MainCamera", typeof(Camera), typeof(Shaker), typeof(CameraClips));
 			Placeholders.Make<EventSystem>("EventSystem");
 			Placeholders.Make<GameCanvas>("GameCanvas", null, null, typeof(Canvas), typeof(CanvasScaler));
 			Placeholders.Make<IslandController>("SelfIsland", null, null, typeof(Island));

@@ -13,7 +13,7 @@ namespace Game.Tests
 		IslandButton[] Buttons(string select)
 		{
 			IslandButton[] shown = null;
-			Assert.True(Go(() =>
+			Assert.True(Run(() =>
 			{
 				GameObject go = GameObject.Find(select);
 				IslandButton[] all = go == null ? new IslandButton[0] : go.GetComponent<AttackSelect>()?.buttons ?? go.GetComponent<StealSelect>().buttons;
@@ -26,7 +26,7 @@ namespace Game.Tests
 		/// <summary>Runs until the result shows.</summary>
 		ConfirmPanel Result()
 		{
-			Assert.True(Go(() => Find<ConfirmPanel>() != null), "no result");
+			Assert.True(Run(() => Find<ConfirmPanel>() != null), "no result");
 			return Find<ConfirmPanel>();
 		}
 
@@ -34,7 +34,7 @@ namespace Game.Tests
 		void Back(ConfirmPanel result)
 		{
 			EngineHost.Click(result.confirmButton.gameObject);
-			Assert.True(Go(() => Global.camera.status == CameraStatus.Play && Find<ConfirmPanel>() == null && Global.attackIsland.data == null && Global.stealIslands[0].data == null), "never back");
+			Assert.True(Run(() => Global.camera.status == CameraStatus.Play && Find<ConfirmPanel>() == null && Global.attackIsland.data == null && Global.stealIslands[0].data == null), "never back");
 		}
 
 		/// <summary>The player that the last request on this path named.</summary>
@@ -126,7 +126,7 @@ namespace Game.Tests
 			// Someone else has destroyed that building meanwhile.
 			lock (Server) Server.Players[p.FireTarget].Status[building.index] = 2;
 			EngineHost.Click(building.gameObject);
-			Assert.True(Go(() => Sent("userweapon/attack").Any() && Global.camera.status == CameraStatus.Play && Global.attackIsland.data == null), "never back");
+			Assert.True(Run(() => Sent("userweapon/attack").Any() && Global.camera.status == CameraStatus.Play && Global.attackIsland.data == null), "never back");
 			Assert.Null(Find<ConfirmPanel>());
 			Assert.Equal(10000, Global.userData.money);
 			lock (Server) Assert.Equal(10000, p.Money);
@@ -155,13 +155,13 @@ namespace Game.Tests
 			Assert.True(AttackTargetPanel.hasWanted);
 			// A guest's friends tab asks to connect to Facebook.
 			EngineHost.Click(panel.tabGroup.buttons[1].gameObject);
-			Assert.True(Go(() => panel.connectFBPanel.activeInHierarchy, 300));
+			Assert.True(Run(() => panel.connectFBPanel.activeInHierarchy, 300));
 			EngineHost.Click(panel.tabGroup.buttons[0].gameObject);
 			AttackTargetListItem item = null;
-			Assert.True(Go(() => (item = Object.FindObjectsOfType<AttackTargetListItem>().FirstOrDefault(i => i.data != null && i.data.uid == revenge.Uid && i.data.type == AttackTargetType.Revenge)) != null, 300), "no revenge listed");
+			Assert.True(Run(() => (item = Object.FindObjectsOfType<AttackTargetListItem>().FirstOrDefault(i => i.data != null && i.data.uid == revenge.Uid && i.data.type == AttackTargetType.Revenge)) != null, 300), "no revenge listed");
 			Assert.Contains(Object.FindObjectsOfType<AttackTargetListItem>(), i => i.data != null && i.data.uid == bob.Uid && i.data.type == AttackTargetType.Wanted);
 			EngineHost.Click(item.buttons[AttackTargetType.Revenge].gameObject);
-			Assert.True(Go(() => Global.attackIsland.data != null && Global.attackIsland.data.uid == revenge.Uid, 300), "the island never came");
+			Assert.True(Run(() => Global.attackIsland.data != null && Global.attackIsland.data.uid == revenge.Uid, 300), "the island never came");
 			Assert.Equal(revenge.Uid.ToString(), Sent("userplanet/get").Last().Form["puid"]);
 			IslandButton building = Buttons("AttackSelect")[0];
 			EngineHost.Click(building.gameObject);
@@ -250,7 +250,7 @@ namespace Game.Tests
 			// The server has no steal waiting for this player.
 			lock (Server) p.StealTargets = null;
 			EngineHost.Click(islands[0].gameObject);
-			Assert.True(Go(() => Sent("userweapon/steal").Any() && Global.camera.status == CameraStatus.Play && Global.stealIslands[0].data == null), "never back");
+			Assert.True(Run(() => Sent("userweapon/steal").Any() && Global.camera.status == CameraStatus.Play && Global.stealIslands[0].data == null), "never back");
 			Assert.Null(Find<ConfirmPanel>());
 			Assert.Equal(10000, Global.userData.money);
 			lock (Server) Assert.Equal(10000, p.Money);

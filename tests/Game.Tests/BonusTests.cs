@@ -94,7 +94,7 @@ namespace Game.Tests
 			UIDailyBonus.Show();
 			Assert.True(Run(() => (items = Find<UIDailyBonus>().GetComponentsInChildren<UIDailyBonusItem>()).Length > 3 && items[1].hook.activeSelf, 300));
 			Assert.DoesNotContain(items, i => i.claim.gameObject.activeSelf);
-			Assert.Single(Server.Requests, r => r.Path == "dailybonus/reward");
+			Assert.Single(Sent("dailybonus/reward"));
 		}
 
 		[Fact]
@@ -166,7 +166,7 @@ namespace Game.Tests
 			Assert.False(ui.GetComponentsInChildren<Button>().First(b => b.name == "lottery").interactable);
 			ui.Lottery();
 			Run(() => false, 10);
-			Assert.Equal(2, Server.Requests.Count(r => r.Path == "action/reward"));
+			Assert.Equal(2, Sent("action/reward").Length);
 		}
 	}
 }

@@ -20,43 +20,7 @@ namespace Game.Tests
 		/// <summary>A Facebook player past the guide, with no waiting messages, set up then started.</summary>
 		protected GameServer.Player StartFacebook(Action<GameServer.Player> setup = null)
 		{
-			File.WriteAllText(Path.Combine(Data, "facebook_user"), "1000100");
-			GameServer.Player player;
-			lock (Server)
-			{
-				player = Server.NewPlayer("fb:1000100", "Tester");
-				player.SiteUid = "1000100";
-				player.Head = 0;
-				player.FbConnect = 2;
-				player.Guide = 0;
-				player.Msgs.Clear();
-				setup?.Invoke(player);
-			}
-			Start("facebook");
-			Assert.True(Run(() => Global.gameStatus == GameStatus.Playing), "the game never started");
-			return player;
-		}
-
-		/// <summary>Runs frames; a camera move ends a second later with its animation's event (the
-		/// engine's part, as IslandTests does).</summary>
-		protected bool Go(Func<bool> done)
-		{
-			float moving = -1;
-			return Run(() =>
-			{
-				GameCamera c = Global.camera;
-				CameraStatus s = c == null ? CameraStatus.None : c.status;
-				CameraStatus to = s == CameraStatus.ToIsland ? CameraStatus.Island : s == CameraStatus.ToPlay ? CameraStatus.Play : s == CameraStatus.ToAttack ? CameraStatus.Attack : CameraStatus.None;
-				if (to == CameraStatus.None) moving = -1;
-				else if (moving < 0) moving = Time.time;
-				else if (Time.time - moving >= 1) c.PauseAnimation(to);
-				return done();
-			});
-		}
-
-		protected int Sent(string path)
-		{
-			lock (Server) return Server.Requests.Count(r => r.Path == path);
+			return StartPlaying(setup, true, true);
 		}
 
 		protected Dictionary<string, string> Form(string path)
@@ -143,13 +107,13 @@ namespace Game.Tests
 			// At full energy a collect is not even asked for.
 			EngineHost.Click(Row("Bob").Get.gameObject);
 			Run(() => false, 30);
-			Assert.Equal(1, Sent("userfriend/get"));
+			Assert.Equal(1, Sent("userfriend/get").Length);
 
 			EngineHost.Click(ui.sendAll.gameObject);
-			Assert.True(Run(() => Sent("userfriend/send") == 1 && All<UIFreeSpinsItem>().All(r => !r.Send.gameObject.activeSelf)));
+			Assert.True(Run(() => Sent("userfriend/send").Length == 1 && All<UIFreeSpinsItem>().All(r => !r.Send.gameObject.activeSelf)));
 			EngineHost.Click(ui.sendAll.gameObject);
 			Assert.True(Run(() => Tipped("UI.FreeSpins.CanNotSend")));
-			Assert.Equal(1, Sent("userfriend/send"));
+			Assert.Equal(1, Sent("userfriend/send").Length);
 		}
 
 		[Fact]
@@ -165,7 +129,7 @@ namespace Game.Tests
 			// Connect: the account is bound, the game signs in again with Facebook and offers the reward.
 			friends._connectFB.GetComponent<UIConnectFB>().FBLogin();
 			Assert.True(Run(() => Find<ConnectFBReward>() != null && Find<ConnectFBReward>().GetComponentInChildren<Popup>().visible));
-			Assert.Equal(1, Sent("game/bind"));
+			Assert.Equal(1, Sent("game/bind").Length);
 			long money = Global.userData.money;
 			Find<ConnectFBReward>().OnGetReward();
 			Assert.True(Run(() => Find<ConnectFBReward>() == null && Global.userData.money == money + GameServer.Server.FbReward));
@@ -240,17 +204,17 @@ namespace Game.Tests
 			if (Fresh()) return;
 			GameServer.Player p = StartFacebook(q => { q.Money = 100000; q.Levels = new[] { 5, 5, 5, 0, 0 }; });
 			EventCenter.Invoke("Island");
-			Assert.True(Go(() => Global.camera.status == CameraStatus.Island));
+			Assert.True(Run(() => Global.camera.status == CameraStatus.Island));
 			UIIslandUpgrade build = Find<UIIslandUpgrade>();
 			build.Toggle();
-			Assert.True(Go(() => UIIslandUpgrade.isShow && build.transform.Find("Container/Content/Images/4/1") != null));
+			Assert.True(Run(() => UIIslandUpgrade.isShow && build.transform.Find("Container/Content/Images/4/1") != null));
 			GameObject cell = build.transform.Find("Container/Content/Images/4/1").gameObject;
 			build.clickDelegate(new System.Collections.Hashtable { { "type", "upgradeEvt" }, { "targetName", cell.name }, { "target", cell } });
-			Assert.True(Go(() => Global.userData.stars == 16));
+			Assert.True(Run(() => Global.userData.stars == 16));
 			// The player closes the panel (a tap while it still moves does nothing).
-			Assert.True(Go(() => { if (UIIslandUpgrade.isShow) build.Toggle(); return !UIIslandUpgrade.isShow; }));
+			Assert.True(Run(() => { if (UIIslandUpgrade.isShow) build.Toggle(); return !UIIslandUpgrade.isShow; }));
 			// 15 stars to 16 passes Ann and Dee (15 each); the player's row comes last.
-			Assert.True(Go(() => Find<ExceedFriend>() != null && Find<ExceedFriend>().popUp.visible));
+			Assert.True(Run(() => Find<ExceedFriend>() != null && Find<ExceedFriend>().popUp.visible));
 			Transform c = Find<ExceedFriend>().transform.Find("Container");
 			string[] rows = Enumerable.Range(0, 3).Select(i => c.Find("friend" + i + "/RankText").GetComponent<Text>().text + " " + c.Find("friend" + i + "/name").GetComponent<Text>().text).ToArray();
 			Assert.Equal(new[] { "5 Ann", "6 Dee", "4 Tester" }, rows);

@@ -53,36 +53,12 @@ namespace Game.Tests
 			Assert.Equal(Language.GetText("Update.forceContent"), panel.content.text);
 		}
 
-		/// <summary>Runs frames; a camera move lasts half a second, then its animation's closing events name where it arrives.</summary>
-		bool Go(Func<bool> done, int maxFrames = 3000)
-		{
-			return Run(() =>
-			{
-				GameCamera c = Global.camera;
-				if (c == null || c.GetComponent<Animator>().speed == 0) moving = -1;
-				else if (moving < 0) moving = Time.time;
-				else if (Time.time - moving >= 0.5f)
-				{
-					switch (c.status)
-					{
-						case CameraStatus.ToIsland: c.PauseAnimation(CameraStatus.Island); break;
-						case CameraStatus.ToSteal: c.StealSeparateHead(); c.PauseAnimation(CameraStatus.Steal); break;
-						case CameraStatus.ToStealSelected: c.PauseAnimation(CameraStatus.StealSelected); break;
-						case CameraStatus.ToAttack: c.PauseAnimation(CameraStatus.Attack); break;
-						case CameraStatus.ToPlay: c.StealToPlay(); c.PauseAnimation(CameraStatus.Play); break;
-					}
-				}
-				return done();
-			}, maxFrames);
-		}
-		float moving = -1;
-
 		/// <summary>The player presses the wheel's button once the wheel is free.</summary>
 		void Spin(int step)
 		{
-			Assert.True(Go(() => Global.userData.guide == step && Global.camera.status == CameraStatus.Play && !WheelButton.IsWheeling() && NewbieGuide.wheelButtonEnabled, 900), "no spin at step " + step);
+			Assert.True(Run(() => Global.userData.guide == step && Global.camera.status == CameraStatus.Play && !WheelButton.IsWheeling() && NewbieGuide.wheelButtonEnabled, 900), "no spin at step " + step);
 			Find<Wheel>().wheelButton.SendMessage("_ButtonClick");
-			Assert.True(Go(() => WheelButton.IsWheeling()));
+			Assert.True(Run(() => WheelButton.IsWheeling()));
 		}
 
 		/// <summary>Runs until the guide's hand points at something new (not the wheel); that.</summary>
@@ -90,7 +66,7 @@ namespace Game.Tests
 		{
 			GuideClick hand = Find<NewbieGuide>().click;
 			Transform wheel = Find<Wheel>().wheelButton.transform;
-			Assert.True(Go(() => hand.content.gameObject.activeSelf && hand.target.transform != wheel && hand.target.transform != tapped && hand.target.transform.gameObject.activeInHierarchy, 900), "no hand at step " + Global.userData.guide);
+			Assert.True(Run(() => hand.content.gameObject.activeSelf && hand.target.transform != wheel && hand.target.transform != tapped && hand.target.transform.gameObject.activeInHierarchy, 900), "no hand at step " + Global.userData.guide);
 			return tapped = hand.target.transform;
 		}
 		Transform tapped;
@@ -98,17 +74,17 @@ namespace Game.Tests
 		/// <summary>The player reads the result a moment, confirms it; runs until back at the wheel.</summary>
 		void Confirm()
 		{
-			Assert.True(Go(() => Find<ConfirmPanel>() != null), "no result at step " + Global.userData.guide);
-			Go(() => false, 90);
+			Assert.True(Run(() => Find<ConfirmPanel>() != null), "no result at step " + Global.userData.guide);
+			Run(() => false, 90);
 			EngineHost.Click(Find<ConfirmPanel>().confirmButton.gameObject);
-			Assert.True(Go(() => Global.camera.status == CameraStatus.Play && Find<ConfirmPanel>() == null), "not back at step " + Global.userData.guide);
+			Assert.True(Run(() => Global.camera.status == CameraStatus.Play && Find<ConfirmPanel>() == null), "not back at step " + Global.userData.guide);
 		}
 
 		/// <summary>The player swipes, once the guide's hint shows or, with coins left to build more, once the camera is free.</summary>
 		void Swipe(Lean.SwipeDirection direction)
 		{
 			GuideSwipe hint = Find<NewbieGuide>().swipe;
-			Assert.True(Go(() => hint.content.gameObject.activeSelf || direction == Lean.SwipeDirection.Right && !Global.camera.focusing && !Global.isPopup, 900), "no swipe at step " + Global.userData.guide);
+			Assert.True(Run(() => hint.content.gameObject.activeSelf || direction == Lean.SwipeDirection.Right && !Global.camera.focusing && !Global.isPopup, 900), "no swipe at step " + Global.userData.guide);
 			Global.camera.OnFingerSwipe(new Lean.LeanFinger { Direction = direction });
 		}
 
@@ -144,7 +120,7 @@ namespace Game.Tests
 			EngineHost.Click(Pointed().gameObject);
 			Confirm();
 			for (int step = 5; step <= 8; step++) Spin(step);
-			Assert.True(Go(() => Global.userData.guide == 10, 900), "never attacked");
+			Assert.True(Run(() => Global.userData.guide == 10, 900), "never attacked");
 			// Revenge on the attacker from the revenge tab, money, then a steal.
 			Spin(10);
 			Spin(11);
@@ -153,15 +129,15 @@ namespace Game.Tests
 			Spin(12);
 			Spin(13);
 			IslandButton[] islands = null;
-			Assert.True(Go(() => (islands = GameObject.Find("StealSelect")?.GetComponent<StealSelect>().buttons.Where(b => b.button.interactable).ToArray())?.Length == 3), "no islands to steal from");
+			Assert.True(Run(() => (islands = GameObject.Find("StealSelect")?.GetComponent<StealSelect>().buttons.Where(b => b.button.interactable).ToArray())?.Length == 3), "no islands to steal from");
 			EngineHost.Click(islands[1].gameObject);
 			Confirm();
 			Spin(14);
 			// At the end a guest is given free energy.
 			GuideFreeEnergy free = null;
-			Assert.True(Go(() => (free = Find<GuideFreeEnergy>()) != null, 900), "no free energy");
+			Assert.True(Run(() => (free = Find<GuideFreeEnergy>()) != null, 900), "no free energy");
 			free.OnGetReward();
-			Assert.True(Go(() => Global.userData.guide == 0 && menu.interactable && buy.activeSelf && Global.wheelData.energy == 28, 300));
+			Assert.True(Run(() => Global.userData.guide == 0 && menu.interactable && buy.activeSelf && Global.wheelData.energy == 28, 300));
 
 			// The guide answered its own requests and reported each step; the last report carries its results.
 			lock (Server)
@@ -194,9 +170,9 @@ namespace Game.Tests
 			Assert.Equal(50000, Global.userData.money);
 			Spin(14);
 			GuideFreeEnergy free = null;
-			Assert.True(Go(() => (free = Find<GuideFreeEnergy>()) != null, 900), "no free energy");
+			Assert.True(Run(() => (free = Find<GuideFreeEnergy>()) != null, 900), "no free energy");
 			free.OnGetReward();
-			Assert.True(Go(() => Global.userData.guide == 0, 300));
+			Assert.True(Run(() => Global.userData.guide == 0, 300));
 			lock (Server)
 			{
 				Assert.Equal(new[] { "14", "15" }, Server.Requests.Where(r => r.Path == "guideNew/process").Select(r => r.Form["step"]));
@@ -214,7 +190,7 @@ namespace Game.Tests
 			GameServer.Player p = StartPlaying();
 			UIShop.Show(2);
 			UIMap.Show();
-			Assert.True(Run(() => { lock (Server) return Server.Requests.Count(r => r.Path == "report/unity") == 2; }));
+			Assert.True(Run(() => Sent("report/unity").Length == 2));
 			lock (Server)
 			{
 				GameServer.Req[] unity = Server.Requests.Where(r => r.Path == "report/unity").ToArray();

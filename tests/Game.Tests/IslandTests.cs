@@ -8,55 +8,8 @@ using Xunit;
 
 namespace Game.Tests
 {
-	/// <summary>The island and map tests' world: a player set up on the server before the start,
-	/// and the camera's moves.</summary>
-	public abstract class IslandWorld : World
-	{
-		// A player past the guide, a guest or a Facebook player, set up on the server, then started.
-		protected GameServer.Player Playing(Action<GameServer.Player> setup, bool facebook = false)
-		{
-			GameServer.Player p;
-			if (facebook) File.WriteAllText(Path.Combine(Data, "facebook_user"), "1000100");
-			lock (Server)
-			{
-				p = Server.NewPlayer(facebook ? "fb:1000100" : "guest:" + SystemInfo.deviceUniqueIdentifier, "Tester");
-				if (facebook) p.SiteUid = "1000100";
-				p.Guide = 0;
-				p.Msgs.Clear();
-				setup(p);
-			}
-			Start(facebook ? "facebook" : "guest");
-			Assert.True(Go(() => Global.gameStatus == GameStatus.Playing), "the game never started");
-			return p;
-		}
-
-		// How many requests the server had for a path.
-		protected int Sent(string path)
-		{
-			lock (Server) return Server.Requests.Count(r => r.Path == path);
-		}
-
-		// Runs frames; a camera move lasts a second, then its animation's closing event names where
-		// it arrives.
-		protected bool Go(Func<bool> done, int maxFrames = 3000)
-		{
-			return Run(() =>
-			{
-				GameCamera c = Global.camera;
-				CameraStatus s = c == null ? CameraStatus.None : c.status;
-				CameraStatus to = s == CameraStatus.ToIsland ? CameraStatus.Island : s == CameraStatus.ToPlay ? CameraStatus.Play
-					: s == CameraStatus.ToFriendIsland ? CameraStatus.FriendIsland : s == CameraStatus.NewIsland ? s : CameraStatus.None;
-				if (to == CameraStatus.None || c.GetComponent<Animator>().speed == 0) moving = -1;
-				else if (moving < 0) moving = Time.time;
-				else if (Time.time - moving >= 1) c.PauseAnimation(to);
-				return done();
-			}, maxFrames);
-		}
-		float moving = -1;
-	}
-
 	/// <summary>Job 6: build, upgrade and repair the island's buildings; find the next island.</summary>
-	public class IslandTests : IslandWorld
+	public class IslandTests : World
 	{
 		// A click on a level's picture in the build panel (building_level).
 		static void ClickLevel(int building, int level)
@@ -75,23 +28,23 @@ namespace Game.Tests
 		void ToIsland()
 		{
 			EventCenter.Invoke("Island");
-			Assert.True(Go(() => Global.camera.status == CameraStatus.Island));
+			Assert.True(Run(() => Global.camera.status == CameraStatus.Island));
 		}
 
 		[Fact]
 		public void BuyingLevelsSpendsCoinsAndAddsStars()
 		{
 			if (Fresh()) return;
-			GameServer.Player p = Playing(x => x.Money = 2000);
+			GameServer.Player p = StartPlaying(x => x.Money = 2000, quiet: true);
 			ToIsland();
 			Find<UIIslandUpgrade>().Toggle();
-			Assert.True(Go(() => Price(1, 1) != ""));
+			Assert.True(Run(() => Price(1, 1) != ""));
 			Assert.Equal("500", Price(1, 1));
 			Assert.Equal("<color=#ff2a00>2,500</color>", Price(5, 1));
 			Assert.Equal(4, UIIslandUpgrade.canBuildNum);
 			ClickLevel(1, 1);
 			ClickLevel(2, 1);
-			Assert.True(Go(() => Global.userData.stars == 2 && Sent("userplanet/buy") == 2));
+			Assert.True(Run(() => Global.userData.stars == 2 && Sent("userplanet/buy").Length == 2));
 			lock (Server) Assert.Equal(new[] { 1, 1, 0, 0, 0 }, p.Levels);
 			Assert.Equal(500, Global.userData.money);
 			Assert.Equal(500, p.Money);
@@ -103,19 +56,19 @@ namespace Game.Tests
 		public void ShortOfCoinsOffersQuickPaymentAndTheServerHasTheLastWord()
 		{
 			if (Fresh()) return;
-			GameServer.Player p = Playing(x => { x.Money = 600; x.Payer = true; });
+			GameServer.Player p = StartPlaying(x => { x.Money = 600; x.Payer = true; }, quiet: true);
 			ToIsland();
 			Find<UIIslandUpgrade>().Toggle();
-			Assert.True(Go(() => Price(1, 1) != ""));
+			Assert.True(Run(() => Price(1, 1) != ""));
 			ClickLevel(2, 1);
 			Assert.True(UIQuickPayment.isActive);
 			Assert.Equal(1000, ShortCutManager.quickPayMoeny);
-			Assert.Equal(0, Sent("userplanet/buy"));
+			Assert.Equal(0, Sent("userplanet/buy").Length);
 			// Coins spent elsewhere meanwhile: the server refuses, the coins and the level come back.
 			lock (Server) p.Money = 300;
 			ClickLevel(1, 1);
 			Assert.Equal((1, 100L), (Global.islandData.buildings[0], Global.userData.money));
-			Assert.True(Go(() => Find<TopTip>() != null && Find<TopTip>().data.message == "Not enough coins."));
+			Assert.True(Run(() => Find<TopTip>() != null && Find<TopTip>().data.message == "Not enough coins."));
 			Assert.Equal((0, 300L), (Global.islandData.buildings[0], Global.userData.money));
 			lock (Server) Assert.Equal(0, p.Levels[0]);
 		}
@@ -124,17 +77,17 @@ namespace Game.Tests
 		public void ADamagedBuildingIsRepaired()
 		{
 			if (Fresh()) return;
-			GameServer.Player p = Playing(x => { x.Levels[0] = 2; x.Levels[1] = 1; x.Status[0] = 1; });
+			GameServer.Player p = StartPlaying(x => { x.Levels[0] = 2; x.Levels[1] = 1; x.Status[0] = 1; }, quiet: true);
 			ToIsland();
 			RepairButton button = Find<RepairPanel>().buttons[0];
-			Assert.True(Go(() => button.gameObject.activeSelf));
+			Assert.True(Run(() => button.gameObject.activeSelf));
 			Assert.False(Find<RepairPanel>().buttons[1].gameObject.activeSelf);
 			// The shown button takes clicks from its first frame on.
-			Go(() => false, 1);
+			Run(() => false, 1);
 			EngineHost.Click(button.gameObject);
-			Assert.True(Go(() => Sent("userplanet/repair") == 1 && Global.islandData.buildingsStatus[0] == 0));
+			Assert.True(Run(() => Sent("userplanet/repair").Length == 1 && Global.islandData.buildingsStatus[0] == 0));
 			lock (Server) Assert.Equal("1", Server.Requests.Single(r => r.Path == "userplanet/repair").Form["id"]);
-			Assert.True(Go(() => Global.userData.money == 9500));
+			Assert.True(Run(() => Global.userData.money == 9500));
 			lock (Server) Assert.Equal((9500L, 0, 2), (p.Money, p.Status[0], p.Levels[0]));
 			Assert.Equal(3, Global.userData.stars);
 		}
@@ -143,24 +96,24 @@ namespace Game.Tests
 		public void TheLastLevelCompletesTheIslandAndTheNextIsFound()
 		{
 			if (Fresh()) return;
-			GameServer.Player p = Playing(x => x.Levels = new[] { 5, 5, 5, 5, 4 });
+			GameServer.Player p = StartPlaying(x => x.Levels = new[] { 5, 5, 5, 5, 4 }, quiet: true);
 			ToIsland();
 			Find<UIIslandUpgrade>().Toggle();
-			Assert.True(Go(() => Price(5, 5) != ""));
+			Assert.True(Run(() => Price(5, 5) != ""));
 			ClickLevel(5, 5);
-			Assert.True(Go(() => Find<FindNewIslandPanel>()?.title1.text == "New island found!"));
+			Assert.True(Run(() => Find<FindNewIslandPanel>()?.title1.text == "New island found!"));
 			Assert.Equal("Island 1", Find<FindNewIslandPanel>().title2.text);
 			// A finished island has nothing left to build.
 			Find<UIIslandUpgrade>().Toggle();
 			Assert.False(UIIslandUpgrade.isShow);
 			EngineHost.Click(Find<FindNewIslandPanel>().confirmButton.gameObject);
-			Assert.True(Go(() => Global.islandData.islandId == 2 && Global.camera.status == CameraStatus.Play));
+			Assert.True(Run(() => Global.islandData.islandId == 2 && Global.camera.status == CameraStatus.Play));
 			lock (Server) Assert.Equal((2, 25, 25500L, 70), (p.Island, p.Star, p.Money, p.Tili));
 			Assert.Equal(new int[5], Global.islandData.buildings);
 			Assert.Equal(1000, Global.islandData.prices[0, 0]);
 			Assert.Equal(25, Global.userData.stars);
 			// The wheel hands out the new island's prize and can spin again.
-			Assert.True(Go(() => Global.userData.money == 25500 && Global.wheelData.energy == 70 && !WheelButton.IsWheeling()));
+			Assert.True(Run(() => Global.userData.money == 25500 && Global.wheelData.energy == 70 && !WheelButton.IsWheeling()));
 		}
 	}
 }

@@ -8,19 +8,19 @@ using Xunit;
 namespace Game.Tests
 {
 	/// <summary>Job 7: the map and its gold mines.</summary>
-	public class MapTests : IslandWorld
+	public class MapTests : World
 	{
 		// A player on the third island (where the mines open) with the pet the pet guide gave,
 		// started until the map has its gold config and the player's mines.
 		UIMap Map(Action<GameServer.Player> setup, bool facebook = false)
 		{
-			Playing(x =>
+			StartPlaying(x =>
 			{
 				x.Island = 3;
 				x.Pets.Add(new GameServer.Pet { Id = 1 });
 				x.Follow = 0;
 				setup(x);
-			}, facebook);
+			}, facebook, true);
 			UIMap map = Find<UIMap>();
 			Assert.True(Run(() => map.configData != null && map.datas != null));
 			return map;
@@ -54,7 +54,7 @@ namespace Game.Tests
 			if (Fresh()) return;
 			GameServer.Player p = null;
 			UIMap map = Map(x => (p = x).Money = 30000);
-			Assert.Equal(1, Sent("cdn/config/gold.json"));
+			Assert.Equal(1, Sent("cdn/config/gold.json").Length);
 			Assert.Equal(new[] { 10000, 20000, 30000, 40000, 50000 }, Enumerable.Range(0, 5).Select(l => map.configData.upDatas[0, l]));
 			UIMap.Show();
 			MapScroll scroll = Scroll(map);
@@ -117,7 +117,7 @@ namespace Game.Tests
 			// An empty purse is not collected.
 			EngineHost.Click(map.claim);
 			Run(() => false, 30);
-			Assert.Equal(0, Sent("usergold/levelUp") + Sent("usergold/getGold"));
+			Assert.Equal(0, Sent("usergold/levelUp").Length + Sent("usergold/getGold").Length);
 		}
 
 		[Fact]
@@ -133,22 +133,22 @@ namespace Game.Tests
 			Assert.True(Run(() => scroll.checkSelfBtn.gameObject.activeInHierarchy));
 			EngineHost.Click(scroll.checkSelfBtn.gameObject);
 			Island island = Global.friendIsland;
-			Assert.True(Go(() => Global.camera.status == CameraStatus.FriendIsland && island.data?.islandId == 1 && island.visible));
+			Assert.True(Run(() => Global.camera.status == CameraStatus.FriendIsland && island.data?.islandId == 1 && island.visible));
 			Assert.Equal(new[] { 5, 5, 5, 5, 5 }, island.data.buildings);
 			SelfIslandPanel panel = Find<SelfIslandPanel>();
 			Assert.Equal(("Island 1", "Tester", "51"), (panel.islandName.text, panel.nick.text, panel.level.text));
 			Assert.False(panel.lastButton.gameObject.activeSelf);
 			EngineHost.Click(panel.nextButton.gameObject);
-			Assert.True(Go(() => island.data?.islandId == 2 && island.visible));
+			Assert.True(Run(() => island.data?.islandId == 2 && island.visible));
 			Assert.Equal("Island 2", panel.islandName.text);
 			Assert.False(panel.nextButton.gameObject.activeSelf);
 			EngineHost.Click(panel.closeButton.gameObject);
-			Assert.True(Go(() => Global.camera.status == CameraStatus.Play && island.data == null));
+			Assert.True(Run(() => Global.camera.status == CameraStatus.Play && island.data == null));
 			// A friend's island, as the leaderboard's button asks for it.
 			GameServer.Player bot;
 			lock (Server) bot = Server.Players.Values.First(x => x.Bot && x.Island == 2);
 			EventCenter.Invoke("ToFriendIsland", bot.Uid);
-			Assert.True(Go(() => island.data?.uid == bot.Uid && island.visible));
+			Assert.True(Run(() => island.data?.uid == bot.Uid && island.visible));
 			Assert.Equal((bot.Island, bot.Name), (island.data.islandId, island.data.nick));
 			Assert.Equal(bot.Levels, island.data.buildings);
 			lock (Server) Assert.Equal(bot.Uid.ToString(), Server.Requests.Single(r => r.Path == "userplanet/get").Form["puid"]);

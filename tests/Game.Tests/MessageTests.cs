@@ -47,9 +47,9 @@ namespace Game.Tests
 			lock (Server) Assert.True(p.Money == money + 5000 && p.Msgs.All(m => m.Type != 102));
 
 			UIMessage.Show();
-			Assert.True(Run(() => Sent("msgcenter/get") == 3 && All<UIMessageItem>().Length == 3));
+			Assert.True(Run(() => Sent("msgcenter/get").Length == 3 && All<UIMessageItem>().Length == 3));
 			Assert.DoesNotContain(Rows(), r => r.EndsWith("[claim]"));
-			Assert.Equal(1, Sent("msgcenter/reward"));
+			Assert.Equal(1, Sent("msgcenter/reward").Length);
 		}
 
 		[Fact]
@@ -77,7 +77,7 @@ namespace Game.Tests
 		{
 			if (Fresh()) return;
 			GameServer.Player p = StartFacebook(q => q.Levels[1] = 2);
-			Assert.True(Run(() => Sent("socket/hb") >= 1));
+			Assert.True(Run(() => Sent("socket/hb").Length >= 1));
 			lock (Server) Assert.Equal(p.Mtkey, Server.Requests.Single(r => r.Path == "socket/login").Form["mtkey"]);
 
 			// A neighbour attacks through the server, which pushes it to the player.

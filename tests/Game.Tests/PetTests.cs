@@ -13,15 +13,7 @@ namespace Game.Tests
 		/// (the login's system reward) shows first and the player closes it.</summary>
 		protected GameServer.Player Begin(Action<GameServer.Player> setup = null)
 		{
-			GameServer.Player p;
-			lock (Server)
-			{
-				p = Server.NewPlayer("guest:" + SystemInfo.deviceUniqueIdentifier, "Tester");
-				p.Guide = 0;
-				setup?.Invoke(p);
-			}
-			Start("guest");
-			Assert.True(Run(() => Global.gameStatus == GameStatus.Playing), "the game never started");
+			GameServer.Player p = StartPlaying(setup);
 			UIPushReward gift = null;
 			Assert.True(Run(() => (gift = Find<UIPushReward>()) != null && gift.transform.Find("Container").gameObject.activeSelf, 600), "no welcome gift");
 			gift.Hide();
@@ -29,18 +21,13 @@ namespace Game.Tests
 			return p;
 		}
 
-		/// <summary>Runs until the camera's move starts and half a second more, then ends it as its
-		/// animation's closing event does.</summary>
+		/// <summary>Runs until the camera's move starts, then until it has arrived.</summary>
 		protected void Arrive()
 		{
 			Animator a = Global.camera.GetComponent<Animator>();
 			Assert.True(Run(() => a.speed != 0, 600), "the camera never moved");
-			Run(() => false, 15);
-			CameraStatus s = Global.camera.status;
-			Global.camera.PauseAnimation(s == CameraStatus.ToIsland || s == CameraStatus.Pet2Island ? CameraStatus.Island : s == CameraStatus.Island2Pet ? CameraStatus.Pet : CameraStatus.Play);
+			Assert.True(Run(() => a.speed == 0, 600), "the camera never arrived");
 		}
-
-		protected static string Tip() { TopTip t = Find<TopTip>(); return t == null ? null : t.data.message; }
 	}
 
 	/// <summary>Job 12: the pet guide's hatch, petting and feeding, the pet view, food and the spins' energy.</summary>
@@ -103,7 +90,7 @@ namespace Game.Tests
 			Assert.Equal("4", ui.foodCount.text);
 			Assert.True(NewbieGuide.isPetGuided);
 			foreach (string path in new[] { "cdn/config/pet.json", "cdn/config/feed.json", "cdn/config/skill.json", "petSmash/get", "petSmash/active", "petSmash/interact", "petSmash/feed" })
-				Assert.Contains(Server.Requests, r => r.Path == path);
+				Assert.NotEmpty(Sent(path));
 		}
 
 		[Fact]
@@ -121,7 +108,7 @@ namespace Game.Tests
 			// Full: the next feed asks nothing of the server and keeps the food.
 			EngineHost.Click(ui.btnFeed.gameObject);
 			Assert.True(Run(() => Tip() == "Your pet is full of energy.", 100));
-			Assert.Single(Server.Requests, r => r.Path == "petSmash/feed");
+			Assert.Single(Sent("petSmash/feed"));
 			Assert.Equal(1, p.Pet.Items["petFeedTili"]);
 		}
 
@@ -136,7 +123,7 @@ namespace Game.Tests
 			UIPetQuickPayment quick = Find<UIPetQuickPayment>();
 			Assert.True(Run(() => quick.btn.interactable, 300), "the food offer never showed");
 			Assert.Equal("$0.99", quick.price.text);
-			Assert.DoesNotContain(Server.Requests, r => r.Path == "petSmash/feed");
+			Assert.Empty(Sent("petSmash/feed"));
 			Assert.Equal(10, p.Pet.Tili);
 		}
 

@@ -31,7 +31,7 @@ namespace Game.Tests
 			Assert.True(Run(() => Rows(ui.lists[1]).Length == 6 && ui.inviteItem.gameObject.activeInHierarchy));
 			Assert.Equal(new[] { "1 Cid 65", "2 Bob 40", "3 Eve 40", "4 Ann 15", "5 Dee 15", "6 Tester 3" }, Rows(ui.lists[1]));
 			Assert.False(ui.scrollRects[0].gameObject.activeSelf);
-			Assert.Equal(1, Sent("rank/get"));
+			Assert.Equal(1, Sent("rank/get").Length);
 			EngineHost.Click(ui.inviteItem.inviteButton.gameObject);
 			Assert.True(Run(() => Find<UIFriends>()._noFriendsInvite.activeInHierarchy));
 		}
@@ -85,7 +85,7 @@ namespace Game.Tests
 
 			UIBadman.Show(0);
 			Assert.True(Run(() => ui.lists[0].GetComponentsInChildren<BadmanListItem>().Any(r => r.text.text == "Bounty set")));
-			Assert.Equal(2, Sent("tongji/list"));
+			Assert.Equal(2, Sent("tongji/list").Length);
 		}
 
 		[Fact]
@@ -102,9 +102,9 @@ namespace Game.Tests
 
 			// Billing answers unpaid: no token, no bounty.
 			Find<UIWantedBuy>().OnBuyClick();
-			Assert.True(Run(() => Sent("ixneLix/order") == 1));
+			Assert.True(Run(() => Sent("ixneLix/order").Length == 1));
 			Run(() => false, 60);
-			Assert.Equal(0, Sent("tongji/use"));
+			Assert.Equal(0, Sent("tongji/use").Length);
 			Assert.Equal(0, Global.userData.wantedCount);
 
 			// Paid (the test's own doing): the token arrives and is spent on Ann at once.
@@ -130,22 +130,22 @@ namespace Game.Tests
 				Server.Bounties.Add(new GameServer.Bounty { Src = bots[1].Uid, Dst = bots[3].Uid });
 			});
 			AttackTargetPanel panel = null;
-			Assert.True(Go(() => (panel = Find<AttackTargetPanel>()) != null && panel.popup.visible && Global.camera.status == CameraStatus.Attack));
+			Assert.True(Run(() => (panel = Find<AttackTargetPanel>()) != null && panel.popup.visible && Global.camera.status == CameraStatus.Attack));
 			EngineHost.Click(panel.tabGroup.buttons[0].gameObject);
-			Assert.True(Go(() => All<AttackTargetListItem>().Count(r => r.data.type == 3) == 2));
+			Assert.True(Run(() => All<AttackTargetListItem>().Count(r => r.data.type == 3) == 2));
 			Assert.Equal("Wanted by Bob", All<AttackTargetListItem>().Single(r => r.nick.text == "Cid").news.text);
 
 			// Dee's bounty was collected meanwhile: the player is told and the row goes.
 			lock (Server) Server.Bounties.RemoveAll(w => w.Dst == bots[3].Uid);
 			EngineHost.Click(All<AttackTargetListItem>().Single(r => r.nick.text == "Dee").buttons[3].gameObject);
-			Assert.True(Go(() => Find<UIWantedError>() != null && Find<UIWantedError>().GetComponentInChildren<Text>().text == "Dee already has a bounty."));
+			Assert.True(Run(() => Find<UIWantedError>() != null && Find<UIWantedError>().GetComponentInChildren<Text>().text == "Dee already has a bounty."));
 			Assert.Equal(bots[3].Uid.ToString(), Form("tongji/get")["dstuid"]);
 
 			// Cid's still stands: the attack turns to Cid.
 			EngineHost.Click(panel.tabGroup.buttons[0].gameObject);
-			Assert.True(Go(() => All<AttackTargetListItem>().Any(r => r.nick.text == "Cid") && !All<AttackTargetListItem>().Any(r => r.nick.text == "Dee")));
+			Assert.True(Run(() => All<AttackTargetListItem>().Any(r => r.nick.text == "Cid") && !All<AttackTargetListItem>().Any(r => r.nick.text == "Dee")));
 			EngineHost.Click(All<AttackTargetListItem>().Single(r => r.nick.text == "Cid").buttons[3].gameObject);
-			Assert.True(Go(() => Sent("tongji/get") == 2 && Sent("userplanet/get") == 1));
+			Assert.True(Run(() => Sent("tongji/get").Length == 2 && Sent("userplanet/get").Length == 1));
 			Assert.Equal(bots[1].Uid.ToString(), Form("tongji/get")["srcuid"]);
 			Assert.Equal(bots[2].Uid.ToString(), Form("userplanet/get")["puid"]);
 		}
@@ -165,10 +165,10 @@ namespace Game.Tests
 				Server.AddMsg(q, 4, bots[2]);
 			});
 			AttackTargetPanel panel = null;
-			Assert.True(Go(() => (panel = Find<AttackTargetPanel>()) != null && panel.popup.visible && Global.camera.status == CameraStatus.Attack));
+			Assert.True(Run(() => (panel = Find<AttackTargetPanel>()) != null && panel.popup.visible && Global.camera.status == CameraStatus.Attack));
 			Assert.False(panel.tabGroup.buttons[1].gameObject.activeSelf);
 			EngineHost.Click(panel.tabGroup.buttons[2].gameObject);
-			Assert.True(Go(() => All<AttackTargetListItem>().Length == 2));
+			Assert.True(Run(() => All<AttackTargetListItem>().Length == 2));
 			Assert.Equal(new[] { "Cid 2", "Bob 1" }, All<AttackTargetListItem>().OrderBy(r => int.Parse(r.name)).Select(r => r.nick.text + " " + r.count.text));
 			Assert.False(BadGuysModel.Instance.needRefresh);
 		}

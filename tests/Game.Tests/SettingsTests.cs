@@ -13,15 +13,8 @@ namespace Game.Tests
 		/// <summary>A guest past the guide with no gift waiting, started until the login's popups are done.</summary>
 		protected GameServer.Player Begin()
 		{
-			GameServer.Player p;
-			lock (Server)
-			{
-				p = Server.NewPlayer("guest:" + SystemInfo.deviceUniqueIdentifier, "Tester");
-				p.Guide = 0;
-				p.Msgs.Clear();
-			}
-			Start("guest");
-			Assert.True(Run(() => Global.gameStatus == GameStatus.Playing && !Mogo.Util.LoginTaskQueue.running), "the game never started");
+			GameServer.Player p = StartPlaying(quiet: true);
+			Assert.True(Run(() => !Mogo.Util.LoginTaskQueue.running), "the login's popups never ended");
 			return p;
 		}
 
@@ -46,7 +39,6 @@ namespace Game.Tests
 			return panel;
 		}
 
-		protected static string Tip() { TopTip t = Find<TopTip>(); return t == null ? null : t.data.message; }
 	}
 
 	/// <summary>Job 14: settings and profile.</summary>

@@ -35,11 +35,6 @@ namespace Game.Tests
 			lock (Server) return Server.Orders.Values.SingleOrDefault();
 		}
 
-		GameServer.Req[] Sent(string path)
-		{
-			lock (Server) return Server.Requests.Where(r => r.Path == path).ToArray();
-		}
-
 		GameServer.Req Query()
 		{
 			return Sent("paycenter/query").LastOrDefault();

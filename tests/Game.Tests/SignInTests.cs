@@ -10,17 +10,6 @@ namespace Game.Tests
 	/// <summary>Jobs 1-2: sign-in with each account, failures, resume, update, bind and logout.</summary>
 	public class SignInTests : World
 	{
-		GameServer.Req[] Sent(string path)
-		{
-			lock (Server) return Server.Requests.Where(r => r.Path == path).ToArray();
-		}
-
-		static string TopTipText()
-		{
-			TopTip tip = Find<TopTip>();
-			return tip == null ? null : tip.GetComponentInChildren<Text>().text;
-		}
-
 		[Fact]
 		public void GuestRequestCarriesTheFieldsAndLoginFillsTheGame()
 		{
@@ -62,7 +51,7 @@ namespace Game.Tests
 			if (Fresh()) return;
 			YSDK.YSDKApi.NextLoginCancelled = true;
 			Start("wx");
-			Assert.True(Run(() => TopTipText() == Language.GetText("Tencent.WXLoginCanceled")));
+			Assert.True(Run(() => Tip() == Language.GetText("Tencent.WXLoginCanceled")));
 			TencentButtons buttons = Find<TencentButtons>();
 			Assert.True(buttons.QQButton.gameObject.activeInHierarchy);
 			Assert.Empty(Sent("game/login"));
@@ -92,7 +81,7 @@ namespace Game.Tests
 			if (Fresh()) return;
 			Facebook.Unity.FB.NextLoginCancelled = true;
 			Start("facebook");
-			Assert.True(Run(() => TopTipText() == Language.GetText("Common.connectFBFailed")));
+			Assert.True(Run(() => Tip() == Language.GetText("Common.connectFBFailed")));
 			Assert.True(Find<FacebookButtons>().facebookButton.gameObject.activeInHierarchy);
 			Assert.Empty(Sent("game/login"));
 		}
@@ -107,7 +96,7 @@ namespace Game.Tests
 					Server.NewPlayer("fb:" + i, null).Device = SystemInfo.deviceUniqueIdentifier;
 			}
 			Start("guest");
-			Assert.True(Run(() => TopTipText() == Language.GetText("Common.overRegister")));
+			Assert.True(Run(() => Tip() == Language.GetText("Common.overRegister")));
 			Assert.Equal(2, Sent("game/login").Length);
 			Assert.True(Run(() => Find<FacebookButtons>() != null && Find<FacebookButtons>().guestButton.gameObject.activeInHierarchy));
 			Assert.Equal(0, Global.userData.uid);
@@ -184,7 +173,7 @@ namespace Game.Tests
 			GameServer.Player player = StartPlaying();
 			Facebook.Unity.FB.NextLoginCancelled = true;
 			EventCenter.Invoke("BindAccount", 1);
-			Assert.True(Run(() => TopTipText() == Language.GetText("Common.connectFBFailed")));
+			Assert.True(Run(() => Tip() == Language.GetText("Common.connectFBFailed")));
 			Assert.Empty(Sent("game/bind"));
 
 			EventCenter.Invoke("BindAccount", 1);

@@ -6,50 +6,15 @@ using Xunit;
 
 namespace Game.Tests
 {
-	/// <summary>The wheel's world: a player at the wheel, its press and the camera's moves.</summary>
+	/// <summary>The wheel's world: a player at the wheel and its press.</summary>
 	public abstract class WheelWorld : World
 	{
 		/// <summary>A guest past the guide, with nothing waiting to be collected, started until the wheel is idle.</summary>
 		protected GameServer.Player Begin(Action<GameServer.Player> setup = null)
 		{
-			GameServer.Player p;
-			lock (Server)
-			{
-				p = Server.NewPlayer("guest:" + SystemInfo.deviceUniqueIdentifier, "Tester");
-				p.Guide = 0;
-				p.Msgs.Clear();
-				setup?.Invoke(p);
-			}
-			Start("guest");
-			Assert.True(Run(() => Global.gameStatus == GameStatus.Playing && WheelButton.mStatus == 0), "the wheel never came up");
+			GameServer.Player p = StartPlaying(setup, quiet: true);
+			Assert.True(Run(() => WheelButton.mStatus == 0), "the wheel never came up");
 			return p;
-		}
-
-		/// <summary>Runs frames; a camera move ends at once with its animation's events, the last
-		/// naming where it arrives.</summary>
-		protected bool Go(Func<bool> done, int maxFrames = 3000)
-		{
-			return Run(() =>
-			{
-				GameCamera c = Global.camera;
-				if (c != null && c.GetComponent<Animator>().speed != 0)
-				{
-					switch (c.status)
-					{
-						case CameraStatus.ToSteal: c.StealSeparateHead(); c.PauseAnimation(CameraStatus.Steal); break;
-						case CameraStatus.ToStealSelected: c.PauseAnimation(CameraStatus.StealSelected); break;
-						case CameraStatus.ToAttack: c.PauseAnimation(CameraStatus.Attack); break;
-						case CameraStatus.ToPlay: c.StealToPlay(); c.PauseAnimation(CameraStatus.Play); break;
-					}
-				}
-				return done();
-			}, maxFrames);
-		}
-
-		/// <summary>The requests the server has had on this path, oldest first.</summary>
-		protected GameServer.Req[] Sent(string path)
-		{
-			lock (Server) return Server.Requests.Where(r => r.Path == path).ToArray();
 		}
 
 		/// <summary>The player presses the wheel's button (its press handler: the press is found by
@@ -72,7 +37,7 @@ namespace Game.Tests
 		{
 			int sent = Sent("zhuanpan/play").Length;
 			Press(type);
-			Assert.True(Go(() => WheelButton.mStatus == 0 && !WheelButton.isEffectPlaying && Sent("zhuanpan/play").Length > sent), "the spin never ended");
+			Assert.True(Run(() => WheelButton.mStatus == 0 && !WheelButton.isEffectPlaying && Sent("zhuanpan/play").Length > sent), "the spin never ended");
 			return Sent("zhuanpan/play").Last();
 		}
 	}

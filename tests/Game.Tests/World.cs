@@ -3,6 +3,7 @@
 // and its own server stand-in on a free loopback port that the game's setting points at.
 using System;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
@@ -78,16 +79,39 @@ namespace Game.Tests
 			return EngineHost.RunUntil(() => { Play.Scenes.Press(login); return done(); }, maxFrames);
 		}
 
-		/// <summary>A guest who has finished the newbie guide, signed in from the start until the game is on.</summary>
-		protected GameServer.Player StartPlaying()
+		/// <summary>A player past the newbie guide (a guest, or the Facebook stand-in's player who has
+		/// had the connect reward), set up on the server, then started until the game is on; quiet:
+		/// with no messages or gifts waiting.</summary>
+		protected GameServer.Player StartPlaying(Action<GameServer.Player> setup = null, bool facebook = false, bool quiet = false)
 		{
+			if (facebook) File.WriteAllText(Path.Combine(Data, "facebook_user"), "1000100");
 			GameServer.Player player;
-			lock (Server) player = Server.NewPlayer("guest:" + SystemInfo.deviceUniqueIdentifier, "Tester");
-			player.Guide = 0;
-			Start("guest");
+			lock (Server)
+			{
+				player = Server.NewPlayer(facebook ? "fb:1000100" : "guest:" + SystemInfo.deviceUniqueIdentifier, "Tester");
+				if (facebook)
+				{
+					player.SiteUid = "1000100";
+					player.Head = 0;
+					player.FbConnect = 2;
+				}
+				player.Guide = 0;
+				if (quiet) player.Msgs.Clear();
+				setup?.Invoke(player);
+			}
+			Start(facebook ? "facebook" : "guest");
 			Assert.True(Run(() => Global.gameStatus == GameStatus.Playing), "the game never started");
 			return player;
 		}
+
+		/// <summary>The requests the server has had on this path, oldest first.</summary>
+		protected GameServer.Req[] Sent(string path)
+		{
+			lock (Server) return Server.Requests.Where(r => r.Path == path).ToArray();
+		}
+
+		/// <summary>The message the top tip shows, if one is up.</summary>
+		protected static string Tip() { TopTip t = Find<TopTip>(); return t == null ? null : t.data.message; }
 
 		protected static T Find<T>() where T : UnityEngine.Object { return UnityEngine.Object.FindObjectOfType<T>(); }
 
