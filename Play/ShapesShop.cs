@@ -11,8 +11,6 @@ namespace Play
 		static readonly int shop = Shape("UI/UI_Shop", go =>
 		{
 			UIShop ui = go.GetComponent<UIShop>();
-			// Its own tabs (a placeholder would take a tab group already in the scene).
-			ui.tabGroup = Placeholders.Child(go.transform, "Tabs", typeof(TabGroup)).GetComponent<TabGroup>();
 			Placeholders.Child(go.transform, "Container", typeof(Popup));
 			VirtualList list = Placeholders.Child(go.transform, "Container/List", typeof(ScrollRect), typeof(VirtualList)).GetComponent<VirtualList>();
 			list.itemMaxWidth = 600;

@@ -44,6 +44,9 @@ namespace Play
 		});
 
 		// The main screen's panels: the coins on the left, the shields (won ones fly to the next) on the right.
+		// The splash a prize's landing shows.
+		static readonly int splash = Shape("Island/Splash", go => Placeholders.Child(go.transform, "wheel_splash"));
+
 		static readonly int main = Shape("UI/UI_Main", go =>
 		{
 			Placeholders.Child(go.transform, "Left/Money", typeof(Text), typeof(MainUIMoney));
