@@ -132,6 +132,7 @@ namespace UnityEngine
 		internal static readonly Dictionary<string, byte[]> cache = new Dictionary<string, byte[]>();
 		readonly Dictionary<string, Object> assets = new Dictionary<string, Object>();
 		internal string text;
+		HashSet<string> names;
 
 		// The assets a bundle holds are the names its data lists, a line each; each is a blank
 		// placeholder (a registered prefab for a GameObject); any other name is not there: null.
@@ -140,18 +141,8 @@ namespace UnityEngine
 			string key = type.Name + "/" + name;
 			if (assets.TryGetValue(key, out Object asset)) return asset;
 			if (type == typeof(AssetBundleManifest)) asset = new AssetBundleManifest(text);
-			else if (!(text ?? "").Split('\n').Select(l => l.Trim()).Contains(name)) return null;
-			else if (type == typeof(GameObject) || type == typeof(Object))
-			{
-				asset = EngineHost.LoadPrefab(name);
-				if (asset == null)
-				{
-					bool was = GameObject.buildingAssets;
-					GameObject.buildingAssets = true;
-					asset = new GameObject(name);
-					GameObject.buildingAssets = was;
-				}
-			}
+			else if (!(names = names ?? new HashSet<string>((text ?? "").Split('\n').Select(l => l.Trim()))).Contains(name)) return null;
+			else if (type == typeof(GameObject) || type == typeof(Object)) asset = EngineHost.LoadPrefab(name) ?? GameObject.AsAsset(() => new GameObject(name));
 			else asset = Resources.Load(name, type);
 			if (asset != null) asset.name = name;
 			return assets[key] = asset;

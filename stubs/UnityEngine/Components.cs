@@ -232,6 +232,7 @@ namespace UnityEngine
 		internal static void Step(float dt)
 		{
 			Rigidbody.all.RemoveAll(b => b.destroyed);
+			Collider[] colliders = null;
 			foreach (Rigidbody b in Rigidbody.all.ToArray())
 			{
 				if (b.isKinematic || b.go.asset || !b.go.activeInHierarchy) continue;
@@ -240,9 +241,9 @@ namespace UnityEngine
 				foreach (Collider c in b.GetComponents<Collider>())
 				{
 					if (!c.enabled) continue;
-					foreach (Collider o in Object.FindObjectsOfType<Collider>())
+					foreach (Collider o in colliders = colliders ?? Object.FindObjectsOfType<Collider>())
 					{
-						if (o.go == b.go || !o.enabled || !(c.isTrigger || o.isTrigger)) continue;
+						if (o.go == b.go || o.destroyed || !o.enabled || !o.go.activeInHierarchy || !(c.isTrigger || o.isTrigger)) continue;
 						Bounds x = c.bounds, y = o.bounds;
 						bool meet = Mathf.Abs(x.center.x - y.center.x) <= x.extents.x + y.extents.x && Mathf.Abs(x.center.y - y.center.y) <= x.extents.y + y.extents.y
 							&& Mathf.Abs(x.center.z - y.center.z) <= x.extents.z + y.extents.z;

@@ -42,10 +42,7 @@ namespace UnityEngine
 		{
 			if (prefabs.TryGetValue(path, out GameObject go) && go != null) return go;
 			if (!prefabBuilders.TryGetValue(path, out Func<GameObject> build)) return null;
-			bool was = GameObject.buildingAssets;
-			GameObject.buildingAssets = true;
-			try { go = build(); }
-			finally { GameObject.buildingAssets = was; }
+			go = GameObject.AsAsset(build);
 			go.name = path.Substring(path.LastIndexOf('/') + 1);
 			return prefabs[path] = go;
 		}

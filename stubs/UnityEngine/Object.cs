@@ -120,6 +120,15 @@ namespace UnityEngine
 	{
 		internal static readonly List<GameObject> live = new List<GameObject>();
 		internal static bool buildingAssets;
+
+		/// <summary>Makes objects silently, outside the scene: an asset, or a copy not yet joined.</summary>
+		internal static GameObject AsAsset(Func<GameObject> make)
+		{
+			bool was = buildingAssets;
+			buildingAssets = true;
+			try { return make(); }
+			finally { buildingAssets = was; }
+		}
 		internal readonly List<Component> components = new List<Component>();
 		internal Transform tr;
 		internal bool self = true, keep, asset;
@@ -330,11 +339,7 @@ namespace UnityEngine
 		public static GameObject Clone(GameObject original)
 		{
 			var map = new Dictionary<Object, Object>();
-			bool wasBuilding = GameObject.buildingAssets;
-			GameObject.buildingAssets = true;
-			GameObject copy;
-			try { copy = Copy(original, null, map); }
-			finally { GameObject.buildingAssets = wasBuilding; }
+			GameObject copy = GameObject.AsAsset(() => Copy(original, null, map));
 			foreach (var pair in map.ToArray())
 			{
 				if (pair.Key is Component from && !(from is Transform)) CopyFields(from, (Component)pair.Value, map);
