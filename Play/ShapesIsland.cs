@@ -2,6 +2,7 @@
 // cells, the map's children, the friend island.
 using System.Reflection;
 using UnityEngine;
+using UnityEngine.Events;
 using UnityEngine.UI;
 
 namespace Play
@@ -9,19 +10,20 @@ namespace Play
 	public static partial class Scenes
 	{
 		// The build panel: a popup with five buildings of five levels, each level an image button
-		// (drawn as a sketch until built), a list cell and a price text; the head button's icon
-		// animates.
+		// (drawn as a sketch until built) that tells the panel its name, a list cell and a price
+		// text; the head button opens and closes it, its icon animates.
 		static readonly int islandBuild = Shape("UI/UI_Build", go =>
 		{
 			go.GetComponent<ObjectCache>().objects = new Object[] { new Material { name = "BuildingSketch" } };
 			Placeholders.Child(go.transform, "Container/Content", typeof(Popup));
+			Placeholders.Child(go.transform, "Container/Button", typeof(Button)).GetComponent<Button>().onClick.AddPersistentListener(new UnityAction(go.GetComponent<UIIslandUpgrade>().Toggle));
 			Placeholders.Child(go.transform, "Container/Button/Container/Icon", typeof(Animator));
 			for (int l = 1; l <= 5; l++)
 			{
 				for (int j = 1; j <= 5; j++)
 				{
 					string cell = l + "/" + j;
-					Placeholders.Child(go.transform, "Container/Content/Images/" + cell, typeof(Button));
+					Tells(Placeholders.Child(go.transform, "Container/Content/Images/" + cell), "upgradeEvt");
 					Placeholders.Child(go.transform, "Container/Content/Images/" + cell + "/i", typeof(Image), typeof(ItemImageManager));
 					Placeholders.Child(go.transform, "Container/Content/List-container/" + cell, typeof(Image), typeof(UIImageManager)).GetComponent<UIImageManager>().attr = "finished";
 					Placeholders.Child(go.transform, "Container/Content/Prices/" + cell, typeof(Text), typeof(UITextManager)).GetComponent<UITextManager>().attr = "price";
@@ -55,7 +57,7 @@ namespace Play
 		// The new island's energy prize rises from the treasure with its animation.
 		static readonly int islandPrize = Shape("Wheel/Wheel", go => Placeholders.Child(go.GetComponent<Wheel>().wheelEffect.transform, "Energy/Energy", typeof(Animation)));
 		// The map canvas (640 wide): the scroll of islands with its miners' hut, the row of five
-		// miners, the hook, the markers and the friends' heads; the purse panel with its claim
+		// miners that the player taps, the hook, the markers and the friends' heads; the purse panel with its claim
 		// button, the lock panel; the effects it copies, the star that flies to the counter.
 		static readonly int islandMap = Shape("Map/MapCanvas", go =>
 		{
@@ -104,6 +106,7 @@ namespace Play
 				GameObject k = IslandNode(ms.kgl.transform, "Miner" + i);
 				k.AddComponent<Image>();
 				Kuanggong miner = ms.kgl.kuanggongs[i] = IslandScript<Kuanggong>(k);
+				k.AddComponent<Button>().onClick.AddPersistentListener(new UnityAction(miner.OnPointerClick));
 				miner.comps = new GameObject[5];
 				for (int c = 0; c < 5; c++) miner.comps[c] = IslandNode(k.transform, "Part" + c);
 				miner.comps[2].AddComponent<Text>();

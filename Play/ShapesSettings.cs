@@ -15,7 +15,11 @@ namespace Play
 				list.content = (RectTransform)Placeholders.Child(list.transform, "Viewport/Content").transform;
 			})
 			+ Shape("UI/FeedbackUserListItem", Listed) + Shape("UI/FeedbackAdminListItem", Listed) + Shape("UI/HelpListItem", Listed)
-			+ Shape("NewbieGuide/GuideFreeEnergy", go => Placeholders.Child(go.transform, "Popup", typeof(Popup)))
+			+ Shape("NewbieGuide/GuideFreeEnergy", go =>
+			{
+				Placeholders.Child(go.transform, "Popup", typeof(Popup));
+				Placeholders.Child(go.transform, "Popup/Button", typeof(Button)).GetComponent<Button>().onClick.AddPersistentListener(new UnityAction(go.GetComponent<GuideFreeEnergy>().OnGetReward));
+			})
 			// The quit panel: the block behind it (its first button), its window (child 0) and the
 			// logout button that goes while the game loads.
 			+ Shape("UI/UI_Quit", go =>
@@ -33,7 +37,14 @@ namespace Play
 				Placeholders.Child(go.transform, "Container", typeof(Popup));
 				Placeholders.Child(go.transform, "Foot/Button/Icon");
 				Placeholders.Child(go.transform, "Foot/Button", typeof(Button)).GetComponent<Button>().onClick.AddPersistentListener(new UnityAction(menu.ToggleMenu));
-				foreach (string item in new[] { "Edit", "Settings" }) Tells(Placeholders.Child(go.transform, "Container/" + item), "menuEvt");
+				// The items that the build shows or hides are the script's own fields.
+				foreach (GameObject item in new[] { menu.inviteItem, menu.spinsItem, menu.dailyBounusItem, menu.badGuysItem })
+				{
+					item.name = item == menu.inviteItem ? "Invite" : item == menu.spinsItem ? "FreeSpins" : item == menu.dailyBounusItem ? "DailyBonus" : "BadGuys";
+					item.transform.SetParent(go.transform.Find("Container"), false);
+				}
+				foreach (string item in new[] { "Play", "Island", "Map", "Build", "Shop", "FreeSpins", "Invite", "Leaderboards", "BadGuys", "News", "DailyBonus", "Settings", "Edit" })
+					Tells(Placeholders.Child(go.transform, "Container/" + item), "menuEvt");
 				// Each line that appears in turn holds its text in a frame.
 				foreach (Transform line in menu.uiAppear.transform) Placeholders.Child(line, "Frame/Text");
 			})
@@ -43,6 +54,8 @@ namespace Play
 				Placeholders.Child(go.transform, "Left/BuyArea");
 				Placeholders.Child(go.transform, "Left/Discount/text", typeof(Text));
 			})
+			// The sound slider's change.
+			+ Shape("UI/SettingsPanel", go => go.GetComponent<SettingsPanel>().soundSlider.onValueChanged.AddPersistentListener(new UnityAction(go.GetComponent<SettingsPanel>().OnSoundChange)))
 			// The world layer is a canvas of its own (the guide moves its plane while the wheel waits).
 			+ Shape("Scene1", go => Global.canvas.world.gameObject.AddComponent<Canvas>())
 			// The heads to pick (1-24) and the one shown while a Facebook picture loads (26).
@@ -53,6 +66,7 @@ namespace Play
 				Placeholders.Child(go.transform, "Container", typeof(Popup));
 				Placeholders.Child(go.transform, "Container/Head", typeof(Image), typeof(ImgUtils)).GetComponent<ImgUtils>().attr = "head";
 				Placeholders.Child(profile._EditHead.transform, "Edit/Wrapper");
+				profile._EditButton.onClick.AddPersistentListener(new UnityAction(profile.ShowEditHead));
 				// A head to pick: the item is named by its number, its button "h" tells the profile.
 				Placeholders.With<ImgUtils>(profile.itemPrefab.transform);
 				Tells(Placeholders.Child(profile.itemPrefab.transform, "h"), "profile");

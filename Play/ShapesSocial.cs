@@ -4,6 +4,7 @@
 using System;
 using System.Linq;
 using UnityEngine;
+using UnityEngine.Events;
 using UnityEngine.UI;
 
 namespace Play
@@ -54,6 +55,7 @@ namespace Play
 			SocialList(ui.virtualList, 500, 100);
 			// The guest's connect prompt, the reward and the all-invited notices list their texts.
 			SocialGroup<UIConnectFB>(ui._connectFB, "Button");
+			ui._connectFB.transform.Find("Button").GetComponent<Button>().onClick.AddPersistentListener(new UnityAction(ui._connectFB.GetComponent<UIConnectFB>().FBLogin));
 			SocialGroup<UIfriendsGetReward>(ui._getReward, "OK");
 			SocialGroup<UIfriendsInviteAll>(ui._friendInvitedAll, "OK");
 			Placeholders.Child(ui._friendInvite.transform, "ProgressBar/Mask");
@@ -87,6 +89,11 @@ namespace Play
 			UITextManager rank = Placeholders.Child(go.transform, "Self/Rank", typeof(Text), typeof(UITextManager)).GetComponent<UITextManager>();
 			rank.attr = "rank";
 			rank.languageAttr = "";
+		}) + Shape("UI/LeaderboardItem", go =>
+		{
+			// A row's button beside its nick visits the player's island.
+			go.GetComponent<LeaderboardListItem>().nick.name = "Nick";
+			Placeholders.Child(go.transform, "Check", typeof(Button), typeof(LeaderboardCheckBtn));
 		}) + Shape("UI/UI_Badman", go =>
 		{
 			UIBadman ui = go.GetComponent<UIBadman>();
@@ -106,6 +113,10 @@ namespace Play
 			// The message kinds' icons.
 			go.GetComponent<ObjectCache>().objects = new[] { "system", "wanted", "defensed", "damaged", "destroyed", "steal", "selfWanted", "pet" }
 				.Select(n => (UnityEngine.Object)new Sprite { name = n }).ToArray();
+		}) + Shape("UI/UI_Wanted_Use", go =>
+		{
+			UIWantedUse ui = go.GetComponent<UIWantedUse>();
+			Placeholders.Child(ui.popup.transform, "Use", typeof(Button)).GetComponent<Button>().onClick.AddPersistentListener(new UnityAction(ui.OnUseClick));
 		}) + Shape("UI/UI_Wanted_Buy", go => SocialWith(go.GetComponent<UIWantedBuy>().payIcon.gameObject, typeof(Image))
 		) + Shape("UI/UI_WantedError", go =>
 		{

@@ -43,15 +43,18 @@ namespace Play
 			shield.SetActive(false);
 		});
 
-		// The main screen's panels: the coins on the left, the shields (won ones fly to the next) on the right.
 		// The splash a prize's landing shows.
 		static readonly int splash = Shape("Island/Splash", go => Placeholders.Child(go.transform, "wheel_splash"));
 
+		// The main screen's panels: the coins on the left, the shields (won ones fly to the next) on
+		// the right; its updateData message fills the coins and shows as many shields as the island has.
 		static readonly int main = Shape("UI/UI_Main", go =>
 		{
-			Placeholders.Child(go.transform, "Left/Money", typeof(Text), typeof(MainUIMoney));
+			UITextManager coins = Placeholders.Child(go.transform, "Left/Money", typeof(Text), typeof(MainUIMoney), typeof(UITextManager)).GetComponent<UITextManager>();
+			coins.attr = "money";
+			coins.languageAttr = "";
 			Placeholders.Child(go.transform, "Right/Shield", typeof(Image));
-			for (int i = 1; i <= 3; i++) Placeholders.Child(go.transform, "Right/Shield" + i, typeof(Image), typeof(Animator));
+			for (int i = 1; i <= 3; i++) Placeholders.Child(go.transform, "Right/Shield" + i, typeof(Image), typeof(Animator), typeof(UIImageManager)).GetComponent<UIImageManager>().attr = "dun" + i;
 		});
 
 		// The attack's parts: the cannon (its animations, the barrel's bone), the shell (a falling

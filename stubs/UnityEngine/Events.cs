@@ -22,9 +22,10 @@ namespace UnityEngine.Events
 		public int GetPersistentEventCount() { return persistent.Count; }
 		protected void Add(Delegate d) { runtime.Add(d); }
 		protected void Remove(Delegate d) { runtime.Remove(d); persistent.Remove(d); }
+		/// <summary>A persistent listener may take none of the event's arguments, as in Unity.</summary>
 		protected void Call(params object[] args)
 		{
-			foreach (Delegate d in persistent.Concat(runtime).ToArray()) d.DynamicInvoke(args);
+			foreach (Delegate d in persistent.Concat(runtime).ToArray()) d.DynamicInvoke(args.Take(d.Method.GetParameters().Length).ToArray());
 		}
 		public void AddPersistentListener(Delegate d) { persistent.Add(d); }
 

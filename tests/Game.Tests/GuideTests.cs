@@ -109,10 +109,9 @@ namespace Game.Tests
 			Swipe(Lean.SwipeDirection.Left);
 			UIIslandUpgrade build = Find<UIIslandUpgrade>();
 			Assert.Equal(build.transform.Find("Container/Button"), Pointed());
-			build.Toggle();
-			GameObject cell = Pointed().gameObject;
-			Assert.Equal(build.transform.Find("Container/Content/Images/3/1").gameObject, cell);
-			build.clickDelegate(new System.Collections.Hashtable { { "type", "upgradeEvt" }, { "targetName", cell.name }, { "target", cell } });
+			EngineHost.Click(tapped.gameObject);
+			Assert.Equal(build.transform.Find("Container/Content/Images/3/1"), Pointed());
+			EngineHost.Click(tapped.gameObject);
 			Swipe(Lean.SwipeDirection.Right);
 			// Energy, an attack, money, a shield, money, then the player is attacked and the shield holds.
 			Spin(3);
@@ -136,7 +135,7 @@ namespace Game.Tests
 			// At the end a guest is given free energy.
 			GuideFreeEnergy free = null;
 			Assert.True(Run(() => (free = Find<GuideFreeEnergy>()) != null, 900), "no free energy");
-			free.OnGetReward();
+			EngineHost.Click(free.transform.Find("Popup/Button").gameObject);
 			Assert.True(Run(() => Global.userData.guide == 0 && menu.interactable && buy.activeSelf && Global.wheelData.energy == 28, 300));
 
 			// The guide answered its own requests and reported each step; the last report carries its results.
@@ -171,7 +170,7 @@ namespace Game.Tests
 			Spin(14);
 			GuideFreeEnergy free = null;
 			Assert.True(Run(() => (free = Find<GuideFreeEnergy>()) != null, 900), "no free energy");
-			free.OnGetReward();
+			EngineHost.Click(free.transform.Find("Popup/Button").gameObject);
 			Assert.True(Run(() => Global.userData.guide == 0, 300));
 			lock (Server)
 			{
@@ -187,15 +186,18 @@ namespace Game.Tests
 		public void ReportsReachTheServerAsTheGameSendsThem()
 		{
 			if (Fresh()) return;
-			GameServer.Player p = StartPlaying();
-			UIShop.Show(2);
-			UIMap.Show();
+			GameServer.Player p = Begin();
+			Menu("Shop");
+			// The back key closes the shop and brings the menu back.
+			Assert.True(Run(() => Sent("report/unity").Length == 1 && !UIMenu.isMoving));
+			AndroidBtnBack.OnClick();
+			Menu("Map");
 			Assert.True(Run(() => Sent("report/unity").Length == 2));
 			lock (Server)
 			{
 				GameServer.Req[] unity = Server.Requests.Where(r => r.Path == "report/unity").ToArray();
 				Assert.Equal(new[] { "openPay", "usergold" }, unity.Select(r => r.Form["type"]));
-				Assert.Equal("3", unity[0].Form["_Tab"]);
+				Assert.Equal("2", unity[0].Form["_Tab"]);
 				Assert.Equal("map", unity[1].Form["subType"]);
 				Assert.All(unity, r => Assert.Equal(p.Uid.ToString(), r.Form["_uid"]));
 				GameServer.Req login = Server.Requests.Single(r => r.Path == "report/info");

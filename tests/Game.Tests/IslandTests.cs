@@ -1,5 +1,4 @@
 using System;
-using System.Collections;
 using System.IO;
 using System.Linq;
 using UnityEngine;
@@ -11,23 +10,33 @@ namespace Game.Tests
 	/// <summary>Job 6: build, upgrade and repair the island's buildings; find the next island.</summary>
 	public class IslandTests : World
 	{
-		// A click on a level's picture in the build panel (building_level).
+		// A click on a level's picture in the build panel (building_level), opening the panel with
+		// its head button where a purchase has closed it.
 		static void ClickLevel(int building, int level)
 		{
 			UIIslandUpgrade panel = Find<UIIslandUpgrade>();
 			GameObject cell = panel.transform.Find("Container/Content/Images/" + building + "/" + level).gameObject;
-			panel.clickDelegate(new Hashtable { { "type", "upgradeEvt" }, { "targetName", cell.name }, { "target", cell } });
+			GameObject head = panel.transform.Find("Container/Button").gameObject;
+			Assert.True(EngineHost.RunUntil(() =>
+			{
+				if (!UIIslandUpgrade.isShow && head.activeInHierarchy) EngineHost.Click(head);
+				return cell.activeInHierarchy;
+			}, 300), "the build panel never opened");
+			EngineHost.Click(cell);
 		}
+
+		// The build panel's head button opens and closes it.
+		static void ToggleBuild() { EngineHost.Click(Find<UIIslandUpgrade>().transform.Find("Container/Button").gameObject); }
 
 		static string Price(int building, int level)
 		{
 			return Find<UIIslandUpgrade>().transform.Find("Container/Content/Prices/" + building + "/" + level).GetComponent<Text>().text;
 		}
 
-		// The player swipes to the island, where the build button works.
+		// The player goes to the island from the menu, where the build button works.
 		void ToIsland()
 		{
-			EventCenter.Invoke("Island");
+			Menu("Island");
 			Assert.True(Run(() => Global.camera.status == CameraStatus.Island));
 		}
 
@@ -37,7 +46,7 @@ namespace Game.Tests
 			if (Fresh()) return;
 			GameServer.Player p = StartPlaying(x => x.Money = 2000, quiet: true);
 			ToIsland();
-			Find<UIIslandUpgrade>().Toggle();
+			ToggleBuild();
 			Assert.True(Run(() => Price(1, 1) != ""));
 			Assert.Equal("500", Price(1, 1));
 			Assert.Equal("<color=#ff2a00>2,500</color>", Price(5, 1));
@@ -58,7 +67,7 @@ namespace Game.Tests
 			if (Fresh()) return;
 			GameServer.Player p = StartPlaying(x => { x.Money = 600; x.Payer = true; }, quiet: true);
 			ToIsland();
-			Find<UIIslandUpgrade>().Toggle();
+			ToggleBuild();
 			Assert.True(Run(() => Price(1, 1) != ""));
 			ClickLevel(2, 1);
 			Assert.True(UIQuickPayment.isActive);
@@ -98,13 +107,13 @@ namespace Game.Tests
 			if (Fresh()) return;
 			GameServer.Player p = StartPlaying(x => x.Levels = new[] { 5, 5, 5, 5, 4 }, quiet: true);
 			ToIsland();
-			Find<UIIslandUpgrade>().Toggle();
+			ToggleBuild();
 			Assert.True(Run(() => Price(5, 5) != ""));
 			ClickLevel(5, 5);
 			Assert.True(Run(() => Find<FindNewIslandPanel>()?.title1.text == "New island found!"));
 			Assert.Equal("Island 1", Find<FindNewIslandPanel>().title2.text);
 			// A finished island has nothing left to build.
-			Find<UIIslandUpgrade>().Toggle();
+			ToggleBuild();
 			Assert.False(UIIslandUpgrade.isShow);
 			EngineHost.Click(Find<FindNewIslandPanel>().confirmButton.gameObject);
 			Assert.True(Run(() => Global.islandData.islandId == 2 && Global.camera.status == CameraStatus.Play));

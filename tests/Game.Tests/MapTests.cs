@@ -56,7 +56,7 @@ namespace Game.Tests
 			UIMap map = Map(x => (p = x).Money = 30000);
 			Assert.Equal(1, Sent("cdn/config/gold.json").Length);
 			Assert.Equal(new[] { 10000, 20000, 30000, 40000, 50000 }, Enumerable.Range(0, 5).Select(l => map.configData.upDatas[0, l]));
-			UIMap.Show();
+			Menu("Map");
 			MapScroll scroll = Scroll(map);
 			// The first time, the map's guide scrolls to the first island and offers its miners' hut.
 			Assert.True(Run(() => scroll.xmj.gameObject.activeInHierarchy && scroll.xmj.transform.parent == scroll.content.GetChild(0)));
@@ -65,7 +65,7 @@ namespace Game.Tests
 			Assert.True(map.kgl.gameObject.activeInHierarchy);
 			Assert.Equal("Free", map.kgl.kuanggongs[0].comps[2].GetComponent<Text>().text);
 			Assert.Equal("20,000", map.kgl.kuanggongs[1].comps[2].GetComponent<Text>().text);
-			map.kgl.kuanggongs[0].OnPointerClick();
+			EngineHost.Click(map.kgl.kuanggongs[0].gameObject);
 			Assert.True(Run(() => map.datas[0].level == 1 && map.total == 1000));
 			Assert.Equal(KuanggongState.Own, map.kgl.kuanggongs[0].State);
 			Assert.Equal(KuanggongState.Show, map.kgl.kuanggongs[1].State);
@@ -78,7 +78,7 @@ namespace Game.Tests
 			Assert.True(Run(() => Global.userData.money == 75000));
 			lock (Server) Assert.Equal((75000L, 1), (p.Money, p.MineFirst));
 			Assert.True(Run(() => map.curGold < 100));
-			map.kgl.kuanggongs[1].OnPointerClick();
+			EngineHost.Click(map.kgl.kuanggongs[1].gameObject);
 			Assert.True(Run(() => map.datas[0].level == 2 && Global.userData.money == 55000));
 			lock (Server) Assert.Equal((2, 55000L, 52), (p.Mines[1], p.Money, p.Star));
 			Assert.Equal(3000, map.total);
@@ -92,7 +92,7 @@ namespace Game.Tests
 		{
 			if (Fresh()) return;
 			UIMap map = Map(x => { x.Money = 5000; x.Payer = true; x.Mines[1] = 1; x.MineFirst = 1; }, true);
-			UIMap.Show();
+			Menu("Map");
 			MapScroll scroll = Scroll(map);
 			// The map opens on the player's island.
 			var friends = typeof(MapScroll).GetField("friends", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
@@ -112,7 +112,7 @@ namespace Game.Tests
 			Assert.True(scroll.xmj.transform.Find("Levels/2").GetComponent<Image>().enabled);
 			Assert.False(scroll.xmj.transform.Find("Levels/222").GetComponent<Image>().enabled);
 			EngineHost.Click(scroll.xmj.transform.GetChild(0).gameObject);
-			map.kgl.kuanggongs[1].OnPointerClick();
+			EngineHost.Click(map.kgl.kuanggongs[1].gameObject);
 			Assert.True(UIQuickPayment.isActive);
 			// An empty purse is not collected.
 			EngineHost.Click(map.claim);
@@ -125,7 +125,7 @@ namespace Game.Tests
 		{
 			if (Fresh()) return;
 			UIMap map = Map(x => { x.Mines[1] = 1; x.MineFirst = 1; });
-			UIMap.Show();
+			Menu("Map");
 			MapScroll scroll = Scroll(map);
 			Assert.True(Run(() => scroll.here.transform.parent != scroll.transform));
 			Assert.False(scroll.checkSelfBtn.gameObject.activeSelf);

@@ -37,7 +37,7 @@ namespace Game.Tests
 				gift.Reward = 5000;
 				gift.Tili = 3;
 			}
-			UIMessage.Show();
+			Menu("News");
 			Assert.True(Run(() => All<UIMessageItem>().Length == 4));
 			Assert.Equal("Spin bomb: You got 5000 coins. [claim]", Rows()[0]);
 			long money = Global.userData.money;
@@ -46,7 +46,7 @@ namespace Game.Tests
 			Assert.True(Run(() => Global.userData.money == money + 5000 && Global.wheelData.energy == energy + 3));
 			lock (Server) Assert.True(p.Money == money + 5000 && p.Msgs.All(m => m.Type != 102));
 
-			UIMessage.Show();
+			Menu("News");
 			Assert.True(Run(() => Sent("msgcenter/get").Length == 3 && All<UIMessageItem>().Length == 3));
 			Assert.DoesNotContain(Rows(), r => r.EndsWith("[claim]"));
 			Assert.Equal(1, Sent("msgcenter/reward").Length);
@@ -66,9 +66,10 @@ namespace Game.Tests
 			UIMessageItem row = Find<UIMessageItem>();
 			Assert.Equal("Someone destroyed your house.", row.Msg.text);
 			row.OnWantedClick();
-			Assert.True(Run(() => Find<UIWantedUse>() != null && Find<UIWantedUse>().popup.visible));
-			Find<UIWantedUse>().OnUseClick();
-			Assert.True(Run(() => Global.userData.wantedCount == 1 && !row.WantedBg.activeSelf && row.NormalBg.activeSelf));
+			Assert.True(Run(() => Find<UIWantedUse>() != null && Find<UIWantedUse>().popup.visible && Find<UIWantedUse>().popup.gameObject.activeInHierarchy));
+			EngineHost.Click(Find<UIWantedUse>().popup.transform.Find("Use").gameObject);
+			// The centre has closed by the time the use popup shows.
+			Assert.True(Run(() => Global.userData.wantedCount == 1));
 			lock (Server) Assert.True(p.Tongjiling == 1 && Server.Bounties.Single().Dst == bots[0].Uid);
 		}
 

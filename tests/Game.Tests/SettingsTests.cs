@@ -18,18 +18,6 @@ namespace Game.Tests
 			return p;
 		}
 
-		/// <summary>The player opens the menu with its button and picks an item.</summary>
-		protected static void Menu(string item)
-		{
-			GameObject menu = GameObject.Find("UI_Menu");
-			Button open = menu.transform.Find("Foot/Button").GetComponent<Button>();
-			Assert.True(EngineHost.RunUntil(() => open.interactable && !UIMenu.isMoving, 300), "no menu button");
-			EngineHost.Click(open.gameObject);
-			GameObject pick = menu.transform.Find("Container/" + item).gameObject;
-			Assert.True(EngineHost.RunUntil(() => pick.activeInHierarchy && !UIMenu.isMoving, 300), "the menu never opened");
-			EngineHost.Click(pick);
-		}
-
 		/// <summary>The settings, opened from the menu.</summary>
 		protected SettingsPanel Settings()
 		{
@@ -65,9 +53,7 @@ namespace Game.Tests
 
 			// The slider at 0 mutes the sound but keeps its last level; the switch brings it back.
 			panel.soundSlider.value = 0.5f;
-			panel.OnSoundChange();
 			panel.soundSlider.value = 0;
-			panel.OnSoundChange();
 			Assert.True(panel.soundOff.activeSelf);
 			Assert.Equal(1, PlayerPrefs.GetInt("soundOff"));
 			Assert.Equal(0.5f, PlayerPrefs.GetFloat("sound"));
@@ -231,7 +217,7 @@ namespace Game.Tests
 			Assert.True(Run(() => heads.childCount == 24 && profile.transform.Find("Container").GetComponent<Popup>().visible));
 			Image head = profile.transform.Find("Container/Head").GetComponent<Image>();
 			Assert.Equal("head1", head.sprite.name);
-			profile.ShowEditHead();
+			EngineHost.Click(profile._EditButton.gameObject);
 			Assert.True(profile._EditHead.activeSelf);
 			EngineHost.Click(heads.Find("3/h").gameObject);
 			Assert.Equal("head3", head.sprite.name);

@@ -104,6 +104,19 @@ namespace Game.Tests
 			return player;
 		}
 
+		/// <summary>The player opens the menu with its button (unless the back key brought it back)
+		/// and picks an item.</summary>
+		protected static void Menu(string item)
+		{
+			GameObject menu = GameObject.Find("UI_Menu");
+			UnityEngine.UI.Button open = menu.transform.Find("Foot/Button").GetComponent<UnityEngine.UI.Button>();
+			Assert.True(EngineHost.RunUntil(() => (open.interactable || UIMenu.isShow) && !UIMenu.isMoving, 300), "no menu button");
+			if (!UIMenu.isShow) EngineHost.Click(open.gameObject);
+			GameObject pick = menu.transform.Find("Container/" + item).gameObject;
+			Assert.True(EngineHost.RunUntil(() => pick.activeInHierarchy && !UIMenu.isMoving, 300), "the menu never opened");
+			EngineHost.Click(pick);
+		}
+
 		/// <summary>The requests the server has had on this path, oldest first.</summary>
 		protected GameServer.Req[] Sent(string path)
 		{
