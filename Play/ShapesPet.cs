@@ -1,7 +1,9 @@
 // What the pet, daily bonus, online wheel, reward and activity prefabs hold beyond their scripts'
-// fields: children found by path and the components the scripts fetch. Blank placeholders only.
+// fields: children found by path, the components the scripts fetch and the buttons that call them.
+// Blank placeholders only.
 using System;
 using UnityEngine;
+using UnityEngine.Events;
 using UnityEngine.UI;
 
 namespace Play
@@ -15,6 +17,9 @@ namespace Play
 			foreach (Type t in types) if (go.GetComponent(t) == null) go.AddComponent(t);
 			return go;
 		}
+
+		/// <summary>The object (or a component's object) as a button whose click calls this.</summary>
+		static void PetButton(object o, UnityAction call) { PetWith(o, typeof(Button)).GetComponent<Button>().onClick.AddPersistentListener(call); }
 
 		static object PetField(object script, string name)
 		{
@@ -30,19 +35,31 @@ namespace Play
 			Placeholders.Child(ui.head.transform, "PaoPao", typeof(PetControl));
 		}) + Shape("UI/UI_PetQuickPayment", go =>
 		{
+			// The food offer: its buy button and its close.
+			UIPetQuickPayment ui = go.GetComponent<UIPetQuickPayment>();
 			Placeholders.Child(go.transform, "Container", typeof(Popup));
 			Placeholders.Child(go.transform, "Container/PayIcon", typeof(UpdatePayIcon));
+			PetButton(ui.btn, ui.Pay);
+			PetButton(Placeholders.Child(go.transform, "Container/Close"), ui.Hide);
 		}) + Shape("UI/UI_PetTip", go => PetWith(Placeholders.Child(go.transform, "Container", typeof(Popup)), typeof(Button))
 		) + Shape("Pet/Cat", go =>
 		{
-			// The cat: its animator and the bubbles over its head.
+			// The cat: its animator and the bubbles over its head (the first one is tapped).
 			PetWith(go, typeof(Animator));
 			UIPetBubble bubble = Placeholders.Child(go.transform, "Bubble", typeof(Canvas), typeof(UIPetBubble)).GetComponent<UIPetBubble>();
+			PetButton(bubble.bubbles[0], bubble.OnClick);
 			foreach (InteractionType t in new[] { InteractionType.fuMo, InteractionType.wanShua, InteractionType.shuiJiao })
 				Placeholders.Child(bubble.bubbles[0].transform, t.ToString());
-		}) + Shape("NewbieGuide/PetGuide", go => PetWith(go, typeof(Canvas))
+		}) + Shape("NewbieGuide/PetGuide", go =>
+		{
+			// The guide's hatch and confirm buttons.
+			PetGuide guide = go.GetComponent<PetGuide>();
+			PetWith(go, typeof(Canvas));
+			PetButton(guide.hatchButton, guide.OnHatch);
+			PetButton(guide.confirmButton, guide.OnConfirm);
+		})
 		// The pet guide slices the guide mask's hole image.
-		) + Shape("NewbieGuide/NewbieGuide", go => PetWith(go.GetComponent<NewbieGuide>().mask.clickArea, typeof(Image))
+		+ Shape("NewbieGuide/NewbieGuide", go => PetWith(go.GetComponent<NewbieGuide>().mask.clickArea, typeof(Image))
 		) + Shape("NewbieGuide/PetEgg", go =>
 		{
 			PetWith(go, typeof(Animator));
@@ -69,12 +86,18 @@ namespace Play
 		{
 			PetWith(go, typeof(Image));
 			Placeholders.Child(go.transform, "icon", typeof(Image));
-		}) + Shape("UI/UI_OnlineReward", go => PetPopups(go, "mask", "sp")
-		) + Shape("UI/UI_OnlineDes", go => PetPopups(go, "mask")
+		}) + Shape("UI/UI_OnlineReward", go =>
+		{
+			// The prize and its close.
+			PetPopups(go, "mask", "sp");
+			PetButton(Placeholders.Child(go.transform, "Container/Close"), go.GetComponent<UIOnlineReward>().Hide);
+		}) + Shape("UI/UI_OnlineDes", go => PetPopups(go, "mask")
 		) + Shape("UI/UI_PushReward", go =>
 		{
 			Placeholders.Child(go.transform, "Container", typeof(Popup));
 			Placeholders.Child(go.transform, "Container/Background/Text", typeof(Text));
+			// Its close: the gift's coins go to the counter once it is closed.
+			PetButton(Placeholders.Child(go.transform, "Container/Close"), go.GetComponent<UIPushReward>().Hide);
 		}) + Shape("UI/ActivityCenter", go =>
 		{
 			// The panel: its list of activity buttons and the button that spreads it.

@@ -1,7 +1,9 @@
 // What the shop's prefabs hold beyond their scripts' fields: the popups' containers, the product
 // list (a virtual list whose rows a vertical layout stacks), the rows' texts, the pay type button,
-// the first-pay offer's texts and countdown, the quick payment's texts, the card-code dialog's buttons.
+// the first-pay offer's texts, countdown and buttons, the quick payment's texts and buttons, the
+// card-code dialog's buttons.
 using UnityEngine;
+using UnityEngine.Events;
 using UnityEngine.UI;
 
 namespace Play
@@ -42,7 +44,11 @@ namespace Play
 		});
 		static readonly int quickPayment = Shape("UI/UI_QuickPayment", go =>
 		{
+			UIQuickPayment ui = go.GetComponent<UIQuickPayment>();
 			Placeholders.Child(go.transform, "Container", typeof(Popup));
+			// Its buy button and its close.
+			ShopButton(ui.btn.gameObject, ui.Buy);
+			ShopButton(Placeholders.Child(go.transform, "Container/Close"), ui.Hide);
 			foreach (string attr in new[] { "price", "moneyNum", "energyNum", "DisRate" })
 			{
 				Placeholders.Child(go.transform, "Container/" + attr, typeof(Text), typeof(UITextManager)).GetComponent<UITextManager>().attr = attr;
@@ -60,7 +66,13 @@ namespace Play
 			Placeholders.Child(go.transform, "Container/Body/BackGround/bluepayImg");
 			((RectTransform)go.transform.Find("Container/Body/BackGround/kuang/Goods")).sizeDelta = new Vector2(400, 60);
 			for (int i = 0; i < 6; i++) Placeholders.Child(go.transform, "Container/Body/BackGround/Naozhong/num" + i + "/Text", typeof(Text));
+			// The price is on its buy button; beside it, its close.
+			UIFirstPay ui = go.GetComponent<UIFirstPay>();
+			ShopButton(go.transform.Find("Container/Body/Button").gameObject, ui.BuyDelegate);
+			ShopButton(Placeholders.Child(go.transform, "Container/Body/Close"), ui.CloseDelegate);
 		});
+		/// <summary>The object as a button whose click calls this.</summary>
+		static void ShopButton(GameObject go, UnityAction call) { (go.GetComponent<Button>() ?? go.AddComponent<Button>()).onClick.AddPersistentListener(call); }
 		static readonly int verification = Shape("UI/UI_Verification", go =>
 		{
 			UIVerification ui = go.GetComponent<UIVerification>();

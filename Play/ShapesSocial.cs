@@ -1,9 +1,10 @@
 // What the friends, free spins, invite, ranking, bounty and message prefabs hold beyond their
 // scripts' fields: children found by path, the popups, the virtual lists' scroll views, the
-// components the scripts fetch.
+// components the scripts fetch, the connect reward's claim button.
 using System;
 using System.Linq;
 using UnityEngine;
+using UnityEngine.Events;
 using UnityEngine.UI;
 
 namespace Play
@@ -65,8 +66,12 @@ namespace Play
 			Placeholders.Child(go.transform, "Container", typeof(Popup));
 			SocialList(ui.virtualList, 600, 120);
 		}) + Shape("UI/UI_ActivityInviteItem", go => Placeholders.Child(go.GetComponent<InviteActivityItem>().btn.transform, "Button", typeof(Button))
-		) + Shape("UI/ConnectFBReward", go => Placeholders.Child(go.transform, "Container", typeof(Popup))
-		) + Shape("UI/ExceedFriend", go =>
+		) + Shape("UI/ConnectFBReward", go =>
+		{
+			// The reward's popup and its claim button.
+			Placeholders.Child(go.transform, "Container", typeof(Popup));
+			Placeholders.Child(go.transform, "Container/Claim", typeof(Button)).GetComponent<Button>().onClick.AddPersistentListener(new UnityAction(go.GetComponent<ConnectFBReward>().OnGetReward));
+		}) + Shape("UI/ExceedFriend", go =>
 		{
 			Placeholders.Child(go.transform, "Container", typeof(Popup));
 			Placeholders.Child(go.transform, "Mask", typeof(Image));

@@ -35,7 +35,7 @@ namespace Game.Tests
 			Assert.Equal(30000, p.Money);
 			Assert.DoesNotContain(p.Msgs, m => m.Type == 102);
 			Assert.Equal(10000, Global.userData.money);
-			gift.Hide();
+			EngineHost.Click(gift.transform.Find("Container/Close").gameObject);
 			Transform coins = null;
 			Assert.True(Run(() => (coins = Global.camera.transform.Find("RewardMoney(Clone)")) != null && coins.gameObject.activeSelf, 300), "no coins shown");
 			Assert.True(Run(() => !Mogo.Util.LoginTaskQueue.running, 900));
@@ -112,7 +112,7 @@ namespace Game.Tests
 			Assert.True(Run(() => Shown(reward = Find<UIOnlineReward>()), 1500), "no prize shown");
 			Assert.Equal(1, p.OnlineLeft);
 			Assert.StartsWith("X ", reward.GetComponentsInChildren<Text>().First(t => t.name == "num").text);
-			reward.Hide();
+			EngineHost.Click(reward.transform.Find("Container/Close").gameObject);
 			// Closed: the prize is applied, and the wheel shows again with one spin.
 			Assert.True(Run(() => Shown(ui), 100));
 			Assert.Equal(p.Money, Global.userData.money);
@@ -158,7 +158,7 @@ namespace Game.Tests
 			UIOnlineReward reward = null;
 			Assert.True(Run(() => Shown(reward = Find<UIOnlineReward>()), 1500), "no prize shown");
 			Assert.False(Shown(ui));
-			reward.Hide();
+			EngineHost.Click(reward.transform.Find("Container/Close").gameObject);
 			Assert.True(Run(() => Global.userData.money == p.Money && Global.wheelData.energy == p.Tili, 600), "the prize never came");
 			// None left: the wheel's button is off.
 			UIOnline.Show();

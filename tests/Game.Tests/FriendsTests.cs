@@ -131,7 +131,7 @@ namespace Game.Tests
 			Assert.True(Run(() => Find<ConnectFBReward>() != null && Find<ConnectFBReward>().GetComponentInChildren<Popup>().visible));
 			Assert.Equal(1, Sent("game/bind").Length);
 			long money = Global.userData.money;
-			Find<ConnectFBReward>().OnGetReward();
+			EngineHost.Click(Find<ConnectFBReward>().transform.Find("Container/Claim").gameObject);
 			Assert.True(Run(() => Find<ConnectFBReward>() == null && Global.userData.money == money + GameServer.Server.FbReward));
 			lock (Server) Assert.True(p.FbConnect == 2 && p.Money == money + GameServer.Server.FbReward);
 			Assert.False(Global.isGuest);

@@ -16,7 +16,7 @@ namespace Game.Tests
 			GameServer.Player p = StartPlaying(setup);
 			UIPushReward gift = null;
 			Assert.True(Run(() => (gift = Find<UIPushReward>()) != null && gift.transform.Find("Container").gameObject.activeSelf, 600), "no welcome gift");
-			gift.Hide();
+			EngineHost.Click(gift.transform.Find("Container/Close").gameObject);
 			Assert.True(Run(() => !Mogo.Util.LoginTaskQueue.running && !Global.isPopup, 900), "the login's queue never ends");
 			return p;
 		}
@@ -73,12 +73,12 @@ namespace Game.Tests
 			Arrive();
 			PetGuide guide = Find<PetGuide>();
 			Assert.True(Run(() => guide.hatchButton.activeSelf, 1000), "no hatch button");
-			guide.OnHatch();
+			EngineHost.Click(guide.hatchButton);
 			Assert.True(Run(() => guide.description.activeSelf, 1000), "the pet never hatched");
 			Assert.Single(p.Pets);
-			guide.OnConfirm();
+			EngineHost.Click(guide.confirmButton);
 			Assert.True(Run(() => guide.interact.activeSelf && UIPetBubble.isShow, 1000), "no bubble to pet");
-			Find<UIPetBubble>().OnClick();
+			EngineHost.Click(Find<UIPetBubble>().bubbles[0]);
 			UIPet ui = Find<UIPet>();
 			Assert.True(Run(() => guide.feed.activeSelf, 1000), "no feeding step");
 			EngineHost.Click(ui.btnFeed.gameObject);
@@ -125,6 +125,8 @@ namespace Game.Tests
 			Assert.Equal("$0.99", quick.price.text);
 			Assert.Empty(Sent("petSmash/feed"));
 			Assert.Equal(10, p.Pet.Tili);
+			EngineHost.Click(quick.transform.Find("Container/Close").gameObject);
+			Assert.True(Run(() => !quick.transform.Find("Container").GetComponent<Popup>().visible && !quick.mask.activeSelf, 100), "the food offer never closed");
 		}
 
 		[Fact]

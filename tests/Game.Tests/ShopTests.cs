@@ -138,13 +138,18 @@ namespace Game.Tests
 			Assert.Equal("$0.99", price.text);
 			// 30 spins, the player's habit, with the quick payment's 50% bonus.
 			Assert.Equal("+45", quick.transform.Find("Container/energyNum").GetComponent<Text>().text);
-			quick.Buy();
+			EngineHost.Click(quick.btn.gameObject);
 			Assert.False(quick.btn.interactable);
 			Assert.True(Run(() => quick.btn.interactable, 300));
 			Assert.Equal(0, GameLoading.activeTimes);
+			// Closed and offered again.
+			EngineHost.Click(quick.transform.Find("Container/Close").gameObject);
+			Assert.True(Run(() => !UIQuickPayment.isActive && !Global.isPopup, 100));
+			ShortCutManager.Show(ShopType.Energy);
+			Assert.True(Run(() => quick.btn.interactable && price.text != "", 300));
 
 			Ixnelix.IxnelixPayment.NextPurchasePaid = true;
-			quick.Buy();
+			EngineHost.Click(quick.btn.gameObject);
 			PayWhenAsked();
 			Assert.True(Run(() => !UIQuickPayment.isActive, 300));
 			Assert.Equal(tili + 45, player.Tili);
@@ -172,9 +177,14 @@ namespace Game.Tests
 			Assert.Equal("$0.99", price.text);
 			Assert.Equal("100,000", offer.transform.Find("Container/Body/BackGround/kuang/Goods/GoldNum").GetComponent<Text>().text);
 			Assert.Equal("50", offer.transform.Find("Container/Body/BackGround/kuang/Goods/SpinNum").GetComponent<Text>().text);
+			// Closed and offered again.
+			EngineHost.Click(offer.transform.Find("Container/Body/Close").gameObject);
+			Assert.True(Run(() => !UIFirstPay.popUp.visible && !Global.isPopup, 100));
+			ShortCutManager.Show(ShopType.Money);
+			Assert.True(Run(() => UIFirstPay.popUp.visible, 100));
 
 			Ixnelix.IxnelixPayment.NextPurchasePaid = true;
-			offer.BuyDelegate();
+			EngineHost.Click(offer.transform.Find("Container/Body/Button").gameObject);
 			PayWhenAsked();
 			Assert.Equal("firstPay_build", Order().Src);
 			Assert.True(Run(() => UIFirstPay.isTimeOut, 300));
@@ -201,7 +211,7 @@ namespace Game.Tests
 			Assert.True(Run(() => quick.price.text != "", 300));
 			Assert.Equal("$0.99", quick.price.text);
 			Ixnelix.IxnelixPayment.NextPurchasePaid = true;
-			quick.Pay();
+			EngineHost.Click(quick.btn.gameObject);
 			PayWhenAsked();
 			Assert.Equal("feed1", Order().Pid);
 			Assert.True(Run(() => Pet.curFoodNum == 10, 600));

@@ -25,7 +25,7 @@ namespace Game.Tests
 			// LoginTaskQueue claims the waiting gift (reward/action) and shows it once the game is on.
 			Assert.True(Run(() => Find<UIPushReward>() != null && Find<UIPushReward>().transform.Find("Container").gameObject.activeSelf));
 			Assert.Equal("Welcome back! You got 10 spins and 20,000 coins.", Find<UIPushReward>().transform.Find("Container/Background/Text").GetComponent<Text>().text);
-			Find<UIPushReward>().Hide();
+			EngineHost.Click(Find<UIPushReward>().transform.Find("Container/Close").gameObject);
 			Assert.True(Run(() => Global.userData.money == 30000));
 			Assert.Equal(30000, player.Money);
 			Assert.Single(Sent("reward/action"));
