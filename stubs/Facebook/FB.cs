@@ -1,7 +1,9 @@
 // Stands in for the Facebook SDK (FB, AccessToken, the results): sign-in for one local player made on this machine; nothing is sent.
+// As the SDK, it answers logins, shares, app requests and Graph requests on a later frame.
 using System;
 using System.Collections.Generic;
 using System.IO;
+using BestHTTP;
 using LitJson;
 using UnityEngine;
 
@@ -70,7 +72,7 @@ namespace Facebook.Unity
 			{
 				NextLoginCancelled = false;
 				answer["cancelled"] = true;
-				callback(new Result(answer, null, true));
+				Later(() => callback(new Result(answer, null, true)));
 				return;
 			}
 			string path = Path.Combine(Application.persistentDataPath, "facebook_user");
@@ -80,11 +82,14 @@ namespace Facebook.Unity
 				id = random.Next(100000, 1000000).ToString() + random.Next(100000000, 1000000000).ToString();
 				File.WriteAllText(path, id);
 			}
-			AccessToken.CurrentAccessToken = new AccessToken(Guid.NewGuid().ToString("N"), id);
 			answer["user_id"] = id;
-			answer["access_token"] = AccessToken.CurrentAccessToken.TokenString;
+			answer["access_token"] = Guid.NewGuid().ToString("N");
 			answer["permissions"] = string.Join(",", permissions);
-			callback(new Result(answer, null, false));
+			Later(() =>
+			{
+				AccessToken.CurrentAccessToken = new AccessToken((string)answer["access_token"], id);
+				callback(new Result(answer, null, false));
+			});
 		}
 
 		public static void LogOut ()
@@ -93,7 +98,8 @@ namespace Facebook.Unity
 		}
 
 		/// <summary>
-		/// Answers the player's own profile and an empty list for anything asked about friends.
+		/// Answers the player's own profile, and for anything asked about friends the player's friends:
+		/// the file facebook_friends beside facebook_user, one friend a line, id then name.
 		/// </summary>
 		public static void API (string query, HttpMethod method, FacebookDelegate<IGraphResult> callback)
 		{
@@ -105,7 +111,17 @@ namespace Facebook.Unity
 			}
 			else if (query.Contains("friends"))
 			{
-				answer["data"] = new List<object>();
+				string path = Path.Combine(Application.persistentDataPath, "facebook_friends");
+				List<object> friends = new List<object>();
+				foreach (string line in File.Exists(path) ? File.ReadAllLines(path) : new string[0])
+				{
+					string[] f = line.Trim().Split(new[] { ' ', '\t' }, 2);
+					if (f[0].Length > 0)
+					{
+						friends.Add(new Dictionary<string, object> { { "id", f[0] }, { "name", f.Length > 1 ? f[1].Trim() : string.Empty } });
+					}
+				}
+				answer["data"] = friends;
 			}
 			else if (query == "/me" || query.StartsWith("/me?"))
 			{
@@ -118,7 +134,7 @@ namespace Facebook.Unity
 			{
 				error = "Unknown path: " + query;
 			}
-			callback(new Result(answer, error, false));
+			Later(() => callback(new Result(answer, error, false)));
 		}
 
 		public static void FeedShare (string toId, Uri link, string linkName, string linkCaption, string linkDescription, Uri picture, string mediaSource, FacebookDelegate<IShareResult> callback)
@@ -128,7 +144,8 @@ namespace Facebook.Unity
 			{
 				answer["post_id"] = AccessToken.CurrentAccessToken.UserId + "_" + random.Next(100000000, 1000000000);
 			}
-			callback(new Result(answer, IsLoggedIn ? null : "Not logged in.", false));
+			string error = IsLoggedIn ? null : "Not logged in.";
+			Later(() => callback(new Result(answer, error, false)));
 		}
 
 		public static void AppRequest (string message, IEnumerable<string> to, IEnumerable<object> filters, IEnumerable<string> excludeIds, int? maxRecipients, string data, string title, FacebookDelegate<IAppRequestResult> callback)
@@ -139,12 +156,23 @@ namespace Facebook.Unity
 				answer["request"] = random.Next(100000000, 1000000000).ToString() + random.Next(100000, 1000000);
 				answer["to"] = new List<string>(to);
 			}
-			callback(new Result(answer, IsLoggedIn ? null : "Not logged in.", false));
+			string error = IsLoggedIn ? null : "Not logged in.";
+			Later(() => callback(new Result(answer, error, false)));
+		}
+
+		/// <summary>
+		/// The answer runs on a later frame, after the call has returned.
+		/// </summary>
+		static void Later (Action answer)
+		{
+			PlayerLoopQueue.Ensure();
+			PlayerLoopQueue.Post(answer);
 		}
 	}
 
 	/// <summary>
-	/// One result type for every call; RawResult is the dictionary written as JSON.
+	/// One result type for every call; RawResult is the dictionary written as JSON, an error in it as
+	/// the service writes one ({"error":{"message":...}}).
 	/// </summary>
 	internal class Result : ILoginResult, IGraphResult, IShareResult, IAppRequestResult
 	{
@@ -155,10 +183,14 @@ namespace Facebook.Unity
 
 		public Result (Dictionary<string, object> answer, string error, bool cancelled)
 		{
+			if (error != null)
+			{
+				answer["error"] = new Dictionary<string, object> { { "message", error } };
+			}
 			ResultDictionary = answer;
 			Error = error;
 			Cancelled = cancelled;
-			RawResult = error == null ? JsonMapper.ToJson(answer) : "{\"error\":" + JsonMapper.ToJson(error) + "}";
+			RawResult = JsonMapper.ToJson(answer);
 		}
 
 		public AccessToken AccessToken

@@ -58,7 +58,11 @@ namespace GameServer
 			});
 			// Energy grows by Recover every RegenSeconds up to MaxTili (applied on every request).
 			Route("zhuanpan/exchange", r => Ok("data", D("tili", r.P.Tili, "time", NextRegen(r.P))));
-			Route("userplanet/get", r => Merge(Island(Get(r.Int("puid")) ?? r.P, r.Base), "ret", 0));
+			Route("userplanet/get", r =>
+			{
+				Player t = Get(r.Int("puid"));
+				return t == null ? Fail(-1) : Merge(Island(t, r.Base), "ret", 0);
+			});
 			Route("userplanet/buy", r =>
 			{
 				Player p = r.P;

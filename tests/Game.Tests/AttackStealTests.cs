@@ -142,7 +142,7 @@ namespace Game.Tests
 			{
 				// Ann and Dee have damaged the player's island; the player has a bounty out on Bob.
 				foes = Server.Players.Values.Where(o => o.Name == "Ann" || o.Name == "Dee").ToArray();
-				foreach (GameServer.Player foe in foes) Server.AddMsg(x, 3, foe);
+				foreach (GameServer.Player foe in foes) Server.AddMsg(x, 3, foe).BuildingId = 1;
 				bob = Server.Players.Values.Single(o => o.Name == "Bob");
 				Server.Bounties.Add(new GameServer.Bounty { Src = x.Uid, Dst = bob.Uid, Time = Server.Now });
 			});

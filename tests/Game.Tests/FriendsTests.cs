@@ -141,17 +141,13 @@ namespace Game.Tests
 		public void InvitingFriendsSendsOneAppRequestAndEarnsTheDailyReward()
 		{
 			if (Fresh()) return;
-			GameServer.Player p = StartFacebook(q =>
-			{
-				// The invitable friends the Facebook service gave on an earlier start today, as the game keeps them.
-				string k = "User.Invite" + q.Uid + ".";
-				PlayerPrefs.SetString(k + "page.0", "{\"data\":[{\"id\":\"f1\",\"name\":\"Fay\"},{\"id\":\"f2\",\"name\":\"Gus\"}]}");
-				PlayerPrefs.SetInt(k + "totalPages", 1);
-				PlayerPrefs.SetString(k + "date", DateTime.Now.ToString("yyyyMMdd"));
-			});
+			// The player's Facebook friends, as the Facebook stand-in reads them.
+			File.WriteAllText(Path.Combine(Data, "facebook_friends"), "f1 Fay\nf2 Gus Lee\n");
+			GameServer.Player p = StartFacebook();
 			UIFriends.Show(null, false);
 			UIFriends ui = Find<UIFriends>();
 			Assert.True(Run(() => ui._friendInvite.activeInHierarchy && ui.virtualList.itemCount == 2 && UIFriends.canInviteFriends));
+			Assert.Equal("Gus Lee", (string)((LitJson.JsonData)UIFriends.currentFriends[1])["name"]);
 			Assert.True(UIFriends.friendsSelectedList.Cast<bool>().All(x => x));
 
 			ui.Invite();

@@ -152,6 +152,10 @@ namespace Game.Tests
 			Assert.Equal((bot.Island, bot.Name), (island.data.islandId, island.data.nick));
 			Assert.Equal(bot.Levels, island.data.buildings);
 			lock (Server) Assert.Equal(bot.Uid.ToString(), Server.Requests.Single(r => r.Path == "userplanet/get").Form["puid"]);
+			// An island the server doesn't know is refused: the player is told and none shows.
+			EventCenter.Invoke("ToFriendIsland", 999999);
+			Assert.True(Run(() => Tip() == Language.GetText("Common.badNetworks") && !island.visible));
+			Assert.NotEqual(999999, island.data?.uid);
 		}
 	}
 }

@@ -82,6 +82,7 @@ namespace Game.Tests
 			}
 			Find<UIWantedShare>().OnShareClick();
 			Assert.True(Run(() => !Find<UIWantedShare>().popup.visible));
+			Assert.Equal(0, GameLoading.activeTimes);
 
 			UIBadman.Show(0);
 			Assert.True(Run(() => ui.lists[0].GetComponentsInChildren<BadmanListItem>().Any(r => r.text.text == "Bounty set")));
@@ -160,9 +161,9 @@ namespace Game.Tests
 			StartFacebook(q =>
 			{
 				q.FireTarget = bots[4].Uid;
-				Server.AddMsg(bots[3], 3, bots[1]);
-				Server.AddMsg(q, 3, bots[2]);
-				Server.AddMsg(q, 4, bots[2]);
+				Server.AddMsg(bots[3], 3, bots[1]).BuildingId = 1;
+				Server.AddMsg(q, 3, bots[2]).BuildingId = 1;
+				Server.AddMsg(q, 4, bots[2]).BuildingId = 1;
 			});
 			AttackTargetPanel panel = null;
 			Assert.True(Run(() => (panel = Find<AttackTargetPanel>()) != null && panel.popup.visible && Global.camera.status == CameraStatus.Attack));

@@ -64,6 +64,8 @@ namespace Game.Tests
 			Assert.Equal("login3:" + form["openid"], Server.Players[Global.userData.uid].Key);
 			Assert.NotEmpty(Sent("tencentPay/list"));
 			Assert.Equal(3, PlayerPrefs.GetInt("AutoLoginType"));
+			// Facebook has no sign-in on this build: its error answer leaves the friends screen none.
+			Assert.True(Run(() => UIFriends.currentFriends != null && UIFriends.currentFriends.Count == 0));
 		}
 
 		[Fact]
