@@ -76,7 +76,7 @@ namespace UnityEngine
 	{
 		public Font() { }
 		public Font(string name) { this.name = name; }
-		public Material material = new Material();
+		public Material material = new Material { mainTexture = new Texture2D(256, 256) };
 		public int fontSize = 14;
 		public void RequestCharactersInTexture(string characters, int size = 0, FontStyle style = FontStyle.Normal) { }
 		// No glyphs here: every character advances half the font size.

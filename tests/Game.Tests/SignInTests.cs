@@ -51,7 +51,7 @@ namespace Game.Tests
 			if (Fresh()) return;
 			YSDK.YSDKApi.NextLoginCancelled = true;
 			Start("wx");
-			Assert.True(Run(() => Tip() == Language.GetText("Tencent.WXLoginCanceled")));
+			Assert.True(Run(() => Tip() == "您已取消登录微信。"));
 			TencentButtons buttons = Find<TencentButtons>();
 			Assert.True(buttons.QQButton.gameObject.activeInHierarchy);
 			Assert.Empty(Sent("game/login"));
