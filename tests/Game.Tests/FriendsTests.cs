@@ -63,9 +63,9 @@ namespace Game.Tests
 			GameServer.Player[] bots = Bots;
 			GameServer.Player p = StartFacebook(q => { q.Tili = 10; q.SpinFrom.Add(bots[0].Uid); q.SpinFrom.Add(bots[1].Uid); });
 			Assert.True(Run(() => UIFreeSpins.getNum == 3));
-			UIFreeSpins.Show();
-			UIFreeSpins ui = Find<UIFreeSpins>();
+			Menu("FreeSpins");
 			Assert.True(Run(() => All<UIFreeSpinsItem>().Length == 5 && Find<UIFreeSpinsBoom>() != null));
+			UIFreeSpins ui = Find<UIFreeSpins>();
 			Assert.True(Row("Ann").Get.gameObject.activeSelf && Row("Bob").Get.gameObject.activeSelf && Row("Cid").Send.gameObject.activeSelf);
 
 			// Collect all: the two friends' spins and the daily bomb.
@@ -97,9 +97,9 @@ namespace Game.Tests
 				q.SpinFrom.Add(bots[0].Uid);
 				q.SpinFrom.Add(bots[1].Uid);
 			});
-			UIFreeSpins.Show();
-			UIFreeSpins ui = Find<UIFreeSpins>();
+			Menu("FreeSpins");
 			Assert.True(Run(() => All<UIFreeSpinsItem>().Length == 5));
+			UIFreeSpins ui = Find<UIFreeSpins>();
 			// One more is all today allows: the server takes one, the panel says it is the most.
 			EngineHost.Click(ui.getAll.gameObject);
 			Assert.True(Run(() => Global.wheelData.energy == 50 && Tipped("UI.FreeSpins.Max")));
@@ -121,13 +121,13 @@ namespace Game.Tests
 		{
 			if (Fresh()) return;
 			GameServer.Player p = StartPlaying();
-			UIFreeSpins.Show();
+			Menu("FreeSpins");
 			UIFriends friends = Find<UIFriends>();
 			Assert.True(Run(() => friends._connectFB.activeInHierarchy && friends._head.TitleFb.activeSelf));
 			Assert.Equal(Language.GetArray("UI.friends.connectFB").Length + 2, friends._connectFB.GetComponent<UIGroupAppear>().items.Length);
 
 			// Connect: the account is bound, the game signs in again with Facebook and offers the reward.
-			friends._connectFB.GetComponent<UIConnectFB>().FBLogin();
+			EngineHost.Click(friends._connectFB.transform.Find("Button").gameObject);
 			Assert.True(Run(() => Find<ConnectFBReward>() != null && Find<ConnectFBReward>().GetComponentInChildren<Popup>().visible));
 			Assert.Equal(1, Sent("game/bind").Length);
 			long money = Global.userData.money;
@@ -144,7 +144,7 @@ namespace Game.Tests
 			// The player's Facebook friends, as the Facebook stand-in reads them.
 			File.WriteAllText(Path.Combine(Data, "facebook_friends"), "f1 Fay\nf2 Gus Lee\n");
 			GameServer.Player p = StartFacebook();
-			UIFriends.Show(null, false);
+			Menu("Invite");
 			UIFriends ui = Find<UIFriends>();
 			Assert.True(Run(() => ui._friendInvite.activeInHierarchy && ui.virtualList.itemCount == 2 && UIFriends.canInviteFriends));
 			Assert.Equal("Gus Lee", (string)((LitJson.JsonData)UIFriends.currentFriends[1])["name"]);
@@ -160,7 +160,7 @@ namespace Game.Tests
 			Assert.True(Run(() => Global.wheelData.energy == energy + 10 && !ui._getReward.activeInHierarchy));
 			Assert.False(UIFriends.canInviteFriends);
 			// Today's reward is taken: the friends screen says all are invited.
-			UIFriends.Show(null, false);
+			Menu("Invite");
 			Assert.True(Run(() => ui._friendInvitedAll.activeInHierarchy));
 		}
 
@@ -182,7 +182,7 @@ namespace Game.Tests
 			lock (Server) Assert.Equal(new[] { 1 }, p.InviteSteps);
 
 			// The message centre has the friend's join, whose reward is claimed once.
-			UIMessage.Show();
+			Menu("News");
 			Assert.True(Run(() => All<UIMessageItem>().Any(r => r.RbgBtn.activeSelf)));
 			UIMessageItem joined = All<UIMessageItem>().Single(r => r.RbgBtn.activeSelf);
 			Assert.Equal("Fay", joined.Name.text);
@@ -199,16 +199,11 @@ namespace Game.Tests
 		{
 			if (Fresh()) return;
 			GameServer.Player p = StartFacebook(q => { q.Money = 100000; q.Levels = new[] { 5, 5, 5, 0, 0 }; });
-			EventCenter.Invoke("Island");
-			Assert.True(Run(() => Global.camera.status == CameraStatus.Island));
-			UIIslandUpgrade build = Find<UIIslandUpgrade>();
-			build.Toggle();
-			Assert.True(Run(() => UIIslandUpgrade.isShow && build.transform.Find("Container/Content/Images/4/1") != null));
-			GameObject cell = build.transform.Find("Container/Content/Images/4/1").gameObject;
-			build.clickDelegate(new System.Collections.Hashtable { { "type", "upgradeEvt" }, { "targetName", cell.name }, { "target", cell } });
+			Menu("Build");
+			GameObject cell = Find<UIIslandUpgrade>().transform.Find("Container/Content/Images/4/1").gameObject;
+			Assert.True(Run(() => cell.activeInHierarchy));
+			EngineHost.Click(cell);
 			Assert.True(Run(() => Global.userData.stars == 16));
-			// The player closes the panel (a tap while it still moves does nothing).
-			Assert.True(Run(() => { if (UIIslandUpgrade.isShow) build.Toggle(); return !UIIslandUpgrade.isShow; }));
 			// 15 stars to 16 passes Ann and Dee (15 each); the player's row comes last.
 			Assert.True(Run(() => Find<ExceedFriend>() != null && Find<ExceedFriend>().popUp.visible));
 			Transform c = Find<ExceedFriend>().transform.Find("Container");

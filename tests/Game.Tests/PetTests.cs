@@ -50,7 +50,7 @@ namespace Game.Tests
 		/// <summary>To the island, then a tap on the pet (the ray's hit reaches PetTrigger's camera move): the pet view.</summary>
 		UIPet OpenPet()
 		{
-			EventCenter.Invoke("Island");
+			Menu("Island");
 			Arrive();
 			Run(() => false, 5);
 			Find<PetTrigger>().StartCoroutine(Global.camera.Play(CameraStatus.Pet, 0F));

@@ -20,11 +20,17 @@ namespace Game.Tests
 			if (Fresh()) return;
 			lock (Server) Server.NewPlayer("guest:other", "Guy").Levels = new[] { 5, 5, 5, 5, 0 };
 			StartFacebook(q => q.Levels = new[] { 1, 1, 1, 0, 0 });
-			LeaderboardPanel.Show(0);
+			Menu("Leaderboards");
 			LeaderboardPanel ui = Find<LeaderboardPanel>();
 			Assert.True(Run(() => Rows(ui.lists[0]).Length == 7));
 			Assert.Equal(new[] { "1 Cid 65", "2 Bob 40", "3 Eve 40", "4 Guy 20", "5 Ann 15", "6 Dee 15", "7 Tester 3" }, Rows(ui.lists[0]));
 			Assert.Equal("7", ui.transform.Find("Self/Rank").GetComponent<Text>().text);
+
+			// A row's button visits that player's island; the panel stays up without its list.
+			int cid = Bots.Single(b => b.Name == "Cid").Uid;
+			EngineHost.Click(ui.lists[0].GetComponentsInChildren<LeaderboardListItem>()[0].transform.Find("Check").gameObject);
+			Assert.True(Run(() => Global.camera.status == CameraStatus.FriendIsland && Find<FriendIsland>().GetComponent<Island>().data?.uid == cid));
+			Assert.Equal(cid.ToString(), Form("userplanet/get")["puid"]);
 
 			// Friends: the other Facebook players, then the invite row.
 			EngineHost.Click(ui.tabGroup.buttons[1].gameObject);
@@ -40,9 +46,10 @@ namespace Game.Tests
 		public void AGuestsFriendsTabAsksToConnect()
 		{
 			if (Fresh()) return;
-			StartPlaying();
-			LeaderboardPanel.Show(1);
+			StartPlaying(quiet: true);
+			Menu("Leaderboards");
 			LeaderboardPanel ui = Find<LeaderboardPanel>();
+			EngineHost.Click(ui.tabGroup.buttons[1].gameObject);
 			Assert.True(Run(() => ui.connectFBPanel.activeInHierarchy));
 			Assert.False(ui.scrollRects[1].gameObject.activeSelf);
 		}
@@ -59,7 +66,12 @@ namespace Game.Tests
 				Server.AddMsg(q, 5, bots[1]).Money = 1234;
 				q.Tongjiling = 1;
 			});
-			UIBadman.Show(0);
+			// The messages open the centre after sign-in; the back key closes it.
+			Popup centre = null;
+			Assert.True(Run(() => (centre = Find<UIMessage>()?.GetComponentInChildren<Popup>()) != null && centre.visible && Find<UIMessageItem>() != null));
+			AndroidBtnBack.OnClick();
+			Assert.True(Run(() => !centre.gameObject.activeInHierarchy));
+			Menu("BadGuys");
 			UIBadman ui = Find<UIBadman>();
 			Assert.True(Run(() => ui.lists[0].GetComponentsInChildren<BadmanListItem>().Length == 2));
 			Assert.Equal(new[] { "Ann 2 Put a bounty", "Bob 1 Put a bounty" }, ui.lists[0].GetComponentsInChildren<BadmanListItem>().Select(r => r.nick.text + " " + r.attack.text + " " + r.text.text));
@@ -67,9 +79,9 @@ namespace Game.Tests
 
 			// The token is used on Ann, then the player is asked to share the bounty.
 			ui.lists[0].GetComponentsInChildren<BadmanListItem>()[0].OnWantedClick();
-			Assert.True(Run(() => Find<UIWantedUse>() != null && Find<UIWantedUse>().popup.visible));
+			Assert.True(Run(() => Find<UIWantedUse>() != null && Find<UIWantedUse>().popup.visible && Find<UIWantedUse>().popup.gameObject.activeInHierarchy));
 			Assert.Equal("Put a bounty on Ann?", Find<UIWantedUse>().text.text);
-			Find<UIWantedUse>().OnUseClick();
+			EngineHost.Click(Find<UIWantedUse>().popup.transform.Find("Use").gameObject);
 			Assert.True(Run(() => Find<UIWantedShare>() != null && Find<UIWantedShare>().popup.visible));
 			Assert.Equal("Ask friends to attack Ann?", Find<UIWantedShare>().text.text);
 			Assert.Equal(0, Global.userData.wantedCount);
@@ -84,7 +96,7 @@ namespace Game.Tests
 			Assert.True(Run(() => !Find<UIWantedShare>().popup.visible));
 			Assert.Equal(0, GameLoading.activeTimes);
 
-			UIBadman.Show(0);
+			Menu("BadGuys");
 			Assert.True(Run(() => ui.lists[0].GetComponentsInChildren<BadmanListItem>().Any(r => r.text.text == "Bounty set")));
 			Assert.Equal(2, Sent("tongji/list").Length);
 		}
@@ -95,7 +107,7 @@ namespace Game.Tests
 			if (Fresh()) return;
 			GameServer.Player[] bots = Bots;
 			GameServer.Player p = StartFacebook(q => Server.AddMsg(q, 3, bots[0]).BuildingId = 2);
-			UIBadman.Show(0);
+			Menu("BadGuys");
 			Assert.True(Run(() => Find<BadmanListItem>() != null));
 			Find<BadmanListItem>().OnWantedClick();
 			Assert.True(Run(() => Find<UIWantedBuy>() != null && Find<UIWantedBuy>().popup.visible && Find<UIWantedBuy>().buyButton.interactable));

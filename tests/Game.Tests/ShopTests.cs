@@ -18,7 +18,8 @@ namespace Game.Tests
 		{
 			player = StartPlaying();
 			Assert.True(Run(() => PaymentData.IsDataBack(), 600));
-			UIShop.Show(1);
+			Menu("Shop");
+			Assert.True(Run(() => Find<UIShop>().transform.Find("Container").GetComponent<Popup>().visible));
 			EngineHost.Click(Find<UIShop>().tabGroup.buttons[tab].gameObject);
 			Assert.True(Run(() => Rows().Length == count, 300));
 			Run(() => false, 30);
@@ -232,7 +233,8 @@ namespace Game.Tests
 			Start("qq");
 			Assert.True(Run(() => Global.gameStatus == GameStatus.Playing && PaymentData.IsDataBack(), 3000));
 			Assert.Equal(100, Global.tencentUserData.diamond);
-			UIShop.Show(1);
+			Menu("Shop");
+			Assert.True(Run(() => Find<UIShop>().transform.Find("Container").GetComponent<Popup>().visible));
 			EngineHost.Click(Find<UIShop>().tabGroup.buttons[3].gameObject);
 			// Six tiers; the three that fit the list's view are drawn.
 			Assert.True(Run(() => Rows().Length == 3, 300));

@@ -57,6 +57,9 @@ namespace Game.Tests
 			Assert.Empty(Sent("game/login"));
 
 			EngineHost.Click(buttons.QQButton.gameObject);
+			// The Tencent build speaks Chinese from the shipped texts.
+			Text describe = Find<LoginController>().describe;
+			Assert.True(Run(() => describe.text.StartsWith("正在加载资源")));
 			Assert.True(Run(() => Global.gameStatus == GameStatus.Playing));
 			var form = Sent("game/login").Single().Form;
 			Assert.Equal("3", form["loginType"]);

@@ -110,7 +110,7 @@ namespace Game.Tests
 		{
 			GameObject menu = GameObject.Find("UI_Menu");
 			UnityEngine.UI.Button open = menu.transform.Find("Foot/Button").GetComponent<UnityEngine.UI.Button>();
-			Assert.True(EngineHost.RunUntil(() => (open.interactable || UIMenu.isShow) && !UIMenu.isMoving, 300), "no menu button");
+			Assert.True(EngineHost.RunUntil(() => (open.interactable || UIMenu.isShow) && !UIMenu.isMoving, 300), "no menu button " + UIMenu.isShow + UIMenu.isMoving + open.interactable + Global.isPopup + Global.topLeftVisible + Global.userData.guide);
 			if (!UIMenu.isShow) EngineHost.Click(open.gameObject);
 			GameObject pick = menu.transform.Find("Container/" + item).gameObject;
 			Assert.True(EngineHost.RunUntil(() => pick.activeInHierarchy && !UIMenu.isMoving, 300), "the menu never opened");
