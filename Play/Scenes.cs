@@ -6,6 +6,7 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.EventSystems;
+using UnityEngine.Events;
 using UnityEngine.UI;
 
 namespace Play
@@ -27,6 +28,14 @@ namespace Play
 		static void Shaped(string path, GameObject go)
 		{
 			if (shapes != null && shapes.TryGetValue(path, out Action<GameObject> shape)) shape(go);
+		}
+
+		/// <summary>The object (or a component's object) as a button whose click calls this, the
+		/// listener a prefab's button holds.</summary>
+		static void Calls(object o, UnityAction call)
+		{
+			GameObject go = o as GameObject ?? ((Component)o).gameObject;
+			(go.GetComponent<Button>() ?? go.AddComponent<Button>()).onClick.AddPersistentListener(call);
 		}
 
 		/// <summary>Each prefab the scripts load, with the scripts it holds (none: a blank placeholder).</summary>

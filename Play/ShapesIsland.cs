@@ -2,7 +2,6 @@
 // cells, the map's children, the friend island.
 using System.Reflection;
 using UnityEngine;
-using UnityEngine.Events;
 using UnityEngine.UI;
 
 namespace Play
@@ -16,7 +15,7 @@ namespace Play
 		{
 			go.GetComponent<ObjectCache>().objects = new Object[] { new Material { name = "BuildingSketch" } };
 			Placeholders.Child(go.transform, "Container/Content", typeof(Popup));
-			Placeholders.Child(go.transform, "Container/Button", typeof(Button)).GetComponent<Button>().onClick.AddPersistentListener(new UnityAction(go.GetComponent<UIIslandUpgrade>().Toggle));
+			Calls(Placeholders.Child(go.transform, "Container/Button"), go.GetComponent<UIIslandUpgrade>().Toggle);
 			Placeholders.Child(go.transform, "Container/Button/Container/Icon", typeof(Animator));
 			for (int l = 1; l <= 5; l++)
 			{
@@ -106,7 +105,7 @@ namespace Play
 				GameObject k = IslandNode(ms.kgl.transform, "Miner" + i);
 				k.AddComponent<Image>();
 				Kuanggong miner = ms.kgl.kuanggongs[i] = IslandScript<Kuanggong>(k);
-				k.AddComponent<Button>().onClick.AddPersistentListener(new UnityAction(miner.OnPointerClick));
+				Calls(k, miner.OnPointerClick);
 				miner.comps = new GameObject[5];
 				for (int c = 0; c < 5; c++) miner.comps[c] = IslandNode(k.transform, "Part" + c);
 				miner.comps[2].AddComponent<Text>();

@@ -3,7 +3,6 @@
 // Blank placeholders only.
 using System;
 using UnityEngine;
-using UnityEngine.Events;
 using UnityEngine.UI;
 
 namespace Play
@@ -17,9 +16,6 @@ namespace Play
 			foreach (Type t in types) if (go.GetComponent(t) == null) go.AddComponent(t);
 			return go;
 		}
-
-		/// <summary>The object (or a component's object) as a button whose click calls this.</summary>
-		static void PetButton(object o, UnityAction call) { PetWith(o, typeof(Button)).GetComponent<Button>().onClick.AddPersistentListener(call); }
 
 		static object PetField(object script, string name)
 		{
@@ -39,15 +35,15 @@ namespace Play
 			UIPetQuickPayment ui = go.GetComponent<UIPetQuickPayment>();
 			Placeholders.Child(go.transform, "Container", typeof(Popup));
 			Placeholders.Child(go.transform, "Container/PayIcon", typeof(UpdatePayIcon));
-			PetButton(ui.btn, ui.Pay);
-			PetButton(Placeholders.Child(go.transform, "Container/Close"), ui.Hide);
+			Calls(ui.btn, ui.Pay);
+			Calls(Placeholders.Child(go.transform, "Container/Close"), ui.Hide);
 		}) + Shape("UI/UI_PetTip", go => PetWith(Placeholders.Child(go.transform, "Container", typeof(Popup)), typeof(Button))
 		) + Shape("Pet/Cat", go =>
 		{
 			// The cat: its animator and the bubbles over its head (the first one is tapped).
 			PetWith(go, typeof(Animator));
 			UIPetBubble bubble = Placeholders.Child(go.transform, "Bubble", typeof(Canvas), typeof(UIPetBubble)).GetComponent<UIPetBubble>();
-			PetButton(bubble.bubbles[0], bubble.OnClick);
+			Calls(bubble.bubbles[0], bubble.OnClick);
 			foreach (InteractionType t in new[] { InteractionType.fuMo, InteractionType.wanShua, InteractionType.shuiJiao })
 				Placeholders.Child(bubble.bubbles[0].transform, t.ToString());
 		}) + Shape("NewbieGuide/PetGuide", go =>
@@ -55,8 +51,8 @@ namespace Play
 			// The guide's hatch and confirm buttons.
 			PetGuide guide = go.GetComponent<PetGuide>();
 			PetWith(go, typeof(Canvas));
-			PetButton(guide.hatchButton, guide.OnHatch);
-			PetButton(guide.confirmButton, guide.OnConfirm);
+			Calls(guide.hatchButton, guide.OnHatch);
+			Calls(guide.confirmButton, guide.OnConfirm);
 		})
 		// The pet guide slices the guide mask's hole image.
 		+ Shape("NewbieGuide/NewbieGuide", go => PetWith(go.GetComponent<NewbieGuide>().mask.clickArea, typeof(Image))
@@ -90,14 +86,14 @@ namespace Play
 		{
 			// The prize and its close.
 			PetPopups(go, "mask", "sp");
-			PetButton(Placeholders.Child(go.transform, "Container/Close"), go.GetComponent<UIOnlineReward>().Hide);
+			Calls(Placeholders.Child(go.transform, "Container/Close"), go.GetComponent<UIOnlineReward>().Hide);
 		}) + Shape("UI/UI_OnlineDes", go => PetPopups(go, "mask")
 		) + Shape("UI/UI_PushReward", go =>
 		{
 			Placeholders.Child(go.transform, "Container", typeof(Popup));
 			Placeholders.Child(go.transform, "Container/Background/Text", typeof(Text));
 			// Its close: the gift's coins go to the counter once it is closed.
-			PetButton(Placeholders.Child(go.transform, "Container/Close"), go.GetComponent<UIPushReward>().Hide);
+			Calls(Placeholders.Child(go.transform, "Container/Close"), go.GetComponent<UIPushReward>().Hide);
 		}) + Shape("UI/ActivityCenter", go =>
 		{
 			// The panel: its list of activity buttons and the button that spreads it.

@@ -18,7 +18,7 @@ namespace Play
 			+ Shape("NewbieGuide/GuideFreeEnergy", go =>
 			{
 				Placeholders.Child(go.transform, "Popup", typeof(Popup));
-				Placeholders.Child(go.transform, "Popup/Button", typeof(Button)).GetComponent<Button>().onClick.AddPersistentListener(new UnityAction(go.GetComponent<GuideFreeEnergy>().OnGetReward));
+				Calls(Placeholders.Child(go.transform, "Popup/Button"), go.GetComponent<GuideFreeEnergy>().OnGetReward);
 			})
 			// The quit panel: the block behind it (its first button), its window (child 0) and the
 			// logout button that goes while the game loads.
@@ -36,7 +36,7 @@ namespace Play
 				Placeholders.Child(go.transform, "Container/ClickArea");
 				Placeholders.Child(go.transform, "Container", typeof(Popup));
 				Placeholders.Child(go.transform, "Foot/Button/Icon");
-				Placeholders.Child(go.transform, "Foot/Button", typeof(Button)).GetComponent<Button>().onClick.AddPersistentListener(new UnityAction(menu.ToggleMenu));
+				Calls(Placeholders.Child(go.transform, "Foot/Button"), menu.ToggleMenu);
 				// The items that the build shows or hides are the script's own fields.
 				foreach (GameObject item in new[] { menu.inviteItem, menu.spinsItem, menu.dailyBounusItem, menu.badGuysItem })
 				{
@@ -66,7 +66,7 @@ namespace Play
 				Placeholders.Child(go.transform, "Container", typeof(Popup));
 				Placeholders.Child(go.transform, "Container/Head", typeof(Image), typeof(ImgUtils)).GetComponent<ImgUtils>().attr = "head";
 				Placeholders.Child(profile._EditHead.transform, "Edit/Wrapper");
-				profile._EditButton.onClick.AddPersistentListener(new UnityAction(profile.ShowEditHead));
+				Calls(profile._EditButton, profile.ShowEditHead);
 				// A head to pick: the item is named by its number, its button "h" tells the profile.
 				Placeholders.With<ImgUtils>(profile.itemPrefab.transform);
 				Tells(Placeholders.Child(profile.itemPrefab.transform, "h"), "profile");
@@ -77,7 +77,7 @@ namespace Play
 		{
 			ClickDelegate click = Placeholders.With<ClickDelegate>(button.transform);
 			click.type = type;
-			button.AddComponent<Button>().onClick.AddPersistentListener(new UnityAction(click.click));
+			Calls(button, click.click);
 		}
 
 		/// <summary>A list's item sizes itself through its layout element.</summary>

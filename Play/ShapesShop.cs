@@ -3,7 +3,6 @@
 // the first-pay offer's texts, countdown and buttons, the quick payment's texts and buttons, the
 // card-code dialog's buttons.
 using UnityEngine;
-using UnityEngine.Events;
 using UnityEngine.UI;
 
 namespace Play
@@ -46,9 +45,10 @@ namespace Play
 		{
 			UIQuickPayment ui = go.GetComponent<UIQuickPayment>();
 			Placeholders.Child(go.transform, "Container", typeof(Popup));
-			// Its buy button and its close.
-			ShopButton(ui.btn.gameObject, ui.Buy);
-			ShopButton(Placeholders.Child(go.transform, "Container/Close"), ui.Hide);
+			// Its buy button, the shop's other offers and its close.
+			Calls(ui.btn.gameObject, ui.Buy);
+			Calls(Placeholders.Child(go.transform, "Container/More"), ui.More);
+			Calls(Placeholders.Child(go.transform, "Container/Close"), ui.Hide);
 			foreach (string attr in new[] { "price", "moneyNum", "energyNum", "DisRate" })
 			{
 				Placeholders.Child(go.transform, "Container/" + attr, typeof(Text), typeof(UITextManager)).GetComponent<UITextManager>().attr = attr;
@@ -68,11 +68,9 @@ namespace Play
 			for (int i = 0; i < 6; i++) Placeholders.Child(go.transform, "Container/Body/BackGround/Naozhong/num" + i + "/Text", typeof(Text));
 			// The price is on its buy button; beside it, its close.
 			UIFirstPay ui = go.GetComponent<UIFirstPay>();
-			ShopButton(go.transform.Find("Container/Body/Button").gameObject, ui.BuyDelegate);
-			ShopButton(Placeholders.Child(go.transform, "Container/Body/Close"), ui.CloseDelegate);
+			Calls(go.transform.Find("Container/Body/Button").gameObject, ui.BuyDelegate);
+			Calls(Placeholders.Child(go.transform, "Container/Body/Close"), ui.CloseDelegate);
 		});
-		/// <summary>The object as a button whose click calls this.</summary>
-		static void ShopButton(GameObject go, UnityAction call) { (go.GetComponent<Button>() ?? go.AddComponent<Button>()).onClick.AddPersistentListener(call); }
 		static readonly int verification = Shape("UI/UI_Verification", go =>
 		{
 			UIVerification ui = go.GetComponent<UIVerification>();

@@ -1,10 +1,9 @@
 // What the friends, free spins, invite, ranking, bounty and message prefabs hold beyond their
 // scripts' fields: children found by path, the popups, the virtual lists' scroll views, the
-// components the scripts fetch, the connect reward's claim button.
+// components the scripts fetch, the buttons that call them.
 using System;
 using System.Linq;
 using UnityEngine;
-using UnityEngine.Events;
 using UnityEngine.UI;
 
 namespace Play
@@ -55,8 +54,11 @@ namespace Play
 			SocialList(ui.virtualList, 500, 100);
 			// The guest's connect prompt, the reward and the all-invited notices list their texts.
 			SocialGroup<UIConnectFB>(ui._connectFB, "Button");
-			ui._connectFB.transform.Find("Button").GetComponent<Button>().onClick.AddPersistentListener(new UnityAction(ui._connectFB.GetComponent<UIConnectFB>().FBLogin));
+			Calls(ui._connectFB.transform.Find("Button"), ui._connectFB.GetComponent<UIConnectFB>().FBLogin);
 			SocialGroup<UIfriendsGetReward>(ui._getReward, "OK");
+			// The invite button sends the picked friends their requests; the reward's OK takes it.
+			Calls(Placeholders.Child(ui._friendInvite.transform, "Invite"), ui.Invite);
+			Calls(ui._getReward.transform.Find("OK"), ui.GetReward);
 			SocialGroup<UIfriendsInviteAll>(ui._friendInvitedAll, "OK");
 			Placeholders.Child(ui._friendInvite.transform, "ProgressBar/Mask");
 			Placeholders.Child(ui._friendInvite.transform, "Content/Wrapper/SelectAll");
@@ -71,7 +73,7 @@ namespace Play
 		{
 			// The reward's popup and its claim button.
 			Placeholders.Child(go.transform, "Container", typeof(Popup));
-			Placeholders.Child(go.transform, "Container/Claim", typeof(Button)).GetComponent<Button>().onClick.AddPersistentListener(new UnityAction(go.GetComponent<ConnectFBReward>().OnGetReward));
+			Calls(Placeholders.Child(go.transform, "Container/Claim"), go.GetComponent<ConnectFBReward>().OnGetReward);
 		}) + Shape("UI/ExceedFriend", go =>
 		{
 			Placeholders.Child(go.transform, "Container", typeof(Popup));
@@ -103,8 +105,12 @@ namespace Play
 			UIBadman ui = go.GetComponent<UIBadman>();
 			for (int i = 0; i < 2; i++) ui.scrollRects[i] = SocialList(ui.lists[i], 600, 110);
 			ui.tabGroup.buttons = ui.tabGroup.buttons.Take(2).ToArray();
-		}) + Shape("UI/UI_BadmanItem", go => SocialWith(go.GetComponent<BadmanListItem>().btn, typeof(Image), typeof(Animator), typeof(Button))
-		) + Shape("UI/UI_Message", go =>
+		}) + Shape("UI/UI_BadmanItem", go =>
+		{
+			BadmanListItem item = go.GetComponent<BadmanListItem>();
+			SocialWith(item.btn, typeof(Image), typeof(Animator));
+			Calls(item.btn, item.OnWantedClick);
+		}) + Shape("UI/UI_Message", go =>
 		{
 			UIMessage ui = go.GetComponent<UIMessage>();
 			// It scales away (a row's bounty button opens the next window while it does).
@@ -120,8 +126,20 @@ namespace Play
 		}) + Shape("UI/UI_Wanted_Use", go =>
 		{
 			UIWantedUse ui = go.GetComponent<UIWantedUse>();
-			Placeholders.Child(ui.popup.transform, "Use", typeof(Button)).GetComponent<Button>().onClick.AddPersistentListener(new UnityAction(ui.OnUseClick));
-		}) + Shape("UI/UI_Wanted_Buy", go => SocialWith(go.GetComponent<UIWantedBuy>().payIcon.gameObject, typeof(Image))
+			Calls(Placeholders.Child(ui.popup.transform, "Use"), ui.OnUseClick);
+		}) + Shape("UI/UI_Message_Item", go =>
+		{
+			// A gift's claim button and an attacker's bounty picture.
+			UIMessageItem item = go.GetComponent<UIMessageItem>();
+			Calls(item.RbgBtn, item.OnGetClick);
+			Calls(item.WantedImage, item.OnWantedClick);
+		}) + Shape("UI/UI_Wanted_Share", go => Calls(Placeholders.Child(go.GetComponent<UIWantedShare>().popup.transform, "Share"), go.GetComponent<UIWantedShare>().OnShareClick)
+		) + Shape("UI/UI_Wanted_Buy", go =>
+		{
+			UIWantedBuy ui = go.GetComponent<UIWantedBuy>();
+			SocialWith(ui.payIcon.gameObject, typeof(Image));
+			Calls(ui.buyButton, ui.OnBuyClick);
+		}
 		) + Shape("UI/UI_WantedError", go =>
 		{
 			// Its first child is the dim mask; the message is its text.

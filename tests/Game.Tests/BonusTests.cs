@@ -9,14 +9,11 @@ namespace Game.Tests
 	/// <summary>Job 13: the login's gift, the activity list, the daily bonus and the online wheel.</summary>
 	public class BonusTests : PlayerWorld
 	{
-		/// <summary>The activity's button (in the login's order) and whether its claim mark shows.</summary>
-		static ActButton Act(string id)
-		{
-			int i = Array.FindIndex(ActivityCenter.mInstance.activitieDatas, d => d.id == id);
-			return ActivityCenter.mInstance.GetComponentsInChildren<ActButton>(true)[i];
-		}
-
+		/// <summary>Whether an activity's claim mark shows.</summary>
 		static bool Marked(Component c) { return c.transform.GetChild(1).gameObject.activeSelf; }
+
+		// The online wheel's spin button.
+		static GameObject Lottery(UIOnline ui) { return ui.GetComponentsInChildren<Button>().First(b => b.name == "lottery").gameObject; }
 
 		static bool Shown(Component popup) { return popup != null && popup.transform.Find("Container").gameObject.activeSelf; }
 
@@ -107,7 +104,7 @@ namespace Game.Tests
 			Assert.True(Run(() => ui.GetComponentsInChildren<UIOnlineItem>().Length == 8, 100), "no prizes shown");
 			Text left = ui.transform.Find("leftCount").GetComponent<Text>();
 			Assert.Equal("Spins left: 2", left.text);
-			ui.Lottery();
+			EngineHost.Click(Lottery(ui));
 			UIOnlineReward reward = null;
 			Assert.True(Run(() => Shown(reward = Find<UIOnlineReward>()), 1500), "no prize shown");
 			Assert.Equal(1, p.OnlineLeft);
@@ -150,20 +147,20 @@ namespace Game.Tests
 			Assert.True(Run(() => ui.GetComponentsInChildren<UIOnlineItem>().Length == 8, 100), "no prizes shown");
 			// Spent elsewhere meanwhile: the server refuses, the spin is given back.
 			lock (Server) p.OnlineLeft = 0;
-			ui.Lottery();
+			EngineHost.Click(Lottery(ui));
 			Assert.True(Run(() => Tip() == Language.GetText("Common.badNetworks"), 300));
 			Assert.Equal(1, OnlineData.leftCount);
 			lock (Server) p.OnlineLeft = 1;
-			ui.Lottery();
+			EngineHost.Click(Lottery(ui));
 			UIOnlineReward reward = null;
 			Assert.True(Run(() => Shown(reward = Find<UIOnlineReward>()), 1500), "no prize shown");
 			Assert.False(Shown(ui));
 			EngineHost.Click(reward.transform.Find("Container/Close").gameObject);
 			Assert.True(Run(() => Global.userData.money == p.Money && Global.wheelData.energy == p.Tili, 600), "the prize never came");
 			// None left: the wheel's button is off.
-			UIOnline.Show();
+			EngineHost.Click(Act("olTime").gameObject);
 			Assert.True(Run(() => Shown(ui), 100));
-			Assert.False(ui.GetComponentsInChildren<Button>().First(b => b.name == "lottery").interactable);
+			Assert.False(Lottery(ui).GetComponent<Button>().interactable);
 			ui.Lottery();
 			Run(() => false, 10);
 			Assert.Equal(2, Sent("action/reward").Length);

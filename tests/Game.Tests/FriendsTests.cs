@@ -150,13 +150,13 @@ namespace Game.Tests
 			Assert.Equal("Gus Lee", (string)((LitJson.JsonData)UIFriends.currentFriends[1])["name"]);
 			Assert.True(UIFriends.friendsSelectedList.Cast<bool>().All(x => x));
 
-			ui.Invite();
+			EngineHost.Click(ui._friendInvite.transform.Find("Invite").gameObject);
 			Assert.True(Run(() => ui._getReward.activeInHierarchy));
 			Assert.Equal("f1,f2", Form("userinvite/send")["target"]);
 			lock (Server) Assert.Equal(new[] { "f1", "f2" }, p.Invited.OrderBy(x => x));
 
 			int energy = Global.wheelData.energy;
-			ui.GetReward();
+			EngineHost.Click(ui._getReward.transform.Find("OK").gameObject);
 			Assert.True(Run(() => Global.wheelData.energy == energy + 10 && !ui._getReward.activeInHierarchy));
 			Assert.False(UIFriends.canInviteFriends);
 			// Today's reward is taken: the friends screen says all are invited.
@@ -170,8 +170,8 @@ namespace Game.Tests
 			if (Fresh()) return;
 			GameServer.Player p = StartFacebook(q => { q.Invited.Add("f1"); q.Invited.Add("f2"); });
 			Join("f1", "Fay");
-			// The invite activity's button raises its event.
-			EventCenter.Invoke("Activities");
+			// The invite activity's button.
+			EngineHost.Click(Act("invite").gameObject);
 			Assert.True(Run(() => All<InviteActivityItem>().Length >= 2));
 			InviteActivityItem first = All<InviteActivityItem>().Single(r => r.index.text == "Step 1"), second = All<InviteActivityItem>().Single(r => r.index.text == "Step 2");
 			Assert.True(first.btn.activeSelf && first.icon.activeSelf && !second.btn.activeSelf);
@@ -188,7 +188,7 @@ namespace Game.Tests
 			Assert.Equal("Fay", joined.Name.text);
 			Assert.Equal(Language.GetText("UI.msg.inviteSuc"), joined.Msg.text);
 			int energy = Global.wheelData.energy;
-			joined.OnGetClick();
+			EngineHost.Click(joined.RbgBtn);
 			Assert.True(Run(() => Global.wheelData.energy == energy + 10));
 			Assert.Equal(Server.Players.Values.Single(x => x.SiteUid == "f1").Uid.ToString(), Form("userinvite/eachReward")["fuid"]);
 			lock (Server) Assert.DoesNotContain(p.Msgs, m => m.Type == 101);

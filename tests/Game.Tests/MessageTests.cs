@@ -29,7 +29,7 @@ namespace Game.Tests
 			Assert.True(Run(() => All<UIMessageItem>().Length == 3));
 			Assert.Equal(new[] { "Bob: Someone stole 1,234 coins from you. [wanted]", "Ann: Someone damaged your tower. [wanted]", "Cid: Someone tried to attack you. [wanted]" }, Rows());
 			Assert.Equal("1 min ago", All<UIMessageItem>()[0].Time.text);
-			Find<UIMessage>().hide();
+			AndroidBtnBack.OnClick();
 
 			lock (Server)
 			{
@@ -42,7 +42,7 @@ namespace Game.Tests
 			Assert.Equal("Spin bomb: You got 5000 coins. [claim]", Rows()[0]);
 			long money = Global.userData.money;
 			int energy = Global.wheelData.energy;
-			All<UIMessageItem>().Single(r => r.RbgBtn.activeSelf).OnGetClick();
+			EngineHost.Click(All<UIMessageItem>().Single(r => r.RbgBtn.activeSelf).RbgBtn);
 			Assert.True(Run(() => Global.userData.money == money + 5000 && Global.wheelData.energy == energy + 3));
 			lock (Server) Assert.True(p.Money == money + 5000 && p.Msgs.All(m => m.Type != 102));
 
@@ -65,7 +65,7 @@ namespace Game.Tests
 			Assert.True(Run(() => All<UIMessageItem>().Length == 1));
 			UIMessageItem row = Find<UIMessageItem>();
 			Assert.Equal("Someone destroyed your house.", row.Msg.text);
-			row.OnWantedClick();
+			EngineHost.Click(row.WantedImage.gameObject);
 			Assert.True(Run(() => Find<UIWantedUse>() != null && Find<UIWantedUse>().popup.visible && Find<UIWantedUse>().popup.gameObject.activeInHierarchy));
 			EngineHost.Click(Find<UIWantedUse>().popup.transform.Find("Use").gameObject);
 			// The centre has closed by the time the use popup shows.

@@ -78,7 +78,7 @@ namespace Game.Tests
 			Assert.Equal("1", ui.wantedCount.text);
 
 			// The token is used on Ann, then the player is asked to share the bounty.
-			ui.lists[0].GetComponentsInChildren<BadmanListItem>()[0].OnWantedClick();
+			EngineHost.Click(ui.lists[0].GetComponentsInChildren<BadmanListItem>()[0].btn);
 			Assert.True(Run(() => Find<UIWantedUse>() != null && Find<UIWantedUse>().popup.visible && Find<UIWantedUse>().popup.gameObject.activeInHierarchy));
 			Assert.Equal("Put a bounty on Ann?", Find<UIWantedUse>().text.text);
 			EngineHost.Click(Find<UIWantedUse>().popup.transform.Find("Use").gameObject);
@@ -92,7 +92,7 @@ namespace Game.Tests
 				Assert.Contains(bots[0].Msgs, m => m.Type == 7 && m.Uid == p.Uid);
 				Assert.Contains(bots[1].Msgs, m => m.Type == 9 && m.TName == "Ann");
 			}
-			Find<UIWantedShare>().OnShareClick();
+			EngineHost.Click(Find<UIWantedShare>().popup.transform.Find("Share").gameObject);
 			Assert.True(Run(() => !Find<UIWantedShare>().popup.visible));
 			Assert.Equal(0, GameLoading.activeTimes);
 
@@ -109,12 +109,12 @@ namespace Game.Tests
 			GameServer.Player p = StartFacebook(q => Server.AddMsg(q, 3, bots[0]).BuildingId = 2);
 			Menu("BadGuys");
 			Assert.True(Run(() => Find<BadmanListItem>() != null));
-			Find<BadmanListItem>().OnWantedClick();
+			EngineHost.Click(Find<BadmanListItem>().btn);
 			Assert.True(Run(() => Find<UIWantedBuy>() != null && Find<UIWantedBuy>().popup.visible && Find<UIWantedBuy>().buyButton.interactable));
 			Assert.Equal("$0.99", Find<UIWantedBuy>().priceText.text);
 
 			// Billing answers unpaid: no token, no bounty.
-			Find<UIWantedBuy>().OnBuyClick();
+			EngineHost.Click(Find<UIWantedBuy>().buyButton.gameObject);
 			Assert.True(Run(() => Sent("ixneLix/order").Length == 1));
 			Run(() => false, 60);
 			Assert.Equal(0, Sent("tongji/use").Length);
@@ -122,7 +122,7 @@ namespace Game.Tests
 
 			// Paid (the test's own doing): the token arrives and is spent on Ann at once.
 			Ixnelix.IxnelixPayment.NextPurchasePaid = true;
-			Find<UIWantedBuy>().OnBuyClick();
+			EngineHost.Click(Find<UIWantedBuy>().buyButton.gameObject);
 			Assert.True(Run(() => { lock (Server) return Server.Orders.Count == 2; }));
 			lock (Server) Assert.True(Server.MarkPaid(Server.Orders.Values.Last().Id));
 			Assert.True(Run(() => Find<UIWantedShare>() != null && Find<UIWantedShare>().popup.visible));

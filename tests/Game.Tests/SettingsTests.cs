@@ -134,7 +134,7 @@ namespace Game.Tests
 			if (Fresh()) return;
 			Global.platform = Platform.Brarolia;
 			Begin();
-			CoroutineProxy.Start(FeedbackPanel.Show());
+			EngineHost.Click(Settings().feedbackButton.gameObject);
 			FeedbackPanel panel = null;
 			Assert.True(Run(() => (panel = Find<FeedbackPanel>()) != null && panel.popup.visible));
 			foreach (string command in new[] { "@fps", "@Log", "@LANG" })

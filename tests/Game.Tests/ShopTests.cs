@@ -157,8 +157,9 @@ namespace Game.Tests
 			Assert.True(Run(() => Global.wheelData.energy == energy + 45, 600));
 			// More offers opens the shop on the spins.
 			ShortCutManager.Show(ShopType.Energy);
-			Assert.True(Run(() => UIQuickPayment.isActive, 60));
-			quick.More();
+			GameObject more = quick.transform.Find("Container/More").gameObject;
+			Assert.True(Run(() => more.activeInHierarchy, 60));
+			EngineHost.Click(more);
 			Assert.True(Run(() => Rows().Length == 2 && Rows().All(r => r.type == ShopType.Energy), 300));
 		}
 

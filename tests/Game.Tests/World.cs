@@ -110,11 +110,18 @@ namespace Game.Tests
 		{
 			GameObject menu = GameObject.Find("UI_Menu");
 			UnityEngine.UI.Button open = menu.transform.Find("Foot/Button").GetComponent<UnityEngine.UI.Button>();
-			Assert.True(EngineHost.RunUntil(() => (open.interactable || UIMenu.isShow) && !UIMenu.isMoving, 300), "no menu button " + UIMenu.isShow + UIMenu.isMoving + open.interactable + Global.isPopup + Global.topLeftVisible + Global.userData.guide);
+			Assert.True(EngineHost.RunUntil(() => (open.interactable || UIMenu.isShow) && !UIMenu.isMoving, 300), "no menu button");
 			if (!UIMenu.isShow) EngineHost.Click(open.gameObject);
 			GameObject pick = menu.transform.Find("Container/" + item).gameObject;
 			Assert.True(EngineHost.RunUntil(() => pick.activeInHierarchy && !UIMenu.isMoving, 300), "the menu never opened");
 			EngineHost.Click(pick);
+		}
+
+		/// <summary>An activity's button (in the login's order).</summary>
+		protected static ActButton Act(string id)
+		{
+			int i = Array.FindIndex(ActivityCenter.mInstance.activitieDatas, d => d.id == id);
+			return ActivityCenter.mInstance.GetComponentsInChildren<ActButton>(true)[i];
 		}
 
 		/// <summary>The requests the server has had on this path, oldest first.</summary>
