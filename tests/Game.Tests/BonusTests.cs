@@ -158,7 +158,7 @@ namespace Game.Tests
 			EngineHost.Click(reward.transform.Find("Container/Close").gameObject);
 			Assert.True(Run(() => Global.userData.money == p.Money && Global.wheelData.energy == p.Tili, 600), "the prize never came");
 			// None left: the wheel's button is off.
-			EngineHost.Click(Act("olTime").gameObject);
+			TapActivity("olTime");
 			Assert.True(Run(() => Shown(ui), 100));
 			Assert.False(Lottery(ui).GetComponent<Button>().interactable);
 			ui.Lottery();

@@ -170,8 +170,7 @@ namespace Game.Tests
 			if (Fresh()) return;
 			GameServer.Player p = StartFacebook(q => { q.Invited.Add("f1"); q.Invited.Add("f2"); });
 			Join("f1", "Fay");
-			// The invite activity's button.
-			EngineHost.Click(Act("invite").gameObject);
+			TapActivity("invite");
 			Assert.True(Run(() => All<InviteActivityItem>().Length >= 2));
 			InviteActivityItem first = All<InviteActivityItem>().Single(r => r.index.text == "Step 1"), second = All<InviteActivityItem>().Single(r => r.index.text == "Step 2");
 			Assert.True(first.btn.activeSelf && first.icon.activeSelf && !second.btn.activeSelf);

@@ -124,6 +124,13 @@ namespace Game.Tests
 			return ActivityCenter.mInstance.GetComponentsInChildren<ActButton>(true)[i];
 		}
 
+		/// <summary>A tap on an activity's button once it takes taps: no popup up, the wheel still.</summary>
+		protected void TapActivity(string id)
+		{
+			Assert.True(Run(() => !Global.isPopup && !WheelButton.IsWheeling(), 300), "the activities take no taps");
+			EngineHost.Click(Act(id).gameObject);
+		}
+
 		/// <summary>The requests the server has had on this path, oldest first.</summary>
 		protected GameServer.Req[] Sent(string path)
 		{
