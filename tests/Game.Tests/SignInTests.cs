@@ -131,13 +131,15 @@ namespace Game.Tests
 		public void AResumePastTheUpdateTimeRefreshesTheGame()
 		{
 			if (Fresh()) return;
-			GameServer.Player player = StartPlaying();
+			GameServer.Player player = StartPlaying(quiet: true);
+			Assert.True(Run(() => !Mogo.Util.LoginTaskQueue.running && Global.topRightVisible), "the login's popups never ended");
 			bool updated = false;
 			EventCenter.AddListener("GameUpdated", o => updated = true);
 			lock (Server)
 			{
 				player.Money = 77777;
 				player.Levels[0] = 2;
+				player.Shield = 2;
 			}
 			PauseFor(Config.UpdateTime - 5);
 			EngineHost.RunUntil(() => false, 30);
@@ -147,6 +149,10 @@ namespace Game.Tests
 			Assert.Single(Sent("game/update"));
 			Assert.Equal(77777, Global.userData.money);
 			Assert.Equal(2, Global.islandData.buildings[0]);
+			// The main screen's counters show it.
+			Transform main = Find<UIMain>().transform;
+			Assert.True(Run(() => main.Find("Left/Money").GetComponent<Text>().text == "77,777"));
+			Assert.Equal(new[] { true, true, false }, Enumerable.Range(1, 3).Select(i => main.Find("Right/Shield" + i).GetComponent<Image>().enabled));
 		}
 
 		[Fact]
