@@ -56,8 +56,9 @@ namespace Play
 		// The new island's energy prize rises from the treasure with its animation.
 		static readonly int islandPrize = Shape("Wheel/Wheel", go => Placeholders.Child(go.GetComponent<Wheel>().wheelEffect.transform, "Energy/Energy", typeof(Animation)));
 		// The map canvas (640 wide): the scroll of islands with its miners' hut, the row of five
-		// miners that the player taps, the hook, the markers and the friends' heads; the purse panel with its claim
-		// button, the lock panel; the effects it copies, the star that flies to the counter.
+		// miners that the player taps, the hook, the markers and the friends' heads; the purse panel
+		// with its claim button, the lock panel; the effects it copies, the star that flies to the
+		// counter.
 		static readonly int islandMap = Shape("Map/MapCanvas", go =>
 		{
 			Transform root = go.transform;

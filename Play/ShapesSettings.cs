@@ -38,10 +38,12 @@ namespace Play
 				Placeholders.Child(go.transform, "Foot/Button/Icon");
 				Calls(Placeholders.Child(go.transform, "Foot/Button"), menu.ToggleMenu);
 				// The items that the build shows or hides are the script's own fields.
-				foreach (GameObject item in new[] { menu.inviteItem, menu.spinsItem, menu.dailyBounusItem, menu.badGuysItem })
+				GameObject[] shown = { menu.inviteItem, menu.spinsItem, menu.dailyBounusItem, menu.badGuysItem };
+				string[] names = { "Invite", "FreeSpins", "DailyBonus", "BadGuys" };
+				for (int i = 0; i < shown.Length; i++)
 				{
-					item.name = item == menu.inviteItem ? "Invite" : item == menu.spinsItem ? "FreeSpins" : item == menu.dailyBounusItem ? "DailyBonus" : "BadGuys";
-					item.transform.SetParent(go.transform.Find("Container"), false);
+					shown[i].name = names[i];
+					shown[i].transform.SetParent(go.transform.Find("Container"), false);
 				}
 				foreach (string item in new[] { "Play", "Island", "Map", "Build", "Shop", "FreeSpins", "Invite", "Leaderboards", "BadGuys", "News", "DailyBonus", "Settings", "Edit" })
 					Tells(Placeholders.Child(go.transform, "Container/" + item), "menuEvt");

@@ -139,8 +139,7 @@ namespace Play
 			UIWantedBuy ui = go.GetComponent<UIWantedBuy>();
 			SocialWith(ui.payIcon.gameObject, typeof(Image));
 			Calls(ui.buyButton, ui.OnBuyClick);
-		}
-		) + Shape("UI/UI_WantedError", go =>
+		}) + Shape("UI/UI_WantedError", go =>
 		{
 			// Its first child is the dim mask; the message is its text.
 			Placeholders.Child(go.transform, "Mask").transform.SetAsFirstSibling();

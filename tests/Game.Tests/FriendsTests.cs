@@ -35,6 +35,13 @@ namespace Game.Tests
 			return All<TopTip>().Any(t => t.GetComponentInChildren<Text>().text == Language.GetText(key));
 		}
 
+		/// <summary>The bounty's use popup, once it shows (after the window it came from has hidden).</summary>
+		protected UIWantedUse BountyOffer()
+		{
+			Assert.True(Run(() => Find<UIWantedUse>() != null && Find<UIWantedUse>().popup.visible && Find<UIWantedUse>().popup.gameObject.activeInHierarchy), "no bounty offer");
+			return Find<UIWantedUse>();
+		}
+
 		/// <summary>A request to the server as another player's game would make it.</summary>
 		protected void Post(string path, params string[] form)
 		{

@@ -66,8 +66,7 @@ namespace Game.Tests
 			UIMessageItem row = Find<UIMessageItem>();
 			Assert.Equal("Someone destroyed your house.", row.Msg.text);
 			EngineHost.Click(row.WantedImage.gameObject);
-			Assert.True(Run(() => Find<UIWantedUse>() != null && Find<UIWantedUse>().popup.visible && Find<UIWantedUse>().popup.gameObject.activeInHierarchy));
-			EngineHost.Click(Find<UIWantedUse>().popup.transform.Find("Use").gameObject);
+			EngineHost.Click(BountyOffer().popup.transform.Find("Use").gameObject);
 			// The centre has closed by the time the use popup shows.
 			Assert.True(Run(() => Global.userData.wantedCount == 1));
 			lock (Server) Assert.True(p.Tongjiling == 1 && Server.Bounties.Single().Dst == bots[0].Uid);

@@ -79,9 +79,9 @@ namespace Game.Tests
 
 			// The token is used on Ann, then the player is asked to share the bounty.
 			EngineHost.Click(ui.lists[0].GetComponentsInChildren<BadmanListItem>()[0].btn);
-			Assert.True(Run(() => Find<UIWantedUse>() != null && Find<UIWantedUse>().popup.visible && Find<UIWantedUse>().popup.gameObject.activeInHierarchy));
-			Assert.Equal("Put a bounty on Ann?", Find<UIWantedUse>().text.text);
-			EngineHost.Click(Find<UIWantedUse>().popup.transform.Find("Use").gameObject);
+			UIWantedUse offer = BountyOffer();
+			Assert.Equal("Put a bounty on Ann?", offer.text.text);
+			EngineHost.Click(offer.popup.transform.Find("Use").gameObject);
 			Assert.True(Run(() => Find<UIWantedShare>() != null && Find<UIWantedShare>().popup.visible));
 			Assert.Equal("Ask friends to attack Ann?", Find<UIWantedShare>().text.text);
 			Assert.Equal(0, Global.userData.wantedCount);
