@@ -112,7 +112,7 @@ namespace GameServer
 				foreach (Msg m in list) m.Seen = true;
 				return Ok("data", list.Select(m => D("id", m.Id, "type", m.Type, "uid", m.Uid.ToString(), "name", m.Name, "cur_pic", m.Pic, "fbpic", m.Fbpic,
 					"time", Now - m.Time, "tName", m.TName, "buildingId", m.BuildingId, "money", m.Money, "reward", m.Reward, "tili", m.Tili,
-					"tj", m.Type >= 2 && m.Type <= 5 ? 1 : 0, "tjType", m.Type == 5 ? "steal" : "attack")).ToList());
+					"tj", m.Type >= 2 && m.Type <= 5 && !Bounties.Any(w => w.Src == r.P.Uid && w.Dst == m.Uid) ? 1 : 0, "tjType", m.Type == 5 ? "steal" : "attack")).ToList());
 			});
 			Route("msgcenter/reward", r =>
 			{

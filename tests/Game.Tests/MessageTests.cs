@@ -59,17 +59,25 @@ namespace Game.Tests
 			GameServer.Player[] bots = Bots;
 			GameServer.Player p = StartFacebook(q =>
 			{
+				Server.AddMsg(q, 2, bots[1]);
 				Server.AddMsg(q, 4, bots[0]).BuildingId = 1;
 				q.Tongjiling = 2;
 			});
-			Assert.True(Run(() => All<UIMessageItem>().Length == 1));
-			UIMessageItem row = Find<UIMessageItem>();
+			Assert.True(Run(() => All<UIMessageItem>().Length == 2));
+			UIMessageItem row = All<UIMessageItem>().Single(r => r.Name.text == "Ann");
 			Assert.Equal("Someone destroyed your house.", row.Msg.text);
 			EngineHost.Click(row.WantedImage.gameObject);
 			EngineHost.Click(BountyOffer().popup.transform.Find("Use").gameObject);
 			// The centre has closed by the time the use popup shows.
 			Assert.True(Run(() => Global.userData.wantedCount == 1));
 			lock (Server) Assert.True(p.Tongjiling == 1 && Server.Bounties.Single().Dst == bots[0].Uid);
+
+			// Opened again, the centre offers a bounty only on the attacker who has none.
+			Assert.True(Run(() => Find<UIWantedShare>() != null && Find<UIWantedShare>().popup.visible));
+			AndroidBtnBack.OnClick();
+			Menu("News");
+			Assert.True(Run(() => Sent("msgcenter/get").Length == 2 && All<UIMessageItem>().Length == 2));
+			Assert.Equal(new[] { "Ann: Someone destroyed your house.", "Bob: Someone tried to attack you. [wanted]" }, Rows());
 		}
 
 		[Fact]
