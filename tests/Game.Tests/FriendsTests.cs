@@ -42,6 +42,13 @@ namespace Game.Tests
 			return Find<UIWantedUse>();
 		}
 
+		/// <summary>The bounty's share popup, once it shows after a bounty is set.</summary>
+		protected UIWantedShare BountyShare()
+		{
+			Assert.True(Run(() => Find<UIWantedShare>() != null && Find<UIWantedShare>().popup.visible), "no bounty share");
+			return Find<UIWantedShare>();
+		}
+
 		/// <summary>A request to the server as another player's game would make it.</summary>
 		protected void Post(string path, params string[] form)
 		{

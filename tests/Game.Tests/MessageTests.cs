@@ -73,7 +73,7 @@ namespace Game.Tests
 			lock (Server) Assert.True(p.Tongjiling == 1 && Server.Bounties.Single().Dst == bots[0].Uid);
 
 			// Opened again, the centre offers a bounty only on the attacker who has none.
-			Assert.True(Run(() => Find<UIWantedShare>() != null && Find<UIWantedShare>().popup.visible));
+			BountyShare();
 			AndroidBtnBack.OnClick();
 			Menu("News");
 			Assert.True(Run(() => Sent("msgcenter/get").Length == 2 && All<UIMessageItem>().Length == 2));

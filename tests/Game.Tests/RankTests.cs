@@ -82,8 +82,8 @@ namespace Game.Tests
 			UIWantedUse offer = BountyOffer();
 			Assert.Equal("Put a bounty on Ann?", offer.text.text);
 			EngineHost.Click(offer.popup.transform.Find("Use").gameObject);
-			Assert.True(Run(() => Find<UIWantedShare>() != null && Find<UIWantedShare>().popup.visible));
-			Assert.Equal("Ask friends to attack Ann?", Find<UIWantedShare>().text.text);
+			UIWantedShare share = BountyShare();
+			Assert.Equal("Ask friends to attack Ann?", share.text.text);
 			Assert.Equal(0, Global.userData.wantedCount);
 			lock (Server)
 			{
@@ -92,8 +92,8 @@ namespace Game.Tests
 				Assert.Contains(bots[0].Msgs, m => m.Type == 7 && m.Uid == p.Uid);
 				Assert.Contains(bots[1].Msgs, m => m.Type == 9 && m.TName == "Ann");
 			}
-			EngineHost.Click(Find<UIWantedShare>().popup.transform.Find("Share").gameObject);
-			Assert.True(Run(() => !Find<UIWantedShare>().popup.visible));
+			EngineHost.Click(share.popup.transform.Find("Share").gameObject);
+			Assert.True(Run(() => !share.popup.visible));
 			Assert.Equal(0, GameLoading.activeTimes);
 
 			Menu("BadGuys");
@@ -125,7 +125,7 @@ namespace Game.Tests
 			EngineHost.Click(Find<UIWantedBuy>().buyButton.gameObject);
 			Assert.True(Run(() => { lock (Server) return Server.Orders.Count == 2; }));
 			lock (Server) Assert.True(Server.MarkPaid(Server.Orders.Values.Last().Id));
-			Assert.True(Run(() => Find<UIWantedShare>() != null && Find<UIWantedShare>().popup.visible));
+			BountyShare();
 			Assert.Equal(bots[0].Uid.ToString(), Form("tongji/use")["puid"]);
 			lock (Server) Assert.True(p.Tongjiling == 0 && Server.Bounties.Single().Dst == bots[0].Uid);
 		}
