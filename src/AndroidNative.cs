@@ -72,9 +72,8 @@ public class AndroidNative : MonoBehaviour
 			Debug.Log("android info:"+paramJson);
 			JsonData jd = JsonMapper.ToObject(paramJson);
 			deviceName = JsonUtils.GetString(jd, "deviceName", string.Empty);
-			// deviceVersion is read from the "deviceName" key, so on Android it always equals
-			// deviceName.
-			deviceVersion = JsonUtils.GetString(jd, "deviceName", string.Empty);
+			// deviceVersion is read from the "deviceVersion" key.
+			deviceVersion = JsonUtils.GetString(jd, "deviceVersion", string.Empty);
 			deviceModel = JsonUtils.GetString(jd, "deviceModel", string.Empty);
 			// An absent "Language" key yields an empty string, which GetSystemLanguage then maps
 			// to Unknown.
