@@ -102,6 +102,7 @@ public class AndroidNativeMedia {
 					assetFileDescriptor = assets.Call<AndroidJavaObject>("openFd", audioFile);
 			} catch(Exception e) {
 				Debug.LogError(e.ToString());
+				players.Add(null);
 				continue;
 			}
 
@@ -116,6 +117,7 @@ public class AndroidNativeMedia {
 				player.Call("prepare");
 			} catch(Exception e) {
 				Debug.LogError(e.ToString());
+				players.Add(null);
 				continue;
 			}
 
