@@ -168,7 +168,7 @@ public class AssetBundleLoader : MonoBehaviour
             return;
         }
 
-        mDependencies.Add(assetBundleName, dependencies);
+        mDependencies[assetBundleName] = dependencies;
 
         for (int i = 0; i < dependencies.Length; i++)
         {
@@ -309,7 +309,10 @@ public class AssetBundleLoader : MonoBehaviour
     public void UnloadAssetBundle(string assetBundleName, bool unloadAllLoadedObjects)
     {
         UnloadAssetBundleInternal(assetBundleName, unloadAllLoadedObjects);
-        UnloadDependencies(assetBundleName, unloadAllLoadedObjects);
+        if (GetRefereredCount(assetBundleName) <= 0)
+        {
+            UnloadDependencies(assetBundleName, unloadAllLoadedObjects);
+        }
     }
 
     public bool IsCached(string assetBundleName)
