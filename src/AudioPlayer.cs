@@ -351,7 +351,7 @@ public class AudioPlayer : MonoBehaviour
         else
         {
             AudioClip clip;
-            clip = clips[parms.name];
+            clips.TryGetValue(parms.name, out clip);
             if (clip == null)
             {
                 Stop(audio.id);
