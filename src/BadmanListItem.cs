@@ -55,11 +55,12 @@ public class BadmanListItem : MonoBehaviour
                 
             }
             // Overrides the status text set above.
-            if (mData.wantedMe)
+            if (mData != null && mData.wantedMe)
             {
                 text.text = Language.GetText("UI.BadGuys.wantedMe");
             }
-            transform.gameObject.BroadcastMessage("updateData", Utils.Hash("head", mData.head > 0 ? "head/" + mData.head : mData.headUrl));
+            if (mData != null)
+                transform.gameObject.BroadcastMessage("updateData", Utils.Hash("head", mData.head > 0 ? "head/" + mData.head : mData.headUrl));
 
         }
     }
