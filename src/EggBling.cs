@@ -18,6 +18,7 @@ public class EggBling : MonoBehaviour{
 			}
 		}
 		for (int i = 0; i < blings.Length; i++) {
+			HOTween.Kill(groups[i]);
 			Show(i);
 		}
 	}
