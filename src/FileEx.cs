@@ -10,7 +10,7 @@ using System.IO;
             string dir = Path.GetDirectoryName(path);
 
 
-        if (!Directory.Exists(dir))
+        if (!string.IsNullOrEmpty(dir) && !Directory.Exists(dir))
             {
             Directory.CreateDirectory(dir);
             }
@@ -22,7 +22,7 @@ using System.IO;
         {
 
             string dir = Path.GetDirectoryName(path);
-            if (!Directory.Exists(dir))
+            if (!string.IsNullOrEmpty(dir) && !Directory.Exists(dir))
             {
 
                 Directory.CreateDirectory(dir);
