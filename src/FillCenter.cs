@@ -135,7 +135,7 @@ public class FillCenter : MonoBehaviour
 		{
 			center.gameObject.SetActive(false);
 		}
-		current = null;
+		if (current == this) current = null;
 	}
 
 	private void OnDestroy()
