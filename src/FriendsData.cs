@@ -163,12 +163,13 @@ public class FriendsData{
 
 	IEnumerator LoadDataFromLocal(){
 		Debug.Log("LoadDataFromLocal");
+		notInvitedList.Clear();
 		int totalPages = PlayerPrefs.GetInt(totalPagesKey);
 		int currentPage = PlayerPrefs.GetInt(currentPageKey);
 		// Uses <= so the loop reaches one index past the last stored page. That key is empty and
 		// gets skipped.
 		for(int page = currentPage; page <= totalPages; page++){
-			if(notInvitedList.Count >= Config.InvitableFriendMaxCount){
+			if(totalCount >= Config.InvitableFriendMaxCount){
 				break;
 			}
 			string pageData = PlayerPrefs.GetString(listPageKeyPrefix + page);
@@ -177,10 +178,10 @@ public class FriendsData{
 				if(json != null && json.Keys.Contains("data")){
 					JsonData list = json["data"];
 					for(int i = 0; i < list.Count; i++){
-						if(notInvitedList.Count >= Config.InvitableFriendMaxCount){
+						if(totalCount >= Config.InvitableFriendMaxCount){
 							break;
 						}
-						notInvitedList.Add(list[i]);
+						if(!invitedList.Contains(JsonUtils.GetString(list[i], "id", string.Empty))) notInvitedList.Add(list[i]);
 					}
 				}	
 				yield return 0;
@@ -189,19 +190,19 @@ public class FriendsData{
 
 		// If the window started partway through, the list is filled up to the cap by wrapping
 		// around to the earlier pages.
-		if(currentPage > 0 && notInvitedList.Count < Config.InvitableFriendMaxCount){
+		if(currentPage > 0 && totalCount < Config.InvitableFriendMaxCount){
 			int page = 0;
-			while (page < currentPage && notInvitedList.Count < Config.InvitableFriendMaxCount){
+			while (page < currentPage && totalCount < Config.InvitableFriendMaxCount){
 				string pageData = PlayerPrefs.GetString(listPageKeyPrefix + page);
 				if(!string.IsNullOrEmpty(pageData)){
 					var json = JsonMapper.ToObject(pageData);
 					if(json != null && json.Keys.Contains("data")){
 						JsonData list = json["data"];
 						for(int i = 0; i < list.Count; i++){
-							if(notInvitedList.Count >= Config.InvitableFriendMaxCount){
+							if(totalCount >= Config.InvitableFriendMaxCount){
 								break;
 							}
-							notInvitedList.Add(list[i]);
+							if(!invitedList.Contains(JsonUtils.GetString(list[i], "id", string.Empty))) notInvitedList.Add(list[i]);
 						}
 					}	
 					yield return 0;
