@@ -5,15 +5,14 @@ public class GameObjectUtils
 	private static Transform tempTransform;
 	
 	/// <summary>
-	/// Treats target's local values as if localSpace were its parent and writes the world result;
-	/// localSpace scale must be non-zero on every axis.
+	/// Treats target's local values as if localSpace were its parent and writes the world result.
 	/// </summary>
 	public static void AsLocalToWorld(Transform target, Transform localSpace){
 		target.position = localSpace.TransformPoint(target.localPosition);
 		target.Rotate(localSpace.eulerAngles,Space.World);
-		target.localScale = new Vector3(target.lossyScale.x/localSpace.localScale.x,
-			target.lossyScale.y/localSpace.localScale.y,
-			target.lossyScale.z/localSpace.localScale.z);
+		target.localScale = new Vector3(target.lossyScale.x*localSpace.localScale.x,
+			target.lossyScale.y*localSpace.localScale.y,
+			target.lossyScale.z*localSpace.localScale.z);
 	}
 	
 	public static void AsLocalToWorld(Transform target, Vector3 assumeParentPosition, Vector3 assumeParentEulerAngles, Vector3 assumeParentScale){
