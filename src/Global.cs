@@ -146,6 +146,7 @@ public class Global
 		GameLoading.activeTimes = 0;
 		selfIsland = null;
 		friendIsland = null;
+		attackIsland = null;
 		stealIslands = null;
 		petIsland = null;
 		assets = null;
