@@ -34,12 +34,24 @@ public class IOSNative : MonoBehaviour
 	{
 		if (isIPhone)
 		{
-			// On iPhone this returns the device identifier rather than JSON, so parsing it as JSON
-			// may throw inside the static constructor.
+			// On iPhone this returns the device identifier rather than JSON; a value that does not
+			// parse as JSON leaves the fields empty.
 			string infoJson = getDiveceInfo();
-			JsonData jd = JsonMapper.ToObject(infoJson);
+			JsonData jd;
+			try
+			{
+				jd = JsonMapper.ToObject(infoJson);
+			}
+			catch (System.Exception)
+			{
+				deviceName = string.Empty;
+				deviceVersion = string.Empty;
+				deviceModel = string.Empty;
+				language = string.Empty;
+				return;
+			}
 			deviceName = JsonUtils.GetString(jd, "deviceName", string.Empty);
-			deviceVersion = JsonUtils.GetString(jd, "deviceName", string.Empty);
+			deviceVersion = JsonUtils.GetString(jd, "deviceVersion", string.Empty);
 			deviceModel = JsonUtils.GetString(jd, "deviceModel", string.Empty);
 			language = JsonUtils.GetString(jd, "Language", string.Empty);
 			// deviceModel is assigned just above, because IOSDeviceName builds its patterns from
