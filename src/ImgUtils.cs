@@ -143,7 +143,7 @@ public class ImgUtils : MonoBehaviour {
                     }
                     else
                     {
-                        if (IsUsingRoundMaterial() && !isNormalUV)
+                        if (round && isNormalUV && !IsUsingRoundMaterial())
                         {
                             img.material = mat;
                         }
@@ -231,10 +231,9 @@ public class ImgUtils : MonoBehaviour {
 
     void OnImageDownloaded(HTTPRequest request, HTTPResponse response)
     {
-        if(response != null)
+        if(response != null && response.IsSuccess)
         {
-            // This handler does not check the status code, so an error body is also decoded and
-            // cached.
+            // Only a successful response is decoded and cached.
             ImageLoadFinished(response.DataAsTexture2D);
             SaveImgToLocal(response.DataAsTexture2D, request.Uri.ToString());
         }

@@ -49,7 +49,7 @@ namespace BestHTTP
 				{
 					using (HttpResponseMessage message = await HTTPManager.Client.GetAsync(Uri))
 					{
-						response = new HTTPResponse(await message.Content.ReadAsByteArrayAsync());
+						response = new HTTPResponse(await message.Content.ReadAsByteArrayAsync(), message.IsSuccessStatusCode);
 					}
 				}
 				catch (Exception e)
@@ -65,10 +65,14 @@ namespace BestHTTP
 	{
 		byte[] data;
 
-		internal HTTPResponse (byte[] data)
+		internal HTTPResponse (byte[] data, bool isSuccess)
 		{
 			this.data = data;
+			IsSuccess = isSuccess;
 		}
+
+		/// <summary>The server answered with a 2xx status.</summary>
+		public bool IsSuccess { get; private set; }
 
 		public Texture2D DataAsTexture2D
 		{
