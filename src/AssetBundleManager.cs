@@ -139,6 +139,7 @@ public class AssetBundleManager
         islandAssets.Clear();
         assetBundleURLs = new Dictionary<string, string>();
         AssetBundleLoader.manifest = null;
+        Island.ResetCache();
         if (loader != null)
         {
             GameObject.Destroy(loader.gameObject);

@@ -205,7 +205,7 @@ public class Island : MonoBehaviour
                 .Ease(EaseType.EaseInQuad)
                 .Prop("position", hidePosition)
             );
-            while (!tweener.isComplete)
+            while (tweener != null && !tweener.isComplete)
             {
                 yield return 0;
             }
@@ -739,6 +739,12 @@ public class Island : MonoBehaviour
 
     //-------------------------------------------------------
 
+    /// <summary>Forgets the cached islands when the bundle loader that held them is gone.</summary>
+    public static void ResetCache()
+    {
+        cachedAssetBundles = null;
+    }
+
     public static void CacheAssetBundle(int islandId)
     {
         if (cachedAssetBundles == null)
@@ -779,6 +785,7 @@ public class Island : MonoBehaviour
 
         assetBundleName = AssetBundleManager.islandAssets[islandId].islandAssetBundle;
         AssetBundleManager.LoadAssetBundle(assetBundleName);
+        cachedAssetBundles.Add(islandId);
     }
 
     //-------------------------------------------------------

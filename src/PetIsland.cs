@@ -154,8 +154,7 @@ public class PetIsland : MonoBehaviour {
 				.Prop("positionY", hidePositionY)
 			);
 
-			// Not null-checked like Show; the tweener was just assigned here.
-			while (!tweener.isComplete) {
+			while (tweener != null && !tweener.isComplete) {
 				yield return 0;
 			}
 		}
