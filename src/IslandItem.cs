@@ -20,6 +20,26 @@ public class IslandItem : MonoBehaviour {
         uiMap = GameObject.Find("/UI_Map").GetComponent<UIMap>();
     }
 
+    void OnDestroy()
+    {
+        UnsubscribeIslandData();
+    }
+
+    public void Release()
+    {
+        UnsubscribeIslandData();
+        islandData = null;
+    }
+
+    private void UnsubscribeIslandData()
+    {
+        if (islandData != null)
+        {
+            islandData.GoldChange -= HandleGoldChange;
+            islandData.LevelChange -= HandleLevelChange;
+        }
+    }
+
     /// <summary>
     /// 金钱发生变化
     /// </summary>
@@ -56,6 +76,7 @@ public class IslandItem : MonoBehaviour {
 
     public void Parse(MapIslandData data, bool isShowDetails = true)
     {
+        UnsubscribeIslandData();
         islandData = data;
         islandName.text = AssetBundleManager.islandAssets[data.id].islandName;
         dao.SetLineActive(true);
@@ -63,8 +84,7 @@ public class IslandItem : MonoBehaviour {
 
         HandleGoldChange(data.gold);
 
-        // Handlers are added on every Parse and never removed here, so parsing the same data twice
-        // doubles the calls.
+        // Handlers from any earlier data are removed above, so each Parse leaves one subscription.
         islandData.GoldChange += HandleGoldChange;
         islandData.LevelChange += HandleLevelChange;
 

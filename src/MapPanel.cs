@@ -126,7 +126,7 @@ public class MapPanel : MonoBehaviour
     {
         IslandItem islandItem = item.GetComponent<IslandItem>();
         islandItem.earnSpeed.text = string.Empty;
-        islandItem.islandData = null;
+        islandItem.Release();
         // Unhooks the island so recycled items stop reacting to full-gold events.
         FullOfGold -= islandItem.dao.Parse;
         itemPool.Recycle(item.gameObject);
