@@ -39,15 +39,15 @@ public class Logger : MonoBehaviour
 
     void OnEnable()
     {
-        // Uses the threaded log event, so LogText can also be called from threads other than the
-        // main one.
-        Application.logMessageReceivedThreaded += LogText;
+        // Uses the main-thread log event, so LogText is only called on the main thread and may
+        // touch Time and the UI.
+        Application.logMessageReceived += LogText;
         LeanTouch.OnFingerSwipe += OnFingerSwipe;
     }
 
     void OnDisable()
     {
-        Application.logMessageReceivedThreaded -= LogText;
+        Application.logMessageReceived -= LogText;
         LeanTouch.OnFingerSwipe -= OnFingerSwipe;
     }
 

@@ -23,7 +23,9 @@ namespace UnityEngine
 	public static class Application
 	{
 		public delegate void LogCallback(string condition, string stackTrace, LogType type);
-		public static event LogCallback logMessageReceivedThreaded;
+		/// <summary>Raised for messages logged on the main thread, the one that set the engine up.</summary>
+		public static event LogCallback logMessageReceived;
+		internal static int mainThread;
 		public static string persistentDataPath = Path.GetTempPath();
 		public static string dataPath = AppContext.BaseDirectory;
 		public static string streamingAssetsPath { get { return Path.Combine(dataPath, "StreamingAssets"); } }
@@ -39,7 +41,7 @@ namespace UnityEngine
 		public static bool hasQuit { get { return quitting; } }
 		public static void Quit() { quitting = true; Debug.Log("Application.Quit"); }
 		public static void OpenURL(string url) { Debug.Log("Application.OpenURL: " + url); }
-		internal static void Logged(string message, string trace, LogType type) { logMessageReceivedThreaded?.Invoke(message, trace, type); }
+		internal static void Logged(string message, string trace, LogType type) { if (Environment.CurrentManagedThreadId == mainThread) logMessageReceived?.Invoke(message, trace, type); }
 	}
 
 	public static class Time

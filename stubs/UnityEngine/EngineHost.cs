@@ -58,6 +58,7 @@ namespace UnityEngine
 			Application.dataPath = dataPath;
 			System.IO.Directory.CreateDirectory(persistentDataPath);
 			Application.quitting = false;
+			Application.mainThread = Environment.CurrentManagedThreadId;
 			PlayerPrefs.Reload();
 			Time.Reset();
 			Input.Reset();
