@@ -163,7 +163,10 @@ public class MapCheckFriend : MonoBehaviour
         {
             spread.gameObject.SetActive(false);
         }
-        Show1st();
+        if (friends.Length > 0)
+        {
+            Show1st();
+        }
     }
 
     void Show1st()
