@@ -38,6 +38,7 @@ public class MapPanel : MonoBehaviour
 
     Sprite imgUnlock;
     public event Action<bool> FullOfGold;
+    private readonly List<IslandItem> subscribedItems = new List<IslandItem>();
 
     public float zoom;
     /// <summary>
@@ -107,6 +108,7 @@ public class MapPanel : MonoBehaviour
             IslandItem islandItem = item.GetComponent<IslandItem>();
             islandItem.Parse(uiMap.datas[index - 1], uiMap.canDig);
             FullOfGold += islandItem.dao.Parse;
+            subscribedItems.Add(islandItem);
         }
         if (index == Global.islandData.islandId)
         {
@@ -129,7 +131,16 @@ public class MapPanel : MonoBehaviour
         islandItem.Release();
         // Unhooks the island so recycled items stop reacting to full-gold events.
         FullOfGold -= islandItem.dao.Parse;
+        subscribedItems.Remove(islandItem);
         itemPool.Recycle(item.gameObject);
+    }
+
+    void OnEnable()
+    {
+        foreach (IslandItem subscribed in subscribedItems)
+        {
+            FullOfGold += subscribed.dao.Parse;
+        }
     }
 
     void OnDisable()

@@ -95,7 +95,6 @@ public class MapScroll : MonoBehaviour, IPointerDownHandler, IPointerUpHandler
         kgl.KuanggongLevelUp += Kgl_KuanggongLevelUp;
         EventCenter.AddListener<object>("MoneyChanged", UpdateKGL);
 
-        mapPanel.FullOfGold += MapPanel_FullOfGold;
         mapScroll = this;
     }
 
@@ -165,6 +164,7 @@ public class MapScroll : MonoBehaviour, IPointerDownHandler, IPointerUpHandler
     void OnEnable()
     {
         mapPanel.FullOfGold += HandleFullOfGold;
+        mapPanel.FullOfGold += MapPanel_FullOfGold;
         if (uiMap.hasFirst == false)
         {
             scrollRect.horizontal = false;
