@@ -49,8 +49,8 @@ public class MapScroll : MonoBehaviour, IPointerDownHandler, IPointerUpHandler
         set
         {
             scrollRect.horizontalNormalizedPosition = positions[value - 1];
+            DisposeChecks(value - 1);
             index = value - 1;
-            DisposeChecks(index);
             UpdateView();
             StartCoroutine(PushHere());
         }
@@ -310,6 +310,7 @@ public class MapScroll : MonoBehaviour, IPointerDownHandler, IPointerUpHandler
         // Snap time is taken from distance and speed. It is held between 0.5 and 1 second so slow
         // or zero velocity never gives a long or infinite tween.
         float time = 2f * dist / Mathf.Abs(scrollRect.velocity.x);//v0 = sqrt(v(t)^2-2*a*s)
+        if (float.IsNaN(time)) { time = 0.5f; }
         time = Mathf.Clamp(time, 0.5f, 1.0f);
         tweener = HOTween.To(scrollRect, time, new TweenParms()
                             .Prop("horizontalNormalizedPosition", curPos)
