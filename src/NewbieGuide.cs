@@ -420,9 +420,9 @@ public class NewbieGuide : MonoBehaviour {
                     } while (!wheelRotateFinished);
                     wheelButtonEnabled = false;
                     EventCenter.Invoke("MaskActive", true);
-                    // Waits only while both conditions hold: once the camera is in Play or the
-                    // wheel has stopped, the mask is lifted.
-                    while (cameraStatus != CameraStatus.Play && wheelBusy) {
+                    // Waits until the camera is in Play and the wheel has stopped before the mask
+                    // is lifted.
+                    while (cameraStatus != CameraStatus.Play || wheelBusy) {
                         yield return 0;
                     }
                     yield return new WaitForSeconds(0.5f);
