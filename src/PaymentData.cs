@@ -295,13 +295,8 @@ public class PaymentData
 
             if (key == null)
             {
-                // Only the first key the dictionary enumerates receives the parsed list, and the
-                // loop stops after that one assignment.
-                foreach (string official in datas.Keys)
-                {
-                    datas[official] = Resolution(json["list"]);
-                    break;
-                }
+                // The parsed list is stored under the official key.
+                datas[official] = Resolution(json["list"]);
 
                 string pidParam = GetOfficialParam();
                 if (!string.IsNullOrEmpty(pidParam))
@@ -521,8 +516,12 @@ public class PaymentData
             return sli;
         }
 
-        // This assumes the category exists. The first Wanted item in it is returned.
+        // A missing category yields null. The first Wanted item in it is returned.
         List<ShopListItem> t = paymentData.datas[payType][buyType] as List<ShopListItem>;
+        if (t == null)
+        {
+            return sli;
+        }
         foreach (ShopListItem item in t)
         {
             if (item.buyType == ShopType.Wanted)
@@ -628,8 +627,8 @@ public class PaymentData
             needItem = item;
         }
 
-        // The multiplier taken here is the new item's, applied to the current best's buyNum.
-        long needNum = Mathf.RoundToInt(needItem.buyNum * (item.quickDis > 1 ? item.quickDis : item.dis > 1 ? item.dis : 1));
+        // The current best's own multiplier is applied to its buyNum.
+        long needNum = Mathf.RoundToInt(needItem.buyNum * (needItem.quickDis > 1 ? needItem.quickDis : needItem.dis > 1 ? needItem.dis : 1));
         if (needNum < need && needNum < itemNum)
         {
             needItem = item;
