@@ -233,6 +233,7 @@ public class Pet {
 		EventCenter.RemoveListener("Logout", OnLogout);
 		pet = null;
 		time = 0;
+		requesting = false;
 	}
 	/// <summary>
 	/// Loads UI, effects, the cat and its island in order; the cat must exist before anim is read,
@@ -298,6 +299,7 @@ public class Pet {
 		}
 
 		requesting = true;
+		Pet owner = pet;
 
 		while (true) {
 			var form = new WWWForm();
@@ -306,6 +308,10 @@ public class Pet {
 			HTTPOperation operation = HTTP.Submit("petSmash/get/", form);
 
 			yield return CoroutineProxy.Start(operation);
+
+			if (pet != owner) {
+				yield break;
+			}
 
 			var data = operation.GetJsonData();
 			if (JsonUtils.GetInt(data, "ret", int.MinValue) == 0) {
