@@ -55,7 +55,7 @@ public class RepairPanel : MonoBehaviour {
             }
         }
         for (int i = 0; i < 5; i++) {
-            buttons[i].transform.SetSiblingIndex(index[i]);
+            buttons[index[i]].transform.SetSiblingIndex(i);
         }
     }
 }
