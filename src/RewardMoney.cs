@@ -56,8 +56,11 @@ public static class RewardMoney
 		// Money is resumed one second in so the count rises with the large coin sound.
 		Global.userData.ResumeMoney();
 		yield return new WaitForSeconds(1.5f);
-		// Only rewardMoney is hidden here; buyMoney stays active after a buy.
+		// Both prefabs are hidden again here until the next play.
 		rewardMoney.SetActive(false);
+		if (buyMoney != null) {
+			buyMoney.SetActive(false);
+		}
 		EventCenter.Invoke("MaskActive", false);
 	}
 }
