@@ -33,10 +33,11 @@ public class RoundImage : MonoBehaviour {
     {
         // Every false return leaves the image's sprite unchanged.
         if (texture == null) return false;
-        // A non-square texture only logs a warning; the size is then taken from the width.
+        // A non-square texture logs a warning and is rejected; the size is taken from the width.
         if (texture.width != texture.height)
         {
             Debug.LogWarning("Texture width and height must be equal.");
+            return false;
         }
         int size = texture.width;
         Texture2D mask;
