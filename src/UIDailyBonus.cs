@@ -90,8 +90,8 @@ public class UIDailyBonus : MonoBehaviour
 		for (int i = 0; i < datas.Length; i ++)
 		{
 			// Each entry is expected to be an object with a single key naming the reward; arrays
-			// leave a null slot in datas.
-			if (list[i].IsArray) continue;
+			// leave an empty table in datas.
+			if (list[i].IsArray) { datas[i] = new Hashtable(); continue; }
 			foreach (var key in list[i].Keys)
 			{
 				datas[i] = Utils.Hash(key, Utils.Hash(
