@@ -268,7 +268,8 @@ public class UIFreeSpins : MonoBehaviour {
 		getAll.gameObject.SetActive(false);
 		Boom.SetActive(false);
 		loading.SetActive(false);
-		UpdateGetNum();
+		if (datas != null)
+			UpdateGetNum();
 		EventCenter.Invoke("UpdateNoticeNum");
 		datas = null;
 		virtualList.ClearList();
@@ -402,6 +403,7 @@ public class UIFreeSpins : MonoBehaviour {
 			}
 		}
 		if (succList.Contains(0)) {
+			canGetBoom = false;
 			Boom.GetComponent<IFreeSpinsItem>().UpdateState(SpinsChangeType.Get);
 		}
 	}
@@ -458,6 +460,8 @@ public class UIFreeSpins : MonoBehaviour {
 				}
 			}
 		} else {
+			if (type == SpinsChangeType.Get)
+				canGetBoom = false;
 			Boom.GetComponent<IFreeSpinsItem>().UpdateState(type);
 		}
 		if (type == SpinsChangeType.Get) {
