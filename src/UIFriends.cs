@@ -234,6 +234,7 @@ public class UIFriends : MonoBehaviour {
 			}
 			yield return new WaitForSeconds(0.8f);
 			Global.canvas.blocksRaycasts = true;
+			mInviteImmediate = false;
 			Invite();
 		}
 	}
@@ -358,7 +359,7 @@ public class UIFriends : MonoBehaviour {
 	void GetFBFriendsCallback(ArrayList data){
 		// Data can arrive after this object is destroyed. Unity's overloaded == reports destroyed
 		// objects as null.
-		if(gameObject == null || _mask == null){
+		if(this == null || _mask == null){
 			return;
 		}
 		currentFriends = data;
