@@ -610,7 +610,13 @@ public class UIMap : MonoBehaviour
         // This also stops the ShowMap and guide coroutines, so a half-finished show never
         // completes after a hide.
         StopAllCoroutines();
+        if (isClaiming)
+        {
+            claim.GetComponent<MapClaim>().SetClaimSpriteEnable(true);
+            claim.GetComponent<Button>().interactable = true;
+        }
         isClaiming = false;
+        isUping = false;
         jinBi_JianShe.SetActive(false);
         mapPanel.gameObject.SetActive(true);
         StartCoroutine(mapPanel.Hide());
