@@ -156,6 +156,12 @@ public class UIMenu : MonoBehaviour {
 		Lean.LeanTouch.OnFingerSwipe -= OnFingerSwipe;
 	}
 
+	void OnDestroy()
+	{
+		EventCenter.RemoveListener("UpdateNoticeNum", UpdateNoticeNum);
+		EventCenter.RemoveListener("UpdateMapCollect", UpdateMapCollect);
+	}
+
 	void UpdateNoticeNum(object o = null) {
 		Hashtable ht = new Hashtable();
 		
