@@ -361,6 +361,7 @@ public class UIMessage : MonoBehaviour
                 }
                 else
                 {
+                    datas = null;
                     listContainer.gameObject.SetActive(false);
                     listContainer.parent.FindChild("Empty").gameObject.SetActive(true);
                 }
