@@ -242,11 +242,13 @@ public class UIOnline : MonoBehaviour
 
 	void Update()
 	{
+#if UNITY_EDITOR
 		 if (Input.GetKeyDown(KeyCode.Space))
          {
              isFocusMoving = false; 
              target = 7;
          }
+#endif
 	}
 
     void OnMoveEnd()
