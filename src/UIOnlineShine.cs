@@ -46,9 +46,9 @@ public class UIOnlineShine : MonoBehaviour
 
     void Update()
     {
-        // Lights one hidden star every 15 frames; each star's cycle lasts 1.6 seconds, so the
-        // search still finds a hidden one.
-        if (isBright && Time.frameCount % 15 == 0)
+        // Lights one hidden star every 15 frames; each star's cycle lasts 1.6 seconds, and the
+        // search runs only while a hidden one remains.
+        if (isBright && Time.frameCount % 15 == 0 && HasHiddenStar())
         {
             int index;
             do
@@ -58,6 +58,16 @@ public class UIOnlineShine : MonoBehaviour
             while (stars[index].gameObject.activeInHierarchy == true);
             Shine(stars[index]);
         }
+    }
+
+    private bool HasHiddenStar()
+    {
+        foreach (var item in stars)
+        {
+            if (!item.gameObject.activeInHierarchy)
+                return true;
+        }
+        return false;
     }
 
     void Shine(RectTransform rect)
