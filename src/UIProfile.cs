@@ -130,7 +130,7 @@ public class UIProfile : MonoBehaviour {
 		// Derived: fire attempts that neither destroyed nor damaged, e.g. 10 fires, 3 destroyed, 4
 		// damaged gives 3.
 		data.Add("blockTimes", Global.tj.fireTimes - Global.tj.destroyTimes - Global.tj.damageTimes);
-		data.Add("stealSucTimes", Global.tj.stealFailTimes);
+		data.Add("stealSucTimes", Global.tj.stealSucTimes);
 		data.Add("stealFailTimes", Global.tj.stealFailTimes);
 
 		data.Add("stealTimes", Global.tj.stealTimes);
