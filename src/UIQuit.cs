@@ -75,7 +75,20 @@ public class UIQuit : MonoBehaviour
         //正在调用
         if (isCalling)
         {
+            while (uiQuit == null)
+            {
+                yield return 0;
+            }
             uiQuit.SetForceState();
+            if (uiQuit.tweener != null)
+            {
+                HOTween.Kill(uiQuit.tweener);
+            }
+            if (Global.gameStatus == GameStatus.Playing)
+            {
+                EventCenter.Invoke("MaskActive", true);
+            }
+            uiQuit.tweener = HOTween.To(uiQuit.rect, 0.3f, new TweenParms().Prop("localScale", Vector3.one));
             yield break;
         }
         isCalling = true;
