@@ -292,6 +292,7 @@ public class UIShop : MonoBehaviour {
 
         // With no saved choice, the first type whose name contains "sms" is used; if none does,
         // the current _payType stays.
+        if (PaymentData.types == null) return;
         foreach (string key in PaymentData.types)
         {
             if (key.Contains("sms"))
