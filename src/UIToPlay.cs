@@ -47,9 +47,9 @@ public class UIToPlay : MonoBehaviour {
 
 	void Awake () {
 		popup = GetComponentInChildren<Popup>();
-		// When the popup closes itself, _Hide is called directly and isShow stays true, so a later
-		// Show will not reopen it.
-		popup.autoHide = _Hide;
+		// When the popup closes itself, both flags are cleared before _Hide runs, so a later
+		// Show reopens it.
+		popup.autoHide = () => { isShow = false; currentShow = false; _Hide (); };
 	}
 
 	void Update () {
