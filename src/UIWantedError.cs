@@ -13,6 +13,7 @@ public class UIWantedError : MonoBehaviour
     private GameObject mask;
     private Popup popUp;
     private Action action = null;
+    private bool closed = false;
 
     public static void Show(string content, Action callback = null)
     {
@@ -47,6 +48,7 @@ public class UIWantedError : MonoBehaviour
     private IEnumerator ShowPanel(string content, Action callback)
     {
         action = callback;
+        closed = false;
 
         while (uiWantedError == null)
         {
@@ -67,6 +69,11 @@ public class UIWantedError : MonoBehaviour
         transform.SetAsLastSibling();
 
         yield return new WaitForSeconds(2f);
+
+        if (closed)
+        {
+            yield break;
+        }
 
         mask.SetActive(false);
 
@@ -95,6 +102,8 @@ public class UIWantedError : MonoBehaviour
         }
 
         action = null;
+        closed = true;
+        mask.SetActive(false);
 
         var info = new BackInfo(name);
         EventCenter.Invoke("CloseWindow", info);
