@@ -28,7 +28,17 @@ public class UserProperty {
     }
 
     public static Coroutine AddMoney(long money, UserPropertyType type = UserPropertyType.Normal) {
-        return CoroutineProxy.Start(UpdateInternal(Global.userData.money + money, Global.wheelData.energy, Global.userData.wantedCount, null, type));
+        return CoroutineProxy.Start(AddMoneyInternal(money, type));
+    }
+
+    /// <summary>The player whose money addition is running; a new player after a logout waits for none.</summary>
+    private static UserData moneyAddUser;
+
+    private static IEnumerator AddMoneyInternal(long money, UserPropertyType type) {
+        while (moneyAddUser != null && moneyAddUser == Global.userData) yield return 0;
+        UserData user = moneyAddUser = Global.userData;
+        yield return CoroutineProxy.Start(UpdateInternal(Global.userData.money + money, Global.wheelData.energy, Global.userData.wantedCount, null, type));
+        if (moneyAddUser == user) moneyAddUser = null;
     }
 
     public static Coroutine AddEnergy(int energy, UserPropertyType type = UserPropertyType.Normal) {
