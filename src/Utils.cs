@@ -309,14 +309,15 @@ public class Utils {
 				ls.Add("0");
             }
         }
-        // The first "0" followed by a digit is removed, which drops a leading zero left by the
-        // swap ("09.90" to "9.90"). Only one zero is removed per call.
+        // The first "0" not preceded by a digit or separator and followed by a digit is removed,
+        // which drops a leading zero left by the swap ("09.90" to "9.90"). Only one zero is removed
+        // per call.
         priceLen = ls.Count;
         string numChars = "0123456789";
         for(int i = 0; i < priceLen - 1; i++){
             string current = ls[i];
             string next = ls[i+1];
-            if(current == "0" && numChars.IndexOf(next) >= 0){
+            if(current == "0" && numChars.IndexOf(next) >= 0 && (i == 0 || (numChars.IndexOf(ls[i-1]) < 0 && ls[i-1] != "." && ls[i-1] != ","))){
                 ls.RemoveAt(i);
                 break;
             }
