@@ -65,9 +65,9 @@ public class WheelData
             val = JsonUtils.GetLong(infos[i], "value");			
             HardCode.AdvancedWheel(id, ref val);
             newItems[i] = new WheelItem(id, JsonUtils.GetString(infos[i], "type"), val);
-            // Assumes the new list is no longer than the old one; only the last changed slot is
+            // Only slots present in both lists are compared; only the last changed slot is
             // kept.
-            if(isNewIsland && items != null && items[i].value != newItems[i].value)
+            if(isNewIsland && items != null && i < items.Length && items[i].value != newItems[i].value)
             {
                 changedItemIndex = i;
                 changedItem = items[i];
