@@ -557,7 +557,7 @@ public class WheelEffect : MonoBehaviour {
       particle.gameObject.SetActive(true);
     }
     tweener = HOTween.To(energy.transform, 0.5f, 
-        new TweenParms().Prop("localPosition", originPosition));
+        new TweenParms().Prop("position", originPosition));
     // Waits for both the camera reaching Play and the fly-back tween finishing. Euler angles are
     // pinned every frame because the object is parented to the moving camera.
     while (Global.camera.status != CameraStatus.Play || tweener.isComplete == false) {
