@@ -23,6 +23,7 @@ public class WheelMask : MonoBehaviour
 	public void Show(bool animation = true)
 	{
 		gameObject.SetActive(true);
+		HOTween.Kill(canvasGroup);
 		if (animation)
 		{
 			HOTween.To(canvasGroup, duration, new TweenParms().Prop("alpha", 1));
