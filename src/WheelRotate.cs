@@ -195,7 +195,7 @@ public class WheelRotate : MonoBehaviour {
 				case RotateStep.RollBack:
 					_rotateData.step = RotateStep.RollBackWaiting;
 					Vector3 target = transform.localEulerAngles;
-					target.z = _rotateData.finalAngle;
+					target.z += Mathf.DeltaAngle(target.z, _rotateData.finalAngle);
 					// The tween starts once; waiting in RollBackWaiting keeps it from starting
 					// again on later frames.
 					HOTween.To(transform, _rotateData.rollbackTime,
@@ -208,7 +208,7 @@ public class WheelRotate : MonoBehaviour {
 					break;
 				case RotateStep.LastFix:
 					Vector3 lastFixTarget = transform.localEulerAngles;
-					lastFixTarget.z = _rotateData.finalAngle;
+					lastFixTarget.z += Mathf.DeltaAngle(lastFixTarget.z, _rotateData.finalAngle);
 					// The fix time grows with the angle left: 1.7 / 1.6 / item count per degree.
 					HOTween.To(transform, rollBackPerAngleTime/1.6f/Global.wheelData.items.Length*GetAbsAngleBetweenTwo(transform.localEulerAngles.z, _rotateData.finalAngle),
 					     new TweenParms().Prop("localEulerAngles", lastFixTarget).Ease(EaseType.EaseOutQuart)
