@@ -55,7 +55,7 @@ public class UIPetQuickPayment : MonoBehaviour
 	IEnumerator UpdatePrice()
 	{
 		// An unknown pay type falls back to the official one before prices are read.
-		if(System.Array.IndexOf(PaymentData.types, Global.userData.payType) < 0)
+		if(PaymentData.types == null || System.Array.IndexOf(PaymentData.types, Global.userData.payType) < 0)
 		{
 			Global.userData.payType = "official";
 		}

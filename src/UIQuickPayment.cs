@@ -168,7 +168,7 @@ public class UIQuickPayment : MonoBehaviour
     private IEnumerator UpdateDisplayInfo()
     {
 
-        if (Array.IndexOf(PaymentData.types, Global.userData.payType) < 0)
+        if (PaymentData.types == null || Array.IndexOf(PaymentData.types, Global.userData.payType) < 0)
         {
             Global.userData.payType = "official";
         }
