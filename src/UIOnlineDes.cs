@@ -56,6 +56,7 @@ public class UIOnlineDes : MonoBehaviour
 		StartCoroutine(popUp.Show(false));
 		mask.SetActive(true);
 		var image = mask.GetComponent<Image>();
+		HOTween.Kill(image);
 		// The mask fades from clear to white over half a second.
 		image.color = new Color( 1, 1, 1, 0 );
 		HOTween.To(image, 0.5f, new TweenParms().Prop( "color", Color.white ));

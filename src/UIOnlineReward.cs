@@ -55,6 +55,7 @@ public class UIOnlineReward : MonoBehaviour
 		if (!isShowMask) { return; }
 		mask.SetActive(true);
 		var image = mask.GetComponent<Image>();
+		HOTween.Kill(image);
 		image.color = new Color( 1, 1, 1, 0 );
 		HOTween.To(image, 0.5f, new TweenParms().Prop( "color", Color.white ));
 	}
