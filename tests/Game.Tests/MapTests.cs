@@ -87,6 +87,30 @@ namespace Game.Tests
 			Assert.Equal(("3,000/day", "45,000"), (purse.total.text, purse.maxGold.text));
 		}
 
+		// Whether an island's miners on the map sleep, as they do while the purse is full.
+		static bool Asleep(int island)
+		{
+			IslandItem item = UnityEngine.Object.FindObjectsOfType<IslandItem>().Single(x => x.islandData != null && x.islandData.id == island);
+			return item.dao.GetComponentsInChildren<Animator>().First(x => x.gameObject.activeInHierarchy).GetBool("isSleep");
+		}
+
+		[Fact]
+		public void MinersWakeOnAClaimAfterTheMapIsOpenedAgain()
+		{
+			if (Fresh()) return;
+			UIMap map = Map(x => { x.Mines[2] = 1; x.MineFirst = 1; x.MineGold = 10000000; });
+			Menu("Map");
+			Assert.True(Run(() => UnityEngine.Object.FindObjectsOfType<IslandItem>().Any(x => x.islandData?.id == 2) && map.maxGold > 0 && map.curGold >= map.maxGold));
+			Assert.True(Asleep(2));
+			AndroidBtnBack.OnClick();
+			Assert.True(Run(() => !map.purse_Mod.activeInHierarchy));
+			Menu("Map");
+			Assert.True(Run(() => map.claim.activeInHierarchy && map.claim.GetComponent<Button>().interactable));
+			EngineHost.Click(map.claim);
+			Assert.True(Run(() => map.curGold < 100));
+			Assert.True(Run(() => !Asleep(2)));
+		}
+
 		[Fact]
 		public void FriendsShowOnTheirIslandAndWhatThePlayerCannotPayIsNotSent()
 		{
