@@ -96,6 +96,10 @@ namespace Game.Tests
 			Assert.True(Run(() => All<UIFreeSpinsItem>().All(r => r.Hook.activeSelf)));
 			Assert.Equal("10001,10002,10003,10004,10005", Form("userfriend/send")["puid"]);
 			lock (Server) Assert.All(bots, b => Assert.Contains(p.Uid, b.SpinFrom));
+			// Closed, the badge counts nothing left to collect, the daily bomb included.
+			AndroidBtnBack.OnClick();
+			Assert.True(Run(() => !ui.getAll.gameObject.activeSelf));
+			Assert.Equal(0, UIFreeSpins.getNum);
 		}
 
 		[Fact]
