@@ -53,6 +53,27 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void TheRedPointGoesOutOnceTheGiftIsGone()
+		{
+			if (Fresh()) return;
+			GameServer.Player p = StartFacebook();
+			lock (Server) Server.AddMsg(p, 102, null).Reward = 5000;
+			Menu("News");
+			Assert.True(Run(() => All<UIMessageItem>().Length == 1));
+			AndroidBtnBack.OnClick();
+			Assert.True(UIMessage.needShowPoint);
+			// The gift is gone (claimed on another device): the centre opens empty and, closed, the
+			// point is out.
+			lock (Server) p.Msgs.Clear();
+			int asked = Sent("msgcenter/get").Length;
+			Menu("News");
+			GameObject empty = Find<UIMessage>().transform.Find("Container/Body/Content/Empty").gameObject;
+			Assert.True(Run(() => Sent("msgcenter/get").Length > asked && empty.activeInHierarchy));
+			AndroidBtnBack.OnClick();
+			Assert.False(UIMessage.needShowPoint);
+		}
+
+		[Fact]
 		public void AnAttackersMessageTakesABountyInRevenge()
 		{
 			if (Fresh()) return;
