@@ -153,6 +153,14 @@ namespace Game.Tests
 			MapScroll scroll = Scroll(map);
 			Assert.True(Run(() => scroll.here.transform.parent != scroll.transform));
 			Assert.False(scroll.checkSelfBtn.gameObject.activeSelf);
+			// A tap that doesn't drag leaves the map on the player's island.
+			ScrollRect rect = scroll.GetComponent<ScrollRect>();
+			float at = rect.horizontalNormalizedPosition;
+			scroll.OnPointerDown(new PointerEventData(null));
+			rect.velocity = Vector2.zero;
+			scroll.OnPointerUp(new PointerEventData(null));
+			Run(() => false, 60);
+			Assert.Equal(at, rect.horizontalNormalizedPosition);
 			DragTo(map, 0);
 			Assert.True(Run(() => scroll.checkSelfBtn.gameObject.activeInHierarchy));
 			EngineHost.Click(scroll.checkSelfBtn.gameObject);
