@@ -164,6 +164,20 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void ShortOfCoinsTheQuickPaymentOffersThePackThatCoversIt()
+		{
+			if (Fresh()) return;
+			player = StartPlaying(x => x.Payer = true);
+			// 60,000 short: the $0.99 pack's 50,000 coins fall short, the $4.99 pack's 450,000
+			// (with its 50% bonus) cover it.
+			ShortCutManager.quickPayMoeny = Global.userData.money + 60000;
+			ShortCutManager.Show(ShopType.Money);
+			Text price = Find<UIQuickPayment>().transform.Find("Container/price").GetComponent<Text>();
+			Assert.True(Run(() => price.text != "", 600));
+			Assert.Equal("$4.99", price.text);
+		}
+
+		[Fact]
 		public void ShortOfCoinsDuringTheFirstPayOfferShowsTheOfferWhichEndsOnceBought()
 		{
 			if (Fresh()) return;
