@@ -301,7 +301,7 @@ public class GameController : MonoBehaviour
     private void OnLogout(object args)
     {
         // A null argument gives autoLoginType -1.
-        Global.autoLoginType = args == null ? -1 : (int)args;
+        Global.autoLoginType = args == null ? LoginType.None : (int)args;
         Global.Reset();
         AssetBundleManager.Reset();
         Popup.Reset();

@@ -61,9 +61,9 @@ public class Global
 
 	private static bool mIsPopup;
 
-	public static int autoLoginType = -1;
+	public static int autoLoginType = LoginType.None;
 
-	public static int loginType = -1;
+	public static int loginType = LoginType.None;
 
 	public static Platform platform = Platform.Ixnelix;
 
@@ -130,14 +130,14 @@ public class Global
 		}
 	}
 
-	public static bool isGuest => loginType == 0;
+	public static bool isGuest => loginType == LoginType.Guest;
 
 	public static void Reset()
 	{
 		userData = new UserData();
 		wheelData = new WheelData();
 		islandData = new IslandData();
-		loginType = -1;
+		loginType = LoginType.None;
 		gameStatus = GameStatus.Login;
 		mIsPopup = false;
 		// The overlay counters are zeroed here too, otherwise a stale count would keep isPopup

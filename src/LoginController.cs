@@ -151,23 +151,23 @@ public class LoginController : MonoBehaviour
 
         // The saved login type is only read on the first start of the process; after a logout the
         // buttons are shown unless Global.autoLoginType was set elsewhere.
-        if (firstIn && Global.autoLoginType == -1 && PlayerPrefs.HasKey("AutoLoginType"))
+        if (firstIn && Global.autoLoginType == LoginType.None && PlayerPrefs.HasKey("AutoLoginType"))
         {
             Global.autoLoginType = PlayerPrefs.GetInt("AutoLoginType");
         }
         // Value 2 has no case here, so a saved Line login falls back to showing the buttons.
         switch (Global.autoLoginType)
         {
-            case 0:
+            case LoginType.Guest:
                 GuestLogin();
                 break;
-            case 1:
+            case LoginType.Facebook:
                 FBLogin();
                 break;
-            case 3:
+            case LoginType.QQ:
                 OnQQLogin();
                 break;
-            case 4:
+            case LoginType.WX:
                 OnWXLogin();
                 break;
             default:
@@ -175,7 +175,7 @@ public class LoginController : MonoBehaviour
                 break;
         }
         // Cleared so a later Start does not log in automatically again.
-        Global.autoLoginType = -1;
+        Global.autoLoginType = LoginType.None;
         firstIn = false;
 
         CoroutineProxy.StartWithoutStop(UpdatePanel.CheckUpdate(false, false));

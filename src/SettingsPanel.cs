@@ -246,7 +246,7 @@ public class SettingsPanel : MonoBehaviour
 	private void OnDisconnet()
 	{
 		// Login type 1 is treated as a Facebook session, which must also be logged out at the SDK.
-		if (Global.loginType == 1)
+		if (Global.loginType == LoginType.Facebook)
 		{
 			FacebookDelegate.Logout();
 		}
