@@ -322,7 +322,7 @@ public class GameController : MonoBehaviour
         CoroutineProxy.StopAll();
         // Scene 0 is reloaded before unused assets are released and this object destroyed; each
         // extra frame lets the previous step finish.
-        yield return SceneManager.LoadSceneAsync(0);
+        yield return SceneManager.LoadSceneAsync(Levels.Login);
         yield return 0;
         Resources.UnloadUnusedAssets();
         yield return 0;

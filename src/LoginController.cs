@@ -505,7 +505,7 @@ public class LoginController : MonoBehaviour
         totalProgress = 0;
 
         //开始异步加载场景
-        async = SceneManager.LoadSceneAsync(1);
+        async = SceneManager.LoadSceneAsync(Levels.Main);
         while (!async.isDone)
         {
             yield return 0;
