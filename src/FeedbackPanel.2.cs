@@ -294,13 +294,13 @@ public class FeedbackPanel : MonoBehaviour
 		}
 		else
 		{
-			AddItem(text, 0);
+			AddItem(text, FeedbackType.User);
 			yield return StartCoroutine(ResetToBottom());
 
 			// The local success note is added as a staff-side item half a second after the user's
 			// message.
 			yield return new WaitForSeconds(0.5f);
-			AddItem(Language.GetText("Feedback.feedSuccess"), 1);
+			AddItem(Language.GetText("Feedback.feedSuccess"), FeedbackType.Admin);
 			yield return StartCoroutine(ResetToBottom());
 		}
 
@@ -334,7 +334,7 @@ public class FeedbackPanel : MonoBehaviour
 		ClearList();
 		if (count < maxCount)
 		{
-			AddItem(Language.GetText("Feedback.welcome"), 1);
+			AddItem(Language.GetText("Feedback.welcome"), FeedbackType.Admin);
 		}
 		for (int i = 0; i < count; ++i)
 		{
@@ -349,7 +349,7 @@ public class FeedbackPanel : MonoBehaviour
 		scrollRect.verticalNormalizedPosition = 0;
 		if (json.Count <= 0) yield break;
 		json = json[0];
-		if (JsonUtils.GetInt(json, "type", 0) == 0) yield break;
+		if (JsonUtils.GetInt(json, "type", 0) == FeedbackType.User) yield break;
 	}
 
 	private IEnumerator ResetToBottom()
@@ -410,7 +410,7 @@ public class FeedbackPanel : MonoBehaviour
 		JsonData json = httpOperation.GetJsonData();
 		if (JsonUtils.GetInt(json, "ret", int.MinValue) != 0) yield break;
 		json = json["data"];
-		if (json.Count == 0 || JsonUtils.GetInt(json[0], "type", 0) == 0) yield break;
+		if (json.Count == 0 || JsonUtils.GetInt(json[0], "type", 0) == FeedbackType.User) yield break;
 		SettingsPanel.hasFeedback = true;
 		EventCenter.Invoke("UpdateNoticeNum", null);
 	}
