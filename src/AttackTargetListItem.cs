@@ -38,12 +38,12 @@ public class AttackTargetListItem : MonoBehaviour {
             if (mData != null) {
                 // Type 4 shows the same button as type 1; buttons are indexed by type, so type 4
                 // needs this mapping to fit.
-                int type = mData.type == 4 ? 1 : mData.type;
+                int type = mData.type == AttackTargetType.BadGuys ? AttackTargetType.Revenge : mData.type;
                 for (int i = 0; i < buttons.Length; i++){
                     buttons[i].gameObject.SetActive(i == type);
                 }
 
-                if (mData.type == 1)
+                if (mData.type == AttackTargetType.Revenge)
                     NewbieGuide.SetClickTarget("RevengeButton", buttons[mData.type].transform, 1f, Vector3.zero);
 
                 string str;
@@ -51,7 +51,7 @@ public class AttackTargetListItem : MonoBehaviour {
                 // then attack news, steal news, and finally a random line.
                 if (!string.IsNullOrEmpty(mData.srcname))
                     str = string.Format(Language.GetText("AttackTarget.wanted"), mData.srcname);
-                else if(mData.type == 2 || mData.type == 4)
+                else if(mData.type == AttackTargetType.Friend || mData.type == AttackTargetType.BadGuys)
                     str = newsTexts[UnityEngine.Random.Range(0, newsTexts.Length)];
                 else if (mData.attackCount > 0)
                     str = attackNews;
@@ -73,7 +73,7 @@ public class AttackTargetListItem : MonoBehaviour {
 
     private void OnAttack() {
         // Type 3 needs server approval before switching; every other type switches at once.
-        if (data.type == 3)
+        if (data.type == AttackTargetType.Wanted)
             RequestWanted();
         else
             EventCenter.Invoke("AttackSwitchTarget", mData);

@@ -63,7 +63,7 @@ public class AttackTargetPanel : MonoBehaviour
                 return false;
             }
 
-            if (mInstance.datas[0][1].type != 3)
+            if (mInstance.datas[0][1].type != AttackTargetType.Wanted)
             {
                 return false;
             }
@@ -365,7 +365,7 @@ public class AttackTargetPanel : MonoBehaviour
 	{
         AttackTargetData firstData = new AttackTargetData();
         firstData.ParseFromWheel(json);
-        firstData.type = 0;
+        firstData.type = AttackTargetType.Random;
         SetTargetUser(firstData);
 
         randomIslandData = new IslandData();
@@ -404,7 +404,7 @@ public class AttackTargetPanel : MonoBehaviour
                 {
                     AttackTargetData data = new AttackTargetData();
                     data.Parse(wantedJsons[index]);
-                    data.type = 3;
+                    data.type = AttackTargetType.Wanted;
                     datas[0][index + 1] = data;
                 }
             }
@@ -415,7 +415,7 @@ public class AttackTargetPanel : MonoBehaviour
                 {
                     AttackTargetData data = new AttackTargetData();
                     data.Parse(revengeJsons[index]);
-                    data.type = 1;
+                    data.type = AttackTargetType.Revenge;
                     // Revenge entries follow the bounty entries, e.g. with 2 bounty entries the
                     // first revenge entry goes in slot 3.
                     datas[0][wantedJsons == null ? index + 1 : wantedJsons.Length + index + 1] = data;
@@ -438,7 +438,7 @@ public class AttackTargetPanel : MonoBehaviour
 			{
 				AttackTargetData data = new AttackTargetData();
 				data.Parse(friendJson[index]);
-				data.type = 2;
+				data.type = AttackTargetType.Friend;
                 // length does not count the random target, so slot 0 and the last tab-0 slot are
                 // skipped when matching friends. A friend found among the others reuses that same
                 // object, so the type stays 1 or 3.

@@ -75,7 +75,7 @@ public class BadGuysModel : MonoBehaviour
             {
                 datas[i] = new AttackTargetData();
                 datas[i].ParseFromBadGuys(json[i]);
-                datas[i].type = 4;
+                datas[i].type = AttackTargetType.BadGuys;
             }
             needRefresh = false;
             refreshTime = Time.time;
