@@ -45,7 +45,7 @@ public class LeaderboardListItem : MonoBehaviour
         rank.text = mData.rank.ToString();
         nick.text = mData.nick;
         // Type 1 values go through Utils.FormatNum; others show the raw number.
-        if (mData.type == 1)
+        if (mData.type == LeaderboardItemType.GLOD)
         {
           vlaue.text = Utils.FormatNum(mData.value);
         }
