@@ -249,7 +249,7 @@ public class GameCamera : MonoBehaviour
 		}
 		set
 		{
-			value = Mathf.Clamp(value, 0.75f, 1.5f);
+			value = Mathf.Clamp(value, minPinchScale, maxPinchScale);
 			if (mPinchScale != value)
 			{
 				mPinchScale = value;
@@ -567,7 +567,7 @@ public class GameCamera : MonoBehaviour
 		if (pinchScale != 1f)
 		{
 			// Evaluates to 1, so a pinch offset of 0.5 takes 0.5 seconds to ease back.
-			float num = 0.5f / Mathf.Max(0.5f, 0.25f);
+			float num = pinchBackMaxDuration / Mathf.Max(0.5f, 0.25f);
 			pinchDuration = Mathf.Abs(pinchScale - 1f) * num;
 			pinchTweener = HOTween.To(this, pinchDuration, "pinchScale", 1);
 		}
@@ -575,7 +575,7 @@ public class GameCamera : MonoBehaviour
 		Tweener twistTweener = null;
 		if (twistDegrees != initialTwistDegrees)
 		{
-			float num2 = 1f / twistDegreesRange;
+			float num2 = twistBackMaxDuration / twistDegreesRange;
 			// One second per 180 degrees of offset. For example, 90 degrees off takes 0.5 seconds.
 			twistDuration = Mathf.Abs(twistDegrees - initialTwistDegrees) * num2;
 			twistTweener = HOTween.To(this, twistDuration, "twistDegrees", initialTwistDegrees);
