@@ -306,7 +306,7 @@ public static class GuideServer {
 
     // 登陆结束向服务器发送进度子步
     public static void ReprotForLogin(int subStep) {
-        if (datas == null || guide != 1) {
+        if (datas == null || guide != GuideStep.Welcome) {
             return;
         }
 

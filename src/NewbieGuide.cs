@@ -195,7 +195,7 @@ public class NewbieGuide : MonoBehaviour {
         }
         // Step 15, an open menu, disabled hints, a camera in transition, any island other than the
         // first, or a completed island: all idle hints are hidden.
-        if (guide == 15 || UIMenu.isShow || !clickAndSwipeEnabled ||
+        if (guide == GuideStep.FreeEnergy || UIMenu.isShow || !clickAndSwipeEnabled ||
             cameraStatus == CameraStatus.ToIsland || cameraStatus == CameraStatus.ToPlay || islandId != 1 ||
             Global.islandData.isCompleted) {
             click.Hide();
@@ -264,7 +264,7 @@ public class NewbieGuide : MonoBehaviour {
             // server-driven guide value moves on, so a case never runs twice for the same step.
             int mGuide = guide;
             switch (guide) {
-                case 1:
+                case GuideStep.Welcome:
                     // Step 1: the first wheel spin. Input is masked briefly while the UI settles,
                     // then the wheel is pointed out and the step waits for the spin to start and
                     // finish.
@@ -285,7 +285,7 @@ public class NewbieGuide : MonoBehaviour {
                     } while (!wheelRotateFinished);
                     break;
 
-                case 2:
+                case GuideStep.Build:
                     // Step 2: the wheel is locked while the player is swiped to the island and
                     // walked through buying the first building; it is unlocked again once the
                     // camera reaches the island.
@@ -338,7 +338,7 @@ public class NewbieGuide : MonoBehaviour {
                     click.Show(clickTargets["BuyBuilding"], 0.5f);
                     // The guide value changes when the purchase is registered, which ends this
                     // wait.
-                    while (guide == 2) {
+                    while (guide == GuideStep.Build) {
                         yield return 0;
                     }
                     mask.Hide();
@@ -357,7 +357,7 @@ public class NewbieGuide : MonoBehaviour {
                     SetTopMaskActive(false);
                     break;
 
-                case 3:
+                case GuideStep.Energy:
                     while (!wheelAnimationPause) {
                         yield return 0;
                     }
@@ -374,7 +374,7 @@ public class NewbieGuide : MonoBehaviour {
                     wheelMask.Hide(false);
                     break;
 
-                case 4:
+                case GuideStep.Attack:
                     EventCenter.Invoke("AttackFriendActive", false);
                     EventCenter.Invoke("AttackRevengeActive", false);
                     while (attackStatus != AttackStatus.Ready) {
@@ -399,7 +399,7 @@ public class NewbieGuide : MonoBehaviour {
                     EventCenter.Invoke("AttackRevengeActive", true);
                     break;
 
-                case 6:
+                case GuideStep.Shield:
                     while (!wheelAnimationPause) {
                         yield return 0;
                     }
@@ -414,7 +414,7 @@ public class NewbieGuide : MonoBehaviour {
                     wheelMask.Hide(false);
                     break;
 
-                case 9:
+                case GuideStep.BeAttacked:
                     do {
                         yield return 0;
                     } while (!wheelRotateFinished);
@@ -431,7 +431,7 @@ public class NewbieGuide : MonoBehaviour {
                     GuideServer.SelfBeAttacked();
                     break;
 
-                case 11:
+                case GuideStep.Revenge:
                     EventCenter.Invoke("AttackFriendActive", false);
                     EventCenter.Invoke("AttackRevengeActive", true);
                     while (attackStatus != AttackStatus.Ready) {
@@ -453,7 +453,7 @@ public class NewbieGuide : MonoBehaviour {
                     EventCenter.Invoke("AttackRevengeActive", true);
                     break;
 
-                case 13:
+                case GuideStep.Steal:
                     while (stealStatus != StealStatus.Stole) {
                         yield return 0;
                     }
@@ -465,7 +465,7 @@ public class NewbieGuide : MonoBehaviour {
                     texts.Hide(true, 0);
                     break;
 
-                case 15:
+                case GuideStep.FreeEnergy:
                     do {
                         yield return 0;
                     } while (!wheelRotateFinished);
@@ -855,7 +855,7 @@ public class NewbieGuide : MonoBehaviour {
     void InvokeEventInternal(GuideEvent type, params object[] args) {
         switch (type) {
             case GuideEvent.WheelRotateFinished:
-                if (guide == 2) {
+                if (guide == GuideStep.Build) {
                     EventCenter.Invoke("UIMainToggle", Utils.Hash("show", true));
                 }
                 wheelRotateFinished = (bool)args[0];

@@ -378,7 +378,7 @@ public class WheelEffect : MonoBehaviour {
             StartCoroutine(UIRatePanel.Show(RateType.Rate, 0));
           }
           aniTime = 0;
-        } else if (Global.userData.guide == 4) {
+        } else if (Global.userData.guide == GuideStep.Attack) {
           obj.SetActive(true);
           light.SetActive(true);
           yield return StartCoroutine(PlayNewbieGuideEnergy(obj, aniTime));
