@@ -273,7 +273,7 @@ public class AttackController : MonoBehaviour
 			{
 				FacebookDelegate.Share("defensed", FBCallBack, Utils.Hash("platformUid", currentIslandData.platformUid));
 			}
-			else if(island.data.buildingsStatus[goalBuildingIndex] == 1)
+			else if(island.data.buildingsStatus[goalBuildingIndex] == BuildingStatus.Damage)
 			{
 				FacebookDelegate.Share("damaged", FBCallBack, Utils.Hash("buildid", goalBuildingIndex, "platformUid", currentIslandData.platformUid));
 			}
@@ -817,7 +817,7 @@ public class AttackController : MonoBehaviour
 		{
 			key = "Island.defend";
 		}
-		else if(island.data.buildingsStatus[goalBuildingIndex] == 1)
+		else if(island.data.buildingsStatus[goalBuildingIndex] == BuildingStatus.Damage)
 		{
 			key = "Island.damage";
 		}

@@ -236,7 +236,7 @@ public class FriendIsland : MonoBehaviour
 
             for (int i = 0; i < 5; i++)
             {
-                selfIslandData.buildingsStatus[i] = 0;
+                selfIslandData.buildingsStatus[i] = BuildingStatus.Undamaged;
                 selfIslandData.buildings[i] = 5;
             }
         }

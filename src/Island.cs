@@ -324,7 +324,7 @@ public class Island : MonoBehaviour
 
         // Status 2 means destroyed: a shared rubble prefab placed by the island config is used
         // instead of the bundle asset. Without a usable config the slot keeps its old reference.
-        if (data.buildingsStatus[index] == 2)
+        if (data.buildingsStatus[index] == BuildingStatus.Destroy)
         {
             SerializableTransform destroyConfig = GetDestroyConfig(mData.islandId, index);
             if (destroyConfig != null)
@@ -394,7 +394,7 @@ public class Island : MonoBehaviour
             // point.
             if (building != null && data.buildings[index] > 0)
             {
-                if (data.buildingsStatus[index] == 1)
+                if (data.buildingsStatus[index] == BuildingStatus.Damage)
                 {
                     GameObject effect = Effects.buildingDamagePool.Retrive();
                     effect.transform.SetParent(transform);

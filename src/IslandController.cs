@@ -87,7 +87,7 @@ public class IslandController : MonoBehaviour
 
         // && binds tighter than ||, so a level of 5 or more fails only when the status is also
         // non-zero.
-        if (index < 0 || index >= 5 || island.data.buildings[index] >= 5 && island.data.buildingsStatus[index] != 0)
+        if (index < 0 || index >= 5 || island.data.buildings[index] >= 5 && island.data.buildingsStatus[index] != BuildingStatus.Undamaged)
         {
             Debug.LogError("Build failed." + index + " " + island.data.buildings[index] + " " + island.data.buildingsStatus[index]);
             yield break;
@@ -153,11 +153,11 @@ public class IslandController : MonoBehaviour
         }
         // Status 1 is rebuilt at once with no animation; status 0 plays the full focus and swap
         // animation; other statuses do nothing.
-        if (island.data.buildingsStatus[index] == 1)
+        if (island.data.buildingsStatus[index] == BuildingStatus.Damage)
         {
             yield return StartCoroutine(island.CreatBuilding(index, true));
         }
-        else if (island.data.buildingsStatus[index] == 0)
+        else if (island.data.buildingsStatus[index] == BuildingStatus.Undamaged)
         {
             Vector3 buildingPosition = GetBuildPosition(island.data.islandId, index);
             Global.camera.Focus(buildingPosition, focusTime);

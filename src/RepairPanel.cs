@@ -17,7 +17,7 @@ public class RepairPanel : MonoBehaviour {
         if (mVisible) {
             for (int i = 0; i < buttons.Length; i++) {
                 // A repair button shows only for a building that exists and has status 1.
-                if (islandData.buildings[i] > 0 && islandData.buildingsStatus[i] == 1) {
+                if (islandData.buildings[i] > 0 && islandData.buildingsStatus[i] == BuildingStatus.Damage) {
                     buttons[i].Show();
                 } else {
                     buttons[i].Hide();

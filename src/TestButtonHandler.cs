@@ -21,7 +21,7 @@ public class TestButtonHandler : MonoBehaviour,IPointerClickHandler {
             {
                 //等级加一，开始造建筑，并显示五星闪烁效果
                 data.buildings[index]++;
-                data.buildingsStatus[index]= 0;
+                data.buildingsStatus[index]= BuildingStatus.Undamaged;
 
                 // Passes the new level so listeners do not have to read it from the island data
                 // themselves.
@@ -32,7 +32,7 @@ public class TestButtonHandler : MonoBehaviour,IPointerClickHandler {
         else if (type == TestButtonType.Repair)
         {
             //切换建筑的破损状态
-            int status = data.buildingsStatus[index] == 0 ? 1 : 0;
+            int status = data.buildingsStatus[index] == BuildingStatus.Undamaged ? BuildingStatus.Damage : BuildingStatus.Undamaged;
             data.buildingsStatus[index] = status;
             //发送修复的通知
             EventCenter.Invoke("Repair", index);

@@ -137,18 +137,18 @@ public class UIIslandUpgrade : MonoBehaviour
             status = islandData.buildingsStatus[i];
             if (current < 5)
             {
-                if (status == 0 || status == 2)
+                if (status == BuildingStatus.Undamaged || status == BuildingStatus.Destroy)
                 {
-                    status = 0;
+                    status = BuildingStatus.Undamaged;
                 }
-                price = status == 0 ? islandData.prices[i, current] : Mathf.CeilToInt(islandData.prices[i, current - 1] * Global.userData.repairRate);
+                price = status == BuildingStatus.Undamaged ? islandData.prices[i, current] : Mathf.CeilToInt(islandData.prices[i, current - 1] * Global.userData.repairRate);
 
                 if (price <= Global.userData.money)
                 {
                     num++;
                 }
             }
-            if (current == 5 && status == 1)
+            if (current == 5 && status == BuildingStatus.Damage)
             {
                 price = Mathf.CeilToInt(islandData.prices[i, current - 1] * Global.userData.repairRate);
                 if (price <= Global.userData.money)
@@ -422,9 +422,9 @@ public class UIIslandUpgrade : MonoBehaviour
         EventCenter.Invoke("RepairActive", false);
         // Repair and buy are applied to local data and visuals before the request is sent. On
         // failure the price is refunded and the old state restored.
-        if (status == 1)
+        if (status == BuildingStatus.Damage)
         {
-            islandData.buildingsStatus[index] = 0;
+            islandData.buildingsStatus[index] = BuildingStatus.Undamaged;
             EventCenter.Invoke("Build", Utils.Hash("index", index,
                 "isShowStar", false));
             bool isCompleted = islandData.isCompleted;
@@ -460,7 +460,7 @@ public class UIIslandUpgrade : MonoBehaviour
                         NetUtils.BadNetwork();
                     }
 
-                    islandData.buildingsStatus[index] = 1;
+                    islandData.buildingsStatus[index] = BuildingStatus.Damage;
                     StartCoroutine(Global.selfIsland.CreatBuilding(index, true));
                     refreshData = true;
                 }
@@ -475,7 +475,7 @@ public class UIIslandUpgrade : MonoBehaviour
         else
         {
             islandData.buildings[index] = targetLevel;
-            islandData.buildingsStatus[index] = 0;
+            islandData.buildingsStatus[index] = BuildingStatus.Undamaged;
             EventCenter.Invoke("Build", Utils.Hash("index", index,
                 "isShowStar", true,
                 "targetLevel", targetLevel));
@@ -567,20 +567,20 @@ public class UIIslandUpgrade : MonoBehaviour
         status = islandData.buildingsStatus[index];
         int current = islandData.buildings[index];
 
-        if(status == 2)
+        if(status == BuildingStatus.Destroy)
         {
-            status = 0;
+            status = BuildingStatus.Undamaged;
         }
 
         // Lower levels are always refused, and so is the current level unless it is damaged.
-        if (targetLevel < current || (status == 0 && targetLevel == current))
+        if (targetLevel < current || (status == BuildingStatus.Undamaged && targetLevel == current))
         {
             return false;
         }
 
         // Levels more than one ahead are refused, and a damaged building must be repaired before
         // the next level can be bought.
-        if (targetLevel > current + 1 || (status == 1 && targetLevel == current + 1))
+        if (targetLevel > current + 1 || (status == BuildingStatus.Damage && targetLevel == current + 1))
         {
             return false;
         }
@@ -588,7 +588,7 @@ public class UIIslandUpgrade : MonoBehaviour
 
         AudioPlayer.Play("UIClick.mp3");
         price = islandData.prices[index, targetLevel - 1];
-        if (status == 1) // 修复
+        if (status == BuildingStatus.Damage) // 修复
         {
             price =Mathf.CeilToInt( price * Global.userData.repairRate);
         }
@@ -814,9 +814,9 @@ public class UIIslandUpgrade : MonoBehaviour
             row = _items[i];
             current = islandData.buildings[i];
             status = islandData.buildingsStatus[i];
-            if (status == 2)
+            if (status == BuildingStatus.Destroy)
             {
-                status = 0;
+                status = BuildingStatus.Undamaged;
             }
             j = 1;
             for (; j <= 5; j++)
@@ -829,7 +829,7 @@ public class UIIslandUpgrade : MonoBehaviour
 
                 // Level cells are either done, repairable (current level with status 1), buyable
                 // (the next level), or locked. finishedNum counts buildings whose level 5 is done.
-                if (current > j || (current == j && status == 0))
+                if (current > j || (current == j && status == BuildingStatus.Undamaged))
                 {
                     hashdata["price_display"] = false;
                     hashdata["finished_display"] = true;
@@ -842,7 +842,7 @@ public class UIIslandUpgrade : MonoBehaviour
                     }
                     enableClick = false;
                 }
-                else if (current == j && status == 1)
+                else if (current == j && status == BuildingStatus.Damage)
                 { // 当前建筑状态为修复
                     p = Mathf.CeilToInt(islandData.prices[i, j - 1] * Global.userData.repairRate);
                     hashdata["price"] = string.Format(p <= money ? priceText : priceMoneyNotEnoughText, Utils.FormatNum(p));
@@ -862,7 +862,7 @@ public class UIIslandUpgrade : MonoBehaviour
                     }
                     enableClick = true;
                 }
-                else if (j == current + 1 && status == 0)
+                else if (j == current + 1 && status == BuildingStatus.Undamaged)
                 {
                     p = islandData.prices[i, j - 1];
                     hashdata["price"] = string.Format(p <= money ? priceText : priceMoneyNotEnoughText, Utils.FormatNum(p));
