@@ -27,7 +27,7 @@ public class DolphinController
 			}
 			for (int i = Random.Range(1, 4); i > 0; i--)
 			{
-				GameObject dolphin = Object.Instantiate(prefab) as GameObject;
+				GameObject dolphin = Object.Instantiate(prefab);
 				Vector3 position = Global.selfIsland.transform.position + new Vector3(Random.Range(-4f, 4f), 0, Random.Range(-2f, 2f));
 				position.y = Global.seaPlaneY;
 				dolphin.transform.position = position;

@@ -224,7 +224,7 @@ public class LeaderboardPanel : MonoBehaviour
 
       // Waits a frame so the scroll rect activation and reset take effect before the panel
       // animates in.
-      yield return (object)0;
+      yield return 0;
 
       yield return StartCoroutine(popup.ShowPanel());
 
@@ -232,7 +232,7 @@ public class LeaderboardPanel : MonoBehaviour
       loading.SetActive(!connectFBPanel.gameObject.activeSelf && isRequesting);
       while (loading.activeInHierarchy)
       {
-        yield return (object)0;
+        yield return 0;
       }
 
       UpdateList(tabGroup.selectedIndex);
@@ -315,7 +315,7 @@ public class LeaderboardPanel : MonoBehaviour
     // No request is sent until the game reaches Playing.
     while (Global.gameStatus != GameStatus.Playing)
     {
-      yield return (object)0;
+      yield return 0;
     }
 
     if (delay > 0)
@@ -355,7 +355,7 @@ public class LeaderboardPanel : MonoBehaviour
 
       // Holds the self rank and list refresh until ChangeTab has finished showing a tab.
       while (!canUpdateView)
-        yield return (object)0;
+        yield return 0;
 
       JsonData worldData = JsonUtils.GetJson(json, "world");
       JsonData selfStar = JsonUtils.GetJson(worldData, "star");

@@ -101,7 +101,7 @@ public class Logger : MonoBehaviour
 			{
 				// Loading the prefab creates the instance, and its Awake fills mInstance, so the
 				// getter can return it right after Instantiate.
-				GameObject singleInstance = (GameObject)Resources.Load<GameObject>("Prefabs/Common/Logger");
+				GameObject singleInstance = Resources.Load<GameObject>("Prefabs/Common/Logger");
 				Instantiate(singleInstance);
 				singleInstance = null;
 				Resources.UnloadUnusedAssets();

@@ -75,7 +75,7 @@ public class LoginController : MonoBehaviour
 
             // Any status other than None counts as loading, so the whole login flow keeps the game
             // in GameStatus.Loading.
-            Global.gameStatus = ((int)mStatus == (int)LoginStatus.None) ? GameStatus.Pause : GameStatus.Loading;
+            Global.gameStatus = (mStatus == LoginStatus.None) ? GameStatus.Pause : GameStatus.Loading;
 
             switch (mStatus)
             {
@@ -299,8 +299,8 @@ public class LoginController : MonoBehaviour
         loginButtons.gameObject.SetActive(false);
 
         WWWForm form = new WWWForm();
-        form.AddField("loginType", (int)LoginType.Guest);
-        Global.loginType = (int)LoginType.Guest;
+        form.AddField("loginType", LoginType.Guest);
+        Global.loginType = LoginType.Guest;
 
         StartCoroutine(StartLogin(form));
     }
@@ -340,7 +340,7 @@ public class LoginController : MonoBehaviour
 
         //默认设置为Facebook登录。状态发生改变时。再修改其他状态的文字描述
         status = LoginStatus.Facebook;
-        Global.loginType = (int)LoginType.Facebook;
+        Global.loginType = LoginType.Facebook;
 
         FacebookDelegate.Login(OnFBLoginSuccess, OnFBLoginFail);
     }
@@ -348,7 +348,7 @@ public class LoginController : MonoBehaviour
     private void OnFBLoginSuccess(string result)
     {
         WWWForm form = new WWWForm();
-        form.AddField("loginType", (int)LoginType.Facebook);
+        form.AddField("loginType", LoginType.Facebook);
         form.AddField("access_token", FacebookDelegate.AccessToken);
         // The access token has to be read after Facebook reports success, since that is when the
         // login result is available.
@@ -386,7 +386,7 @@ public class LoginController : MonoBehaviour
 
         status = LoginController.LoginStatus.Line;
 
-        Global.loginType = (int)LoginType.Line;
+        Global.loginType = LoginType.Line;
         LineDelegate.Login(OnLineLoginSuccess, OnLineLoginFail);
     }
 
@@ -401,7 +401,7 @@ public class LoginController : MonoBehaviour
     #region QQ登陆
     public void OnQQLogin()
     {
-        Global.loginType = (int)LoginType.QQ;
+        Global.loginType = LoginType.QQ;
 
         // The Tencent SDK is not called in the editor, so a guest login runs with loginType still
         // recorded as QQ.
@@ -425,7 +425,7 @@ public class LoginController : MonoBehaviour
     private void OnQQLoginSuccess(TencentUserData userData)
     {
         WWWForm form = new WWWForm();
-        form.AddField("loginType", (int)LoginType.QQ);
+        form.AddField("loginType", LoginType.QQ);
         TencentDelegate.AddFields(userData, form);
 
         StartCoroutine(StartLogin(form));
@@ -448,7 +448,7 @@ public class LoginController : MonoBehaviour
     #region WX登陆
     public void OnWXLogin()
     {
-        Global.loginType = (int)LoginType.WX;
+        Global.loginType = LoginType.WX;
 
         // Same editor shortcut as QQ: guest login while loginType stays WX.
         if (Utils.IsUnityEditor())
@@ -471,7 +471,7 @@ public class LoginController : MonoBehaviour
     private void OnWXLoginSuccess(TencentUserData userData)
     {
         WWWForm form = new WWWForm();
-        form.AddField("loginType", (int)LoginType.WX);
+        form.AddField("loginType", LoginType.WX);
         TencentDelegate.AddFields(userData, form);
 
         StartCoroutine(StartLogin(form));

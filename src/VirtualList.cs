@@ -219,7 +219,7 @@ public class VirtualList : MonoBehaviour
 			bool isInstantiate;
 			go = mObjectPool.Retrive(out isInstantiate);
 			go.name = i.ToString();
-			items[i] = go.GetComponent<VirtualListItem>() as VirtualListItem;
+			items[i] = go.GetComponent<VirtualListItem>();
 			items[i].transform.localPosition = Vector2.zero;
 
 			items[i].layoutElement.preferredWidth = itemMaxWidth;

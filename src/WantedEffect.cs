@@ -57,7 +57,7 @@ public class WantedEffect
 			yield return 0;
 		}
 
-		var transform = GameObject.Instantiate(buy).transform as Transform;
+		var transform = GameObject.Instantiate(buy).transform;
 		transform.SetParent(Global.camera.transform, false);
 		// The spawned effect destroys itself after 3 seconds.
 		Object.Destroy(transform.gameObject, 3);

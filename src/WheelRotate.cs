@@ -163,7 +163,7 @@ public class WheelRotate : MonoBehaviour {
 					if(_rotateData.speed >= 1){
 						// Speed rises by 1 each step, so reaching maxSpeed 30 takes 30 fixed
 						// steps; the mask goes from 0.2 up to 1.
-						currentPercent = Mathf.Min(1,(_rotateData.speed)/((float)maxSpeed)*(1 - minNormalTime) + minNormalTime);
+						currentPercent = Mathf.Min(1,(_rotateData.speed)/maxSpeed*(1 - minNormalTime) + minNormalTime);
 						maskMaterial.SetFloat("_Percent", currentPercent);
 					}
 					break;
@@ -178,7 +178,7 @@ public class WheelRotate : MonoBehaviour {
 					// value.
 					_rotateData.speed = s + t*Mathf.Cos((++_rotateData.curveConsumeFrame)/(120f+20f)*Mathf.PI);
 					
-					currentPercent = Mathf.Min(1,(_rotateData.speed)/((float)maxSpeed)+0.3f);
+					currentPercent = Mathf.Min(1,(_rotateData.speed)/maxSpeed+0.3f);
 					maskMaterial.SetFloat("_Percent", currentPercent);
 					break;
 				case RotateStep.SlowDown:
@@ -186,7 +186,7 @@ public class WheelRotate : MonoBehaviour {
 					_rotateData.speed = Mathf.Max(0, _rotateData.speed - _rotateData.perSlowdownAngle);
 
 					if(_rotateData.speed >= 1){
-						currentPercent = Mathf.Min(1,_rotateData.speed/((float)maxSpeed)+0.1f);
+						currentPercent = Mathf.Min(1,_rotateData.speed/maxSpeed+0.1f);
 					}else{
 						currentPercent = 0f;
 					}
