@@ -175,7 +175,7 @@ public class WheelEffect : MonoBehaviour {
 		Vector3 eularAngleY = sheildTransform.localEulerAngles;
 		// 1080 degrees makes three full turns over 2 seconds while the object falls.
 		eularAngleY.y = 1080f;
-		var tweenEuaml = HOTween.To(sheildTransform, 2f, new TweenParms().Prop("localEulerAngles",eularAngleY)
+		HOTween.To(sheildTransform, 2f, new TweenParms().Prop("localEulerAngles",eularAngleY)
 			.Delay(0.1f)
 			.OnComplete(delegate() {
 			}));
@@ -503,7 +503,7 @@ public class WheelEffect : MonoBehaviour {
     xImgCanvasGroup.alpha = 1f;
     xImg.gameObject.SetActive(true);
     AudioPlayer.Play("WheelStarx100.mp3");
-    var xImgPosTweener = HOTween.To(xImg.rectTransform, 0.2f, new TweenParms().Prop("localPosition", 
+    HOTween.To(xImg.rectTransform, 0.2f, new TweenParms().Prop("localPosition", 
         new Vector3(oldxImgPos.x, oldxImgPos.y, 0)).Ease(EaseType.EaseInQuint));
     yield return new WaitForSeconds(0.8f);
     HOTween.To(xImgCanvasGroup, 0.5f, "alpha", 0);
@@ -514,10 +514,10 @@ public class WheelEffect : MonoBehaviour {
     starMoneyText.text = Utils.FormatNum(Global.userData.stars * starMultiple);
     starMoneyText.gameObject.SetActive(true);
     AudioPlayer.Play("WheelStarCoin.mp3");
-    var starMoneyScaleTweener = HOTween.To(starMoneyText.rectTransform, 0.2f, new TweenParms().Prop("localScale", 
+    HOTween.To(starMoneyText.rectTransform, 0.2f, new TweenParms().Prop("localScale", 
         1.3f * oldStarMoneyScale).Ease(EaseType.EaseOutBack));
     yield return new WaitForSeconds(0.8f);
-    var starMoneyAlphaTweener = HOTween.To(starMoneyTextCanvasGroup, 0.5f, "alpha", 0);
+    HOTween.To(starMoneyTextCanvasGroup, 0.5f, "alpha", 0);
     yield return new WaitForSeconds(0.5f);
     starMoneyText.gameObject.SetActive(false);
     xImg.gameObject.SetActive(false);

@@ -80,8 +80,7 @@ namespace UnityEngine
 		static GameObject GameObjectOf(Object o) { return o as GameObject ?? (o as Component)?.gameObject; }
 		internal virtual Object CloneAsset()
 		{
-			Object copy = (Object)MemberwiseClone();
-			return copy;
+			return (Object)MemberwiseClone();
 		}
 
 		public static T FindObjectOfType<T>() where T : Object { return (T)FindObjectOfType(typeof(T)); }
