@@ -266,11 +266,11 @@ public class GameCamera : MonoBehaviour
 		shaker = GetComponent<Shaker>();
 		animator.speed = 0f;
 		currentStateInfo = animator.GetCurrentAnimatorStateInfo(0);
-		float num = 2.5f;
-		float num2 = 20f;
+		float focusDistance = 2.5f;
+		float focusAngle = 20f;
 		// Focus offset is 2.5 units behind the target, 20 degrees off the z axis, and 1.6 up:
 		// about (-0.855, 1.6, -2.349).
-		focusRelativPosition = new Vector3((0f - num) * Mathf.Sin(Mathf.Deg2Rad * num2), 1.6f, (0f - num) * Mathf.Cos(Mathf.Deg2Rad * num2));
+		focusRelativPosition = new Vector3((0f - focusDistance) * Mathf.Sin(Mathf.Deg2Rad * focusAngle), 1.6f, (0f - focusDistance) * Mathf.Cos(Mathf.Deg2Rad * focusAngle));
 		cameraComponent = GetComponent<Camera>();
 		initialFieldOfView = cameraComponent.fieldOfView;
 		Global.camera = this;
@@ -567,17 +567,17 @@ public class GameCamera : MonoBehaviour
 		if (pinchScale != 1f)
 		{
 			// Evaluates to 1, so a pinch offset of 0.5 takes 0.5 seconds to ease back.
-			float num = pinchBackMaxDuration / Mathf.Max(0.5f, 0.25f);
-			pinchDuration = Mathf.Abs(pinchScale - 1f) * num;
+			float pinchDurationPerScale = pinchBackMaxDuration / Mathf.Max(0.5f, 0.25f);
+			pinchDuration = Mathf.Abs(pinchScale - 1f) * pinchDurationPerScale;
 			pinchTweener = HOTween.To(this, pinchDuration, "pinchScale", 1);
 		}
 		float twistDuration = 0f;
 		Tweener twistTweener = null;
 		if (twistDegrees != initialTwistDegrees)
 		{
-			float num2 = twistBackMaxDuration / twistDegreesRange;
+			float twistDurationPerDegree = twistBackMaxDuration / twistDegreesRange;
 			// One second per 180 degrees of offset. For example, 90 degrees off takes 0.5 seconds.
-			twistDuration = Mathf.Abs(twistDegrees - initialTwistDegrees) * num2;
+			twistDuration = Mathf.Abs(twistDegrees - initialTwistDegrees) * twistDurationPerDegree;
 			twistTweener = HOTween.To(this, twistDuration, "twistDegrees", initialTwistDegrees);
 		}
 		while ((pinchTweener != null && !pinchTweener.isComplete) || (twistTweener != null && !twistTweener.isComplete))

@@ -21,8 +21,8 @@ public class GameLoading : MonoBehaviour
 
 	private void OnLoadingActive(object args)
 	{
-		bool flag = (bool)args;
-		if (flag)
+		bool active = (bool)args;
+		if (active)
 		{
 			activeTimes++;
 		}

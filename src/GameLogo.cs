@@ -41,7 +41,7 @@ public class GameLogo : MonoBehaviour
 	/// </summary>
 	private bool SelectLogo()
 	{
-		bool flag = true;
+		bool selected = true;
 		switch (Global.platform)
 		{
 			case Platform.Aladin:
@@ -63,10 +63,10 @@ public class GameLogo : MonoBehaviour
                 }
                 break;
 			default:
-				flag = false;
+				selected = false;
 				break;
 		}
 
-		return flag;
+		return selected;
 	}
 }
