@@ -75,28 +75,26 @@ public class UIQuit : MonoBehaviour
         //正在调用
         if (isCalling)
         {
+            // A normal show may still be loading the panel, or playing its closing tween, which
+            // would destroy it: wait for the panel and stop that tween, then show it as forced.
             while (uiQuit == null)
             {
                 yield return 0;
             }
-            uiQuit.SetForceState();
             if (uiQuit.tweener != null)
             {
                 HOTween.Kill(uiQuit.tweener);
             }
-            if (Global.gameStatus == GameStatus.Playing)
-            {
-                EventCenter.Invoke("MaskActive", true);
-            }
-            uiQuit.tweener = HOTween.To(uiQuit.rect, 0.3f, new TweenParms().Prop("localScale", Vector3.one));
-            yield break;
         }
-        isCalling = true;
+        else
+        {
+            isCalling = true;
 
-        //初始化
-        yield return CoroutineProxy.Start(Init());
+            //初始化
+            yield return CoroutineProxy.Start(Init());
 
-        yield return 0;
+            yield return 0;
+        }
 
         uiQuit.SetForceState();
 
@@ -107,7 +105,7 @@ public class UIQuit : MonoBehaviour
         }
 
         //弹出面板
-        HOTween.To(uiQuit.rect, 0.3f, new TweenParms().Prop("localScale", Vector3.one));
+        uiQuit.tweener = HOTween.To(uiQuit.rect, 0.3f, new TweenParms().Prop("localScale", Vector3.one));
     }
 
     /// <summary>
