@@ -178,11 +178,10 @@ public class GameCamera : MonoBehaviour
 					if (initialTwistDegrees == -1f)
 					{
 						twistCenter = Global.selfIsland.transform.position;
-						Vector3 vector = base.transform.position - twistCenter;
-						twistRadius = new Vector2(vector.x, vector.z).magnitude;
-						// 57.29578 converts radians to degrees. For example, an offset of x=0,
-						// z=10 gives 90 degrees at radius 10.
-						mTwistDegrees = 57.29578f * Mathf.Atan2(vector.z, vector.x);
+						Vector3 offset = base.transform.position - twistCenter;
+						twistRadius = new Vector2(offset.x, offset.z).magnitude;
+						// For example, an offset of x=0, z=10 gives 90 degrees at radius 10.
+						mTwistDegrees = Mathf.Rad2Deg * Mathf.Atan2(offset.z, offset.x);
 						initialTwistDegrees = mTwistDegrees;
 						initialEulerAngles = base.transform.eulerAngles;
 						positionForIsland = base.transform.position;
