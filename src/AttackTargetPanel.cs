@@ -299,7 +299,7 @@ public class AttackTargetPanel : MonoBehaviour
                 }
 
                 // Waits here for a request that is already running, whether it started just now or
-                // elsewhere; datas[2] is only refreshed after such a wait.
+                // elsewhere; datas[2] then takes the model's latest list.
                 if (BadGuysModel.Instance.requesting)
                 {
                     loading.SetActive(true);
@@ -308,11 +308,10 @@ public class AttackTargetPanel : MonoBehaviour
                         yield return null;
                     }
                     loading.SetActive(false);
-                    datas[2] = BadGuysModel.Instance.datas;
                 }
+                datas[2] = BadGuysModel.Instance.datas;
                 
-                // The model is checked directly, so an empty or failed result shows the no-data
-                // view even when datas[2] is stale.
+                // An empty or failed result shows the no-data view.
                 if (BadGuysModel.Instance.datas == null || BadGuysModel.Instance.datas.Length == 0)
                 {
                     noBadGuys.SetActive(true);

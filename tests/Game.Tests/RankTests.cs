@@ -180,8 +180,13 @@ namespace Game.Tests
 			AttackTargetPanel panel = null;
 			Assert.True(Run(() => (panel = Find<AttackTargetPanel>()) != null && panel.popup.visible && Global.camera.status == CameraStatus.Attack));
 			Assert.False(panel.tabGroup.buttons[1].gameObject.activeSelf);
+			// The player leaves the tab while its list loads, then comes back to it.
 			EngineHost.Click(panel.tabGroup.buttons[2].gameObject);
-			Assert.True(Run(() => All<AttackTargetListItem>().Length == 2));
+			Assert.True(Run(() => BadGuysModel.Instance.requesting));
+			EngineHost.Click(panel.tabGroup.buttons[0].gameObject);
+			Assert.True(Run(() => !BadGuysModel.Instance.requesting && panel.popup.visible && All<AttackTargetListItem>().Length > 0));
+			EngineHost.Click(panel.tabGroup.buttons[2].gameObject);
+			Assert.True(Run(() => All<AttackTargetListItem>().Length == 2 && All<AttackTargetListItem>().Any(r => r.nick.text == "Bob")));
 			Assert.Equal(new[] { "Cid 2", "Bob 1" }, All<AttackTargetListItem>().OrderBy(r => int.Parse(r.name)).Select(r => r.nick.text + " " + r.count.text));
 			Assert.False(BadGuysModel.Instance.needRefresh);
 		}
